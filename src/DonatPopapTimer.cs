@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Counts down the ad timer. When under one second is left, it refreshes the popup's ad slot.
+/// </summary>
+public class DonatPopapTimer : MonoBehaviour
+{
+    public Text timer;
+
+
+    void OnEnable()
+    {
+        Update();
+    }
+
+    void Update()
+    {
+        TimeSpan timeSpan = CrystalController.Instance.GetCurrentADTimerSeconds();
+        float sec = (int)timeSpan.TotalSeconds;
+        if (sec < 1)
+            DonatPopup.Instance.InitADSlot();
+
+        // Hours and minutes are shown only when they are not zero. For example, 3725 s gives
+        // "1:02:05".
+        int min = (int)sec / 60;
+        if (min != 0) sec %= 60;
+        int hours = min / 60;
+        if (hours != 0) min %= 60;
+
+        string p = sec.ToString();
+        string y = min.ToString();
+        if (p.Length < 2) p = "0" + p;
+        if (y.Length < 2) y = "0" + min;
+        timer.text = (hours != 0 ? hours + ":" : string.Empty) + (min!=0 ? y +":" : string.Empty) + p;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Assets.Scripts.Quest;
+
+/// <summary>
+/// Only holds a reference to a canvas object. There is no behaviour here.
+/// </summary>
+public class QuestTrigger : MonoBehaviour
+{
+    public GameObject Canvas;
+}
