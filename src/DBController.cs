@@ -130,7 +130,7 @@ public class DBController : Singleton<DBController>
     /// Joins the open save transaction if one exists, so the object commits or rolls back with it.
     /// Null data returns 0 and stores nothing.
     /// </summary>
-    public int AddObject<T>(object data, bool category = false)
+    public int AddObject<T>(T data, bool category = false)
     {
         if (data == null)
             return 0;
@@ -772,13 +772,13 @@ public class DBController : Singleton<DBController>
 	}
 
     
-    public static object DeserializeObject<T>(string toDeserialize)
+    public static T DeserializeObject<T>(string toDeserialize)
     {
         var xmlSerializer = new XmlSerializer(typeof (T));
         var toDeserialize1 = new System.IO.StringReader(toDeserialize);
         // A null resolver stops external entities and DTDs in the input from being fetched.
         var readerSettings = new System.Xml.XmlReaderSettings { XmlResolver = null };
-        return xmlSerializer.Deserialize(System.Xml.XmlReader.Create(toDeserialize1, readerSettings));
+        return (T)xmlSerializer.Deserialize(System.Xml.XmlReader.Create(toDeserialize1, readerSettings));
     }
 
     // parameter is serializable object

@@ -1,4 +1,3 @@
-using Siaqod;
 using System;
 using System.Collections;
 using UnityEngine;

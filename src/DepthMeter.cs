@@ -1,8 +1,5 @@
 using UnityEngine;
-using Spine.Unity.Examples;
-using SmartLocalization;
 
-using Spine.Unity;
 
 /// <summary>
 /// Depth gauge. The scales scroll between depths of 10 and 80, and the circle marker moves outside

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SmartLocalization;
 using ru.telvevex.edudog;
-using SocialPlatforms.GameCircleUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Purchase.Android;

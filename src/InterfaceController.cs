@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
-using Facebook.Unity;
 
 /// <summary>
 /// Shows and hides the top and bottom panels and keeps a list of open windows.
@@ -71,7 +70,7 @@ public class InterfaceController : MonoBehaviour {
         }
     }
 
-    public void SetActiveBackGroundElements(bool value, System.Action callback)
+    public void SetActiveBackGroundElements(bool value, System.Action callback = null)
     {
         // The callback runs once, when the panel animation finishes. A forced show or hide clears
         // it.

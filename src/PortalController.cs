@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.FSM;
-using DG.Tweening;
-using Extensions;
-using JetBrains.Annotations;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,3 @@
-using Assets.Scripts;
-using DG.Tweening;
-using Facebook.Unity;
 using UnityEngine;
 
 

@@ -1,5 +1,3 @@
-using Extensions;
-using Jacovone.AssetBundleMagic;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Quest;
 
 /// <summary>
 /// Only holds a reference to a canvas object. There is no behaviour here.

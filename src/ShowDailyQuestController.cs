@@ -1,5 +1,3 @@
-using Extensions;
-using ObbeRen;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -101,7 +101,7 @@ public class StatsController : MonoBehaviour
 
     }
 
-    public void ShowFoodAnim(bool showForce)
+    public void ShowFoodAnim(bool showForce = false)
     {
         if (!Singleton<DeathContoller>.Instance.IsAlive)
         {

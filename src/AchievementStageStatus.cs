@@ -1,0 +1,5 @@
+public enum AchievementStageStatus {
+    NotStarted,
+    InProgress,
+    Completed
+}

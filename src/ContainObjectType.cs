@@ -1,0 +1,11 @@
+/// <summary>
+/// What a filled block holds until it is dug.
+/// </summary>
+public enum ContainObjectType {
+    None,
+    Item,
+    Key,
+    Box,
+    Stone,
+    Enemy
+}

@@ -1,0 +1,7 @@
+public enum Direction {
+    Undefined,
+    Up,
+    Down,
+    Left,
+    Right
+}

@@ -1,0 +1,5 @@
+public enum DonatType {
+    DONAT,
+    ENERGY,
+    ACTION
+}

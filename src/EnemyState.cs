@@ -1,0 +1,12 @@
+public enum EnemyState {
+    Sleep,
+    WakingUp,
+    GoOut,
+    GoToSleep,
+    Follow,
+    TestGo,
+    FollowToCell,
+    Bite,
+    Dig,
+    AgressiveFollow
+}

@@ -1,0 +1,3 @@
+public interface Healthable {
+    void AddHealth(float value);
+}

@@ -1,0 +1,3 @@
+public interface IBuyAble {
+    void OnBuy(bool bought);
+}

@@ -1,0 +1,5 @@
+public interface ICurrencyController {
+    bool CanBuy(int price);
+
+    void Buy(int price);
+}

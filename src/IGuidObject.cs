@@ -1,0 +1,7 @@
+using System;
+
+public interface IGuidObject {
+    Guid ItemGUID { get; }
+
+    string ItemGUIDString { get; }
+}

@@ -1,0 +1,7 @@
+public enum IngameTutorialState {
+    NOT_STARTED,
+    STARTED,
+    SECOND_STAGE,
+    THIRD_STAGE,
+    FINISHED
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// What the dog is doing; FREE is standing still and the default.
+/// </summary>
+public enum MovementState {
+    FREE,
+    Run,
+    Climb,
+    Dig,
+    Fall
+}

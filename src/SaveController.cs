@@ -1,0 +1,2 @@
+public class SaveController : Singleton<SaveController> {
+}

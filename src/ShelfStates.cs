@@ -1,0 +1,5 @@
+public enum ShelfStates {
+    Empty,
+    Collecting,
+    Completed
+}

@@ -1,0 +1,3 @@
+public static class TouchBehaviour {
+    public static bool PRESSURE_TOUCH = false;
+}

@@ -1,0 +1,5 @@
+public enum UnlimEnergyType {
+    WEEK,
+    MONTH,
+    MAX
+}

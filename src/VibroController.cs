@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class VibroController {
+    public static void Vibro() {
+        Handheld.Vibrate();
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WearSlot {
+    public string slot;
+    public string backSlot;
+}

@@ -1,0 +1,78 @@
+// Stand-in for the Spine runtime: skeleton data (animations, slots with their attachments, skins) that the scene declares.
+using System;
+using System.Collections.Generic;
+
+namespace Spine {
+    /// <summary>
+    /// Plain serializable fields, so that Instantiate copies the data with the component.
+    /// </summary>
+    [Serializable]
+    public class SkeletonData {
+        public const float DefaultDuration = 1f;
+
+        [Serializable]
+        internal class SlotData {
+            public string name;
+            public List<Attachment> attachments = new List<Attachment>();
+        }
+
+        internal List<SlotData> slots = new List<SlotData>();
+        List<Animation> animations = new List<Animation>();
+        List<Skin> skins = new List<Skin>();
+
+        public SkeletonData() {
+            skins.Add(new Skin("default", this));
+        }
+
+        /// <summary>
+        /// A name the scene did not declare gets an animation of the default length.
+        /// </summary>
+        public Animation FindAnimation(string name) {
+            if (name == null)
+                throw new ArgumentNullException("name");
+            var animation = animations.Find(a => a.name == name);
+            if (animation == null)
+                animations.Add(animation = new Animation(name, DefaultDuration));
+            return animation;
+        }
+
+        public Skin FindSkin(string name) {
+            if (name == null)
+                throw new ArgumentNullException("name");
+            return skins.Find(s => s.Name == name);
+        }
+
+        public Skin AddSkin(string name) {
+            var skin = FindSkin(name);
+            if (skin == null)
+                skins.Add(skin = new Skin(name, this));
+            return skin;
+        }
+
+        public int FindSlotIndex(string name) {
+            return slots.FindIndex(s => s.name == name);
+        }
+
+        /// <summary>
+        /// Adds the slot and the attachments it lacks; returns the slot index.
+        /// </summary>
+        internal int AddSlot(string name, params string[] attachmentNames) {
+            int index = FindSlotIndex(name);
+            if (index < 0) {
+                slots.Add(new SlotData { name = name });
+                index = slots.Count - 1;
+            }
+            foreach (var a in attachmentNames)
+                FindAttachment(index, a);
+            return index;
+        }
+
+        internal Attachment FindAttachment(int slotIndex, string name) {
+            var list = slots[slotIndex].attachments;
+            var attachment = list.Find(a => a.Name == name);
+            if (attachment == null)
+                list.Add(attachment = new Attachment(name));
+            return attachment;
+        }
+    }
+}

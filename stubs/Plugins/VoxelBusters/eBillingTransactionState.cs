@@ -1,0 +1,9 @@
+// Stand-in for the VoxelBusters native billing plug-in: the state of a purchase.
+namespace VoxelBusters.NativePlugins {
+    public enum eBillingTransactionState {
+        PURCHASED,
+        FAILED,
+        RESTORED,
+        REFUNDED
+    }
+}
