@@ -274,8 +274,11 @@ public class DogBehaviour : MonoBehaviour {
     private void Land() {
         int cells = this.fallenCells;
         this.fallenCells = 0;
+        if (cells == 0) {
+            return;
+        }
         int[] damage = Singleton<HealthController>.Instance.FallDamageForCells;
-        if (cells > 0 && damage != null && damage.Length > 0) {
+        if (damage != null && damage.Length > 0) {
             Singleton<HealthController>.Instance.AddHealth(-damage[Mathf.Min(cells, damage.Length - 1)]);
         }
     }

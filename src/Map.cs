@@ -102,7 +102,7 @@ public class Map : Singleton<Map> {
     /// the saved map holds it dug and the dig lands in the change and delete lists.
     /// </summary>
     public void FixSaveOnDig() {
-        FilledBlockController digging = DogBehaviour.instance._digObject as FilledBlockController;
+        FilledBlockController digging = DogBehaviour.instance._digObject;
         if (DogBehaviour.instance.state != MovementState.Dig || digging == null) {
             return;
         }

@@ -242,8 +242,8 @@ namespace UnityEngine {
         }
 
         internal static void StepAll(float dt) {
-            foreach (Component c in Engine.components.ToArray())
-                if (c is Animation a && !a.m_Destroyed && a.m_Enabled && a.m_GameObject.activeInHierarchy) a.Step(dt);
+            foreach (Animation a in Engine.animations.ToArray())
+                if (!a.m_Destroyed && a.m_Enabled && a.m_GameObject.activeInHierarchy) a.Step(dt);
         }
 
         void Step(float dt) {
@@ -420,11 +420,14 @@ namespace UnityEngine {
         internal override void CopyFrom(Component source) {
             var a = (Animator)source;
             m_States = a.m_States.ToDictionary(kv => kv.Key, kv => new State { clip = kv.Value.clip, speed = kv.Value.speed });
+            m_Current = m_Pending = null;
+            m_Playing = false;
+            m_Time = 0f;
         }
 
         internal static void StepAll(float dt) {
-            foreach (Component c in Engine.components.ToArray()) {
-                if (!(c is Animator an) || an.m_Destroyed || !an.m_Enabled || !an.m_GameObject.activeInHierarchy) continue;
+            foreach (Animator an in Engine.animators.ToArray()) {
+                if (an.m_Destroyed || !an.m_Enabled || !an.m_GameObject.activeInHierarchy) continue;
                 an.Update(an.m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : dt);
             }
         }

@@ -82,7 +82,7 @@ namespace UnityEngine {
             m_Transform = (Transform)Engine.Construct(typeof(Transform), this);
             m_Components.Add(m_Transform);
             Engine.objects.Add(this);
-            Engine.components.Add(m_Transform);
+            Engine.Register(m_Transform);
         }
         public GameObject(string name, params Type[] components) : this(name) {
             foreach (Type t in components) AddComponent(t);
@@ -243,6 +243,7 @@ namespace UnityEngine {
         internal bool m_Awoken;
         internal bool m_Started;
         internal bool m_EnableCalled;
+        internal ScriptMessages m_Messages;
 
         public bool useGUILayout { get; set; } = true;
 

@@ -186,9 +186,8 @@ namespace UnityEngine {
         // when either is a trigger, or OnCollisionEnter2D when neither is and one has a Rigidbody2D.
         internal static void Step() {
             var list = new List<Entry>();
-            foreach (Component c in Engine.components) {
-                if (!Usable(c)) continue;
-                var col = (Collider2D)c;
+            foreach (Collider2D col in Engine.colliders) {
+                if (!Usable(col)) continue;
                 col.Box(out Vector2 center, out Vector2 half);
                 list.Add(new Entry { c = col, center = center, half = half });
             }
@@ -202,7 +201,7 @@ namespace UnityEngine {
                     if (b.center.x - b.half.x >= maxX) break;
                     if (a.c.m_GameObject == b.c.m_GameObject || !Overlap(a, b)) continue;
                     Rigidbody2D ra = a.c.attachedRigidbody, rb = b.c.attachedRigidbody;
-                    if (ra != null && ra == rb) continue;
+                    if (ra != null && (ra == rb || !ra.m_Simulated) || rb != null && !rb.m_Simulated) continue;
                     Collider2D x = a.c, y = b.c;
                     if (x.m_Id > y.m_Id) { x = b.c; y = a.c; }
                     now[(x.m_Id, y.m_Id)] = (x, y);
@@ -245,7 +244,6 @@ namespace UnityEngine {
         public static Collider2D OverlapPoint(Vector2 point) => OverlapPointAll(point).FirstOrDefault();
         public static Collider2D OverlapPoint(Vector2 point, int layerMask) => OverlapPointAll(point, layerMask).FirstOrDefault();
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = -1) =>
-            Engine.components.Where(c => Usable(c) && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !((Collider2D)c).m_IsTrigger))
-                .Cast<Collider2D>().Where(c => c.OverlapPoint(point)).ToArray();
+            Engine.colliders.Where(c => Usable(c) && (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.m_IsTrigger) && c.OverlapPoint(point)).ToArray();
     }
 }

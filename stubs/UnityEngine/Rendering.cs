@@ -184,8 +184,8 @@ namespace UnityEngine {
         internal static void UpdateVisibility() {
             Camera cam = Camera.main;
             Rect view = cam != null ? cam.ViewRect() : default(Rect);
-            foreach (Component c in Engine.components.ToArray()) {
-                if (!(c is Renderer r) || r.m_Destroyed) continue;
+            foreach (Renderer r in Engine.renderers.ToArray()) {
+                if (r.m_Destroyed) continue;
                 bool active = r.m_GameObject.activeInHierarchy;
                 bool vis = r.m_Enabled && active;
                 if (vis && cam != null) {
@@ -269,17 +269,27 @@ namespace UnityEngine {
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
 
-        // The first enabled camera on an active object, one tagged MainCamera first.
+        static Camera s_Main;
+        static int s_MainFrame = -1;
+
+        // The first enabled camera on an active object, one tagged MainCamera first (kept for the frame).
         public static Camera main {
             get {
-                Camera first = null;
-                foreach (Component c in Engine.components) {
-                    if (!(c is Camera cam) || cam.m_Destroyed || !cam.m_Enabled || !cam.m_GameObject.activeInHierarchy) continue;
-                    if (cam.m_GameObject.tag == "MainCamera") return cam;
-                    if (first == null) first = cam;
-                }
-                return first;
+                if (s_MainFrame == Time.frameCount && s_Main && s_Main.m_Enabled && s_Main.m_GameObject.activeInHierarchy) return s_Main;
+                s_Main = Find();
+                s_MainFrame = Time.frameCount;
+                return s_Main;
             }
+        }
+
+        static Camera Find() {
+            Camera first = null;
+            foreach (Camera cam in Engine.cameras) {
+                if (cam.m_Destroyed || !cam.m_Enabled || !cam.m_GameObject.activeInHierarchy) continue;
+                if (cam.m_GameObject.tag == "MainCamera") return cam;
+                if (first == null) first = cam;
+            }
+            return first;
         }
 
         internal Rect ViewRect() {

@@ -30,8 +30,8 @@ namespace UnityEngine {
 
         // To every enabled script on an active object; OnApplicationQuit also writes PlayerPrefs.
         public static void SendToAll(string message, params object[] args) {
-            foreach (Component c in Engine.components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_Awoken && mb.m_Enabled && mb.gameObject.activeInHierarchy)
+            foreach (MonoBehaviour mb in Engine.behaviours.ToArray())
+                if (!mb.m_Destroyed && mb.m_Awoken && mb.m_Enabled && mb.gameObject.activeInHierarchy)
                     Engine.Call(mb, message, args);
             if (message == "OnApplicationQuit") PlayerPrefs.Save();
         }
@@ -68,13 +68,7 @@ namespace UnityEngine {
             Loading = false;
             foreach (GameObject go in Engine.objects.ToArray())
                 if (go && go.transform.parent == null) Engine.DestroyNow(go);
-            Engine.objects.Clear();
-            Engine.components.Clear();
-            Engine.coroutines.Clear();
-            Engine.invokes.Clear();
-            Engine.destroyQueue.Clear();
-            Engine.delayed.Clear();
-            Engine.pendingStart.Clear();
+            Engine.Clear();
             Physics2D.Reset();
             Time.Reset();
             Input.Reset();
@@ -92,7 +86,19 @@ namespace UnityEngine {
         }
     }
 
-    internal struct InvokeEntry {
+    // The per-frame messages of a script type, looked up once.
+    internal sealed class ScriptMessages {
+        static readonly Dictionary<Type, ScriptMessages> s_Types = new Dictionary<Type, ScriptMessages>();
+        public MethodInfo fixedUpdate, update, lateUpdate;
+
+        internal static ScriptMessages Of(Type t) {
+            if (!s_Types.TryGetValue(t, out ScriptMessages m))
+                s_Types[t] = m = new ScriptMessages { fixedUpdate = Engine.FindMethod(t, "FixedUpdate", 0), update = Engine.FindMethod(t, "Update", 0), lateUpdate = Engine.FindMethod(t, "LateUpdate", 0) };
+            return m;
+        }
+    }
+
+    internal sealed class InvokeEntry {
         public MonoBehaviour owner;
         public string name;
         public double due;
@@ -103,6 +109,12 @@ namespace UnityEngine {
     internal static class Engine {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Collider2D> colliders = new List<Collider2D>();
+        internal static readonly List<Renderer> renderers = new List<Renderer>();
+        internal static readonly List<Animation> animations = new List<Animation>();
+        internal static readonly List<Animator> animators = new List<Animator>();
+        internal static readonly List<Camera> cameras = new List<Camera>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
@@ -115,6 +127,40 @@ namespace UnityEngine {
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static bool IsAsset(GameObject go) => go.transform.root.gameObject.m_Asset;
+
+        // Every live component, and the kinds the frame steps through, in creation order.
+        internal static void Register(Component c) {
+            components.Add(c);
+            switch (c) {
+                case MonoBehaviour mb:
+                    mb.m_Messages = ScriptMessages.Of(mb.GetType());
+                    behaviours.Add(mb);
+                    break;
+                case Collider2D x: colliders.Add(x); break;
+                case Renderer x: renderers.Add(x); break;
+                case Animation x: animations.Add(x); break;
+                case Animator x: animators.Add(x); break;
+                case Camera x: cameras.Add(x); break;
+            }
+        }
+
+        static void Compact() {
+            objects.RemoveAll(o => o.m_Destroyed);
+            components.RemoveAll(c => c.m_Destroyed);
+            behaviours.RemoveAll(c => c.m_Destroyed);
+            colliders.RemoveAll(c => c.m_Destroyed);
+            renderers.RemoveAll(c => c.m_Destroyed);
+            animations.RemoveAll(c => c.m_Destroyed);
+            animators.RemoveAll(c => c.m_Destroyed);
+            cameras.RemoveAll(c => c.m_Destroyed);
+            pendingStart.RemoveAll(c => c.m_Destroyed);
+            invokes.RemoveAll(i => !i.owner);
+        }
+
+        internal static void Clear() {
+            foreach (System.Collections.IList l in new System.Collections.IList[] { objects, components, behaviours, colliders, renderers, animations, animators, cameras, coroutines, invokes, destroyQueue, delayed, pendingStart })
+                l.Clear();
+        }
 
         // ---- construction ----
 
@@ -146,7 +192,7 @@ namespace UnityEngine {
             }
             Component c = Construct(type, go);
             go.m_Components.Add(c);
-            components.Add(c);
+            Register(c);
             if (!EngineHost.Loading && go.activeInHierarchy) ActivateComponent(c);
             return c;
         }
@@ -262,7 +308,7 @@ namespace UnityEngine {
 
         internal static void Invoke(object target, MethodInfo m, object[] args) {
             try {
-                m.Invoke(target, Args(m, args));
+                m.Invoke(target, args.Length == 0 ? null : Args(m, args));
             } catch (TargetInvocationException e) {
                 Debug.LogException(e.InnerException ?? e);
             } catch (ArgumentException e) {
@@ -277,12 +323,12 @@ namespace UnityEngine {
             return any;
         }
 
-        static void ForEachScript(string name) {
+        static void ForEachScript(int message) {
             tick++;
-            foreach (Component c in components.ToArray()) {
-                if (!(c is MonoBehaviour mb) || mb.m_Destroyed || !mb.m_Started || !mb.m_Enabled || !mb.m_EnableCalled) continue;
-                MethodInfo m = FindMethod(mb.GetType(), name, 0);
-                if (m != null && mb.m_GameObject.activeInHierarchy) Invoke(mb, m, Array.Empty<object>());
+            foreach (MonoBehaviour mb in behaviours.ToArray()) {
+                MethodInfo m = message == 0 ? mb.m_Messages.fixedUpdate : message == 1 ? mb.m_Messages.update : mb.m_Messages.lateUpdate;
+                if (m == null || mb.m_Destroyed || !mb.m_Started || !mb.m_Enabled || !mb.m_EnableCalled || !mb.m_GameObject.activeInHierarchy) continue;
+                Invoke(mb, m, Array.Empty<object>());
             }
         }
 
@@ -326,17 +372,10 @@ namespace UnityEngine {
 
         static void RunInvokes() {
             double now = Time.s_Time + 1e-6;
-            if (!invokes.Any(i => i.due <= now)) return;
             foreach (InvokeEntry e in invokes.Where(i => i.due <= now).ToArray()) {
-                int idx = invokes.IndexOf(e);
-                if (idx < 0) continue;
-                if (e.repeat > 0f) {
-                    InvokeEntry n = e;
-                    n.due = e.due + e.repeat;
-                    invokes[idx] = n;
-                } else {
-                    invokes.RemoveAt(idx);
-                }
+                if (!invokes.Contains(e)) continue;
+                if (e.repeat > 0f) e.due += e.repeat;
+                else invokes.Remove(e);
                 if (e.owner && !e.owner.m_Destroyed) Invoke(e.owner, e.method, Array.Empty<object>());
             }
             invokes.RemoveAll(i => !i.owner);
@@ -364,10 +403,7 @@ namespace UnityEngine {
             }
             if (s_Compact) {
                 s_Compact = false;
-                objects.RemoveAll(o => o.m_Destroyed);
-                components.RemoveAll(c => c.m_Destroyed);
-                pendingStart.RemoveAll(c => c.m_Destroyed);
-                invokes.RemoveAll(i => !i.owner);
+                Compact();
             }
         }
 
@@ -423,17 +459,17 @@ namespace UnityEngine {
                 Time.fixedDeltaTime = Time.s_Delta;
                 Time.s_InFixed = true;
                 Physics2D.Step();
-                ForEachScript("FixedUpdate");
+                ForEachScript(0);
                 RunCoroutines(Coroutine.PhaseFixed);
                 Time.s_InFixed = false;
             }
             RunStarts();
-            ForEachScript("Update");
+            ForEachScript(1);
             RunInvokes();
             RunCoroutines(Coroutine.PhaseFrame);
             Animation.StepAll(Time.deltaTime);
             Animator.StepAll(Time.deltaTime);
-            ForEachScript("LateUpdate");
+            ForEachScript(2);
             Renderer.UpdateVisibility();
             RunCoroutines(Coroutine.PhaseEndOfFrame);
             ProcessDestroy();
@@ -597,7 +633,7 @@ namespace UnityEngine {
                 if (c is Transform || c.m_Destroyed) continue;
                 Component n = Engine.Construct(c.GetType(), go);
                 go.m_Components.Add(n);
-                Engine.components.Add(n);
+                Engine.Register(n);
                 map[c] = n;
                 pairs.Add(new KeyValuePair<Component, Component>(c, n));
             }

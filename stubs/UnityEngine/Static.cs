@@ -70,13 +70,18 @@ namespace UnityEngine {
         // Stand-in only: set by Quit().
         public static bool QuitRequested { get; private set; }
 
+        static string s_Created;
+
         // The data folder: env GAME_DATA_DIR, else ./data; created on demand.
         public static string persistentDataPath {
             get {
                 string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
                 if (string.IsNullOrEmpty(dir)) dir = "data";
                 dir = Path.GetFullPath(dir).TrimEnd('/', '\\');
-                Directory.CreateDirectory(dir);
+                if (dir != s_Created || !Directory.Exists(dir)) {
+                    Directory.CreateDirectory(dir);
+                    s_Created = dir;
+                }
                 return dir;
             }
         }
@@ -92,8 +97,13 @@ namespace UnityEngine {
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
         public static void RegisterLogCallback(LogCallback handler) { logMessageReceived += handler; }
 
-        internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
-        internal static void Reset() { QuitRequested = false; }
+        internal static void Log(string condition, string stackTrace, LogType type) {
+            if (logMessageReceived == null) return;
+            foreach (LogCallback h in logMessageReceived.GetInvocationList()) {
+                try { h(condition, stackTrace, type); } catch (Exception) { }
+            }
+        }
+        internal static void Reset() { QuitRequested = false; logMessageReceived = null; }
     }
 
     public enum SystemLanguage {
