@@ -136,7 +136,7 @@ public class Runner {
 
     private void ShowObject(GameObject go) {
         this.output.WriteLine(PathOf(go.transform) + " active " + go.activeInHierarchy + " at " + Format(go.transform.position));
-        foreach (Component component in go.GetComponents<Component>()) {
+        foreach (Component component in go.GetComponents<Component>().Where(c => !(c is Transform))) {
             this.output.WriteLine("  " + component.GetType().Name);
             Type type = component.GetType();
             foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance)) {
@@ -172,6 +172,9 @@ public class Runner {
                 return "[" + string.Join(", ", items.Cast<object>().Take(12).Select(Format)) + (items.Cast<object>().Count() > 12 ? ", ..." : "") + "]";
             case IFormattable f:
                 return f.ToString(null, CultureInfo.InvariantCulture);
+        }
+        if (value.GetType().Assembly == typeof(MoneyController).Assembly && !value.GetType().IsEnum) {
+            return "{" + string.Join(", ", value.GetType().GetFields().Select(f => f.Name + " = " + Format(f.GetValue(value)))) + "}";
         }
         return value.ToString();
     }
