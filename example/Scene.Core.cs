@@ -473,7 +473,7 @@ public static partial class Scene {
         items.specialCollection = CoreSpecial("Collection", out items.specialCollectionTop, out items.specialCollectionTopText);
         var buried = new (ItemBehaviour prefab, float x, float y)[] {
             (items.items[0], 6f, -1f), (items.prefabs[0], 7f, -2f), (items.prefabs[1], 9f, -3f), (items.items[1], 12f, -4f),
-            (ball, 14f, -2f), (goldWorldItem, 10f, -1f), (crystalWorldItem, 11f, -5f), (worldItemPrefabs[0], 5f, -3f)
+            (ball, 14f, -2f), (goldWorldItem, 10f, -1f), (crystalWorldItem, 11f, -5f), (keyPrefabs[0], 8f, -1f), (worldItemPrefabs[0], 5f, -3f)
         };
         foreach (var item in buried) {
             CorePlace(item.prefab, itemsInField, item.x, item.y);

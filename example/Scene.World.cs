@@ -39,11 +39,9 @@ public static partial class Scene {
     private static BoxBehaviour[] boxPrefabs;
 
     private static void BuildWorld() {
-        GameObject cam = Child(world, "Main Camera", typeof(Camera));
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(KennelX, -1f, -10f);
-        mainCamera = cam.GetComponent<Camera>();
-        mainCamera.orthographic = true;
+        mainCamera = At(world, "Main Camera", new Vector2(KennelX, -1f), typeof(Camera)).GetComponent<Camera>();
+        mainCamera.tag = "MainCamera";
+        mainCamera.transform.position += new Vector3(0f, 0f, -10f);
         mainCamera.orthographicSize = 5f;
 
         BuildMap();
@@ -61,7 +59,7 @@ public static partial class Scene {
         }
         Surface(At(world, "Bush", new Vector2(2f, 1f), typeof(QuestBushTrigger)), 1.5f);
         GameObject quest = Surface(At(world, "QuestTrigger", new Vector2(KennelX - 2.5f, 1f), typeof(QuestTrigger)), 1f);
-        (quest.GetComponent<QuestTrigger>().Canvas = Child(quest, "QuestCanvas", typeof(Canvas))).SetActive(false);
+        (quest.GetComponent<QuestTrigger>().Canvas = Sub(quest, "QuestCanvas", typeof(Canvas))).SetActive(false);
 
         GameObject sell = Surface(At(world, "SellPlace", new Vector2(KennelX + 5f, 1f), typeof(ItemSellCloudBehaviour)), 1f);
         sell.GetComponent<ItemSellCloudBehaviour>().anim = Cloud(sell, "Cloud");
@@ -70,23 +68,26 @@ public static partial class Scene {
     private static void WireWorld() {
         portalTrigger.sleepController = sleepController;
         // Sleeping enemies placed in the scene, taken by a new game.
-        Place(enemyPrefabs[(int)EnemiesTypes.Slug], enemiesRoot.transform, new Vector2(20f, -12f));
-        Place(enemyPrefabs[(int)EnemiesTypes.FlyingSlug], enemiesRoot.transform, new Vector2(34f, -25f));
+        foreach (var (prefab, x, y) in new[] { (enemyPrefabs[0], 20f, -12f), (enemyPrefabs[1], 34f, -25f) }) {
+            EnemyBehaviour placed = UnityEngine.Object.Instantiate(prefab, enemiesRoot.transform);
+            placed.name = prefab.name;
+            placed.transform.position = new Vector3(x, y, 0f);
+        }
     }
 
     private static void BuildMap() {
-        GameObject go = Child(world, "Map", typeof(Map), typeof(MapController));
+        GameObject go = Sub(world, "Map", typeof(Map), typeof(MapController));
         map = go.GetComponent<Map>();
         mapController = go.GetComponent<MapController>();
-        mapController.ParentInHierarchy = Child(go, "Blocks");
+        mapController.ParentInHierarchy = Sub(go, "Blocks");
         mapController.TopShadowSprites = Blanks("TopShadow", 3);
         mapController.TopGrassSprites = Blanks("TopGrass", 4);
         map.borderSprites = Blanks("Border", 4);
 
         // Templates and the parts blocks copy or pool from; the parts stay out of the templates,
         // so that a block's copy holds only what each block owns.
-        GameObject templates = Child(go, "Templates");
-        GameObject parts = Child(go, "Parts");
+        GameObject templates = Sub(go, "Templates");
+        GameObject parts = Sub(go, "Parts");
         parts.SetActive(false);
 
         FilledBlockController filled = Template<FilledBlockController>(templates, "FilledFull", "Ground", typeof(BoxCollider2D));
@@ -136,7 +137,7 @@ public static partial class Scene {
 
     /// <summary>An inactive block template: a copy is made active once the map has set it up.</summary>
     private static T Template<T>(GameObject parent, string name, string sprite, params Type[] more) where T : BlockController {
-        GameObject go = Child(parent, name, typeof(SpriteRenderer), typeof(T));
+        GameObject go = Sub(parent, name, typeof(SpriteRenderer), typeof(T));
         Array.ForEach(more, type => go.AddComponent(type));
         go.GetComponent<SpriteRenderer>().sprite = Blank(sprite);
         go.SetActive(false);
@@ -151,7 +152,7 @@ public static partial class Scene {
         dog = go.GetComponent<DogBehaviour>();
         dogAnimator = go.GetComponent<DogAnimator>();
         dog.dogAnimator = dogAnimator;
-        GameObject body = Child(go, "Body");
+        GameObject body = Sub(go, "Body");
         player.body = body;
 
         (string, float)[] baseAnims = {
@@ -176,7 +177,7 @@ public static partial class Scene {
         dogAnimator.jetPackJoyRideRight = JetPack(body, "JetPackRight", 0.3f);
         dogAnimator.jetPackJoyRideLeft = JetPack(body, "JetPackLeft", -0.3f);
 
-        GameObject zzz = Child(dogAnimator.sleepAnimations.gameObject, "Zzz", typeof(SpriteRenderer), typeof(DogSleepAnim));
+        GameObject zzz = Sub(dogAnimator.sleepAnimations.gameObject, "Zzz", typeof(SpriteRenderer), typeof(DogSleepAnim));
         zzz.transform.localPosition = new Vector3(0.3f, 0.6f, 0f);
         zzz.GetComponent<DogSleepAnim>().sprites = Blanks("Zzz", 3);
         zzz.GetComponent<DogSleepAnim>().spriteRenderer = zzz.GetComponent<SpriteRenderer>();
@@ -192,10 +193,10 @@ public static partial class Scene {
     }
 
     private static BalloonController JetPack(GameObject body, string name, float x) {
-        GameObject go = Child(body, name, typeof(ParticleEmitter), typeof(ParticleRenderer), typeof(BalloonController));
+        GameObject go = Sub(body, name, typeof(ParticleEmitter), typeof(ParticleRenderer), typeof(BalloonController));
         BalloonController balloon = go.GetComponent<BalloonController>();
         balloon.particles = go.GetComponent<ParticleEmitter>();
-        balloon.BalloonTransform = Child(body, name + "Bone").transform;
+        balloon.BalloonTransform = Sub(body, name + "Bone").transform;
         balloon.BalloonTransform.localPosition = new Vector3(x, 0.2f, 0f);
         return balloon;
     }
@@ -203,21 +204,21 @@ public static partial class Scene {
     private static void BuildKennel() {
         GameObject go = At(world, "Kennel", new Vector2(KennelX, 1f), typeof(MeshRenderer), typeof(MultipleTrigger));
         Surface(go, 2f);
-        player.spawnPoint = Child(go, "SpawnPoint").transform;
+        player.spawnPoint = Sub(go, "SpawnPoint").transform;
         kennelTrigger = go.GetComponent<MultipleTrigger>();
-        GameObject buttons = Child(go, "KennelButtons", typeof(Canvas));
+        GameObject buttons = Sub(go, "KennelButtons", typeof(Canvas));
         buttons.SetActive(false);
         kennelTrigger.objects = new[] { buttons };
 
         respawnButton = Sticker(go, "RespawnButton", 1.2f, Clip("RespButtonBlink", 1f));
-        respawnCostText = Label(respawnButton.gameObject, "Cost");
+        respawnCostText = Sub(respawnButton.gameObject, "Cost", typeof(Text)).GetComponent<Text>();
         respawnTimer = Sticker(go, "RespawnTimer", 2f);
-        respawnTimeText = Label(respawnTimer.gameObject, "Time");
+        respawnTimeText = Sub(respawnTimer.gameObject, "Time", typeof(Text)).GetComponent<Text>();
     }
 
     /// <summary>A sticker over the kennel: hidden by its clip played forwards, shown by it played backwards.</summary>
     private static KennelSticker Sticker(GameObject kennel, string name, float y, params AnimationClip[] more) {
-        GameObject go = Child(kennel, name, typeof(Canvas), typeof(Animation), typeof(KennelSticker));
+        GameObject go = Sub(kennel, name, typeof(Canvas), typeof(Animation), typeof(KennelSticker));
         go.transform.localPosition = new Vector3(0f, y, 0f);
         go.SetActive(false);
         KennelSticker sticker = go.GetComponent<KennelSticker>();
@@ -242,13 +243,13 @@ public static partial class Scene {
         portal.notFullPortalPlace = Pic(go, "NotFullPortal", 0f, 0.5f).gameObject;
         portal.fullPortalSprite = Pic(go, "FullPortal", 0f, 0.5f).gameObject;
         portal.fullPortalSprite.SetActive(false);
-        portal.fullPortalEffects = new[] { Child(go, "FullEffect1", typeof(ParticleSystem)), Child(go, "FullEffect2", typeof(ParticleSystem)) };
+        portal.fullPortalEffects = new[] { Sub(go, "FullEffect1", typeof(ParticleSystem)), Sub(go, "FullEffect2", typeof(ParticleSystem)) };
         Array.ForEach(portal.fullPortalEffects, e => e.SetActive(false));
-        portal.startParticles1 = Child(go, "StartParticles1", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-        portal.startParticles2 = Child(go, "StartParticles2", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        portal.startParticles1 = Sub(go, "StartParticles1", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        portal.startParticles2 = Sub(go, "StartParticles2", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         portal.startParticles1.playOnAwake = portal.startParticles2.playOnAwake = false;
         portal.portalCloudBehaviour = Pic(go, "Cloud", 0f, 2f).gameObject.AddComponent<PortalCloudBehaviour>();
-        portal.sticker = Legacy(Child(go, "Sticker"), Clip("PortalSticker", 0.5f));
+        portal.sticker = Legacy(Sub(go, "Sticker"), Clip("PortalSticker", 0.5f));
         portal.sticker.gameObject.SetActive(false);
         GameObject man = At(go, "Man", new Vector2(PortalX - 2f, 1f), typeof(OnGroundCharacterController));
         portal.man = man.GetComponent<OnGroundCharacterController>();
@@ -263,15 +264,15 @@ public static partial class Scene {
             portal.partsPrefabs.Add(item);
         }
 
-        GameObject trigger = Surface(Child(go, "Trigger", typeof(PortalTrigger)), 3f);
+        GameObject trigger = Surface(Sub(go, "Trigger", typeof(PortalTrigger)), 3f);
         portalTrigger = trigger.GetComponent<PortalTrigger>();
         portalTrigger.DogBehaviour = dog;
-        GameObject bar = Child(go, "ProgressBar", typeof(CanvasGroup), typeof(ProgressBarController));
+        GameObject bar = Sub(go, "ProgressBar", typeof(CanvasGroup), typeof(ProgressBarController));
         bar.transform.localPosition = new Vector3(0f, 1.5f, 0f);
         ProgressBarController progress = bar.GetComponent<ProgressBarController>();
         progress.progressBar = bar;
         progress.group = bar.GetComponent<CanvasGroup>();
-        progress.progressBarImage = Make<Image>(bar, "Fill");
+        progress.progressBarImage = Sub(bar, "Fill", typeof(Image)).GetComponent<Image>();
         progress.waitTime = 1.5f;
         // Hidden by the game's own OnApplicationPause at the start, the bar is shown only by the trigger.
         progress.disableOnStart = false;
@@ -298,7 +299,7 @@ public static partial class Scene {
         dailyBonus.coordinates = new[] { new Vector2(14f, 20f), new Vector2(24f, 32f), new Vector2(34f, 40f) };
         dailyBonus.source = go.GetComponent<AudioSource>();
         dailyBonus.animator = Legacy(go, Clip("ChestOpenSingle", 1f), Clip("ChestOpen", 1f));
-        dailyBonus.particles = Child(go, "Particles", typeof(PDUnity)).GetComponent<PDUnity>();
+        dailyBonus.particles = Sub(go, "Particles", typeof(PDUnity)).GetComponent<PDUnity>();
         dailyBonus.sr = Pic(go, "Chest", 0f, 0f);
         dailyBonus.srShadow = Pic(go, "Shadow", 0f, -0.4f);
         dailyBonus.spriteOpened = Blank("ChestOpened");
@@ -315,7 +316,7 @@ public static partial class Scene {
     private static void BuildSpawners() {
         GameObject birds = At(world, "Birds", new Vector2(0f, 0f), typeof(BirdSpawner));
         BirdSpawner spawner = birds.GetComponent<BirdSpawner>();
-        spawner.underTitleTransform = Child(birds, "UnderTitle").transform;
+        spawner.underTitleTransform = Sub(birds, "UnderTitle").transform;
         GameObject bird = Asset("Bird", typeof(SpriteRenderer), typeof(Animation), typeof(Animator), typeof(BirdController), typeof(GameBird));
         bird.transform.position = new Vector3(58f, 4f, 0f);
         BirdController birdController = bird.GetComponent<BirdController>();
@@ -350,7 +351,7 @@ public static partial class Scene {
     }
 
     private static void BuildStones() {
-        stonesParent = Child(world, "Stones").transform;
+        stonesParent = Sub(world, "Stones").transform;
         stoneSprites = Blanks("Stone", 3);
         GameObject round = Asset("RoundStone", typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(AudioSource), typeof(AudioDistanceSource),
             typeof(DropStoneBehaviour));
@@ -396,27 +397,22 @@ public static partial class Scene {
         return enemy;
     }
 
-    private static void Place(Component prefab, Transform parent, Vector2 position) {
-        Component placed = UnityEngine.Object.Instantiate(prefab, parent);
-        placed.name = prefab.name;
-        placed.transform.position = position;
-    }
-
     private static void BuildBoxes() {
         GameObject cloud = Asset("BoxCloud", typeof(SpriteRenderer));
         Cloud(cloud, null);
         boxPrefabs = new[] { Box(null, "Box", BoxTypes.Box, cloud), Box(null, "Chest", BoxTypes.Chest, cloud) };
-        boxesParent = Child(world, "Boxes").transform;
+        boxesParent = Sub(world, "Boxes").transform;
         Box(boxesParent.gameObject, "Box", BoxTypes.Box, cloud).transform.position = new Vector3(16f, -5f, 0f);
         BoxBehaviour chest = Box(boxesParent.gameObject, "Chest", BoxTypes.Chest, cloud);
         chest.transform.position = new Vector3(28f, -10f, 0f);
-        FrameTutorial(chest.gameObject, FrameTutorialTypes.CHEST, 3f);
+        Trigger(Sub(chest.gameObject, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), 3f, 3f).GetComponent<FrameTutorialTrigger>().type =
+            FrameTutorialTypes.CHEST;
     }
 
     /// <summary>A box or chest; with no parent it is a prefab.</summary>
     private static BoxBehaviour Box(GameObject parent, string name, BoxTypes type, GameObject cloud) {
         Type[] parts = { typeof(SpriteRenderer), typeof(Rigidbody2D), typeof(BoxCollider2D), typeof(BoxBehaviour) };
-        GameObject go = parent == null ? Asset(name, parts) : Child(parent, name, parts);
+        GameObject go = parent == null ? Asset(name, parts) : Sub(parent, name, parts);
         go.GetComponent<SpriteRenderer>().sprite = Blank(name);
         go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
         BoxBehaviour box = go.GetComponent<BoxBehaviour>();
@@ -424,11 +420,18 @@ public static partial class Scene {
         box.spriteRenderer = go.GetComponent<SpriteRenderer>();
         box.openedSprite = Blank(name + "Opened");
         box.cloudPrefab = cloud;
-        Trigger(Child(go, "Trigger", typeof(BoxTrigger)), 1.5f, 1.5f).GetComponent<BoxTrigger>().ChestBehaviour = box;
+        Trigger(Sub(go, "Trigger", typeof(BoxTrigger)), 1.5f, 1.5f).GetComponent<BoxTrigger>().ChestBehaviour = box;
         return box;
     }
 
     // ---- small builders ----
+
+    /// <summary>A child at the parent's origin.</summary>
+    private static GameObject Sub(GameObject parent, string name, params Type[] components) {
+        GameObject go = Child(parent, name, components);
+        go.transform.localPosition = Vector3.zero;
+        return go;
+    }
 
     private static GameObject At(GameObject parent, string name, Vector2 position, params Type[] components) {
         GameObject go = Child(parent, name, components);
@@ -437,12 +440,11 @@ public static partial class Scene {
     }
 
     private static GameObject Asset(string name, params Type[] components) {
-        GameObject go = new GameObject(name, components);
-        return EngineHost.Asset(go);
+        return EngineHost.Asset(new GameObject(name, components));
     }
 
     private static SpriteRenderer Pic(GameObject parent, string name, float x, float y) {
-        SpriteRenderer sr = Make<SpriteRenderer>(parent, name);
+        SpriteRenderer sr = Sub(parent, name, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
         sr.transform.localPosition = new Vector3(x, y, 0f);
         sr.sprite = Blank(name);
         return sr;
@@ -470,7 +472,7 @@ public static partial class Scene {
     }
 
     private static BoxCollider2D Collider(GameObject parent, string name, float x, float y, float width, float height, float angle) {
-        BoxCollider2D box = Make<BoxCollider2D>(parent, name);
+        BoxCollider2D box = Sub(parent, name, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
         box.transform.localPosition = new Vector3(x, y, 0f);
         box.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
         box.size = new Vector2(width, height);
@@ -487,7 +489,7 @@ public static partial class Scene {
     }
 
     private static SkeletonAnimation Spine(GameObject parent, string name, params (string name, float duration)[] animations) {
-        SkeletonAnimation skeleton = Make<SkeletonAnimation>(parent, name);
+        SkeletonAnimation skeleton = Sub(parent, name, typeof(SkeletonAnimation)).GetComponent<SkeletonAnimation>();
         foreach (var animation in animations) {
             skeleton.AddAnimation(animation.name, animation.duration);
         }
@@ -505,9 +507,5 @@ public static partial class Scene {
             go.SetActive(false);
         }
         return animator;
-    }
-
-    private static void FrameTutorial(GameObject parent, FrameTutorialTypes type, float size) {
-        Trigger(Child(parent, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), size, size).GetComponent<FrameTutorialTrigger>().type = type;
     }
 }

@@ -29,7 +29,7 @@ public static partial class Scene {
     /// <summary>A child object, with the components of the given types added in order.</summary>
     private static GameObject Child(GameObject parent, string name, params Type[] components) {
         GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
+        go.transform.SetParent(parent.transform, false);
         foreach (Type type in components) {
             go.AddComponent(type);
         }

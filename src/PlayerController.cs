@@ -53,4 +53,11 @@ public class PlayerController : Singleton<PlayerController> {
     public void Die() {
         transform.position = this.spawnPoint.position;
     }
+
+    // The dog sells its bag when it comes to the sell place.
+    void OnTriggerEnter2D(Collider2D other) {
+        if (other.GetComponent<ItemSellCloudBehaviour>() != null) {
+            Singleton<BagController>.Instance.SellBag();
+        }
+    }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: renderers, sprites, textures, materials, cameras, canvases and particles (nothing is drawn).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, RGBA4444 = 13, BGRA32 = 14 }
@@ -142,7 +143,23 @@ namespace UnityEngine {
         internal bool m_Visible;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => m_Visible;
+        public bool isVisible {
+            get {
+                Camera cam = Camera.main;
+                if (!m_Enabled || !m_GameObject.activeInHierarchy || cam == null) return m_Enabled && m_GameObject.activeInHierarchy;
+                Bounds b = bounds;
+                Rect view = cam.ViewRect();
+                return new Rect(b.min.x, b.min.y, b.size.x, b.size.y).Overlaps(view) || view.Contains((Vector2)b.center);
+            }
+        }
+
+        // Only objects whose scripts take OnBecameVisible or OnBecameInvisible are followed each frame.
+        static readonly Dictionary<Type, bool> s_Listens = new Dictionary<Type, bool>();
+        static bool Listens(Type type) {
+            if (!s_Listens.TryGetValue(type, out bool listens))
+                s_Listens[type] = listens = Engine.FindMethod(type, "OnBecameVisible", 0) != null || Engine.FindMethod(type, "OnBecameInvisible", 0) != null;
+            return listens;
+        }
         public string sortingLayerName { get => m_SortingLayer; set => m_SortingLayer = value ?? "Default"; }
         public int sortingLayerID {
             get {
@@ -185,7 +202,7 @@ namespace UnityEngine {
             Camera cam = Camera.main;
             Rect view = cam != null ? cam.ViewRect() : default(Rect);
             foreach (Renderer r in Engine.renderers.ToArray()) {
-                if (r.m_Destroyed) continue;
+                if (r.m_Destroyed || !r.m_GameObject.m_Components.Any(c => c is MonoBehaviour && Listens(c.GetType()))) continue;
                 bool active = r.m_GameObject.activeInHierarchy;
                 bool vis = r.m_Enabled && active;
                 if (vis && cam != null) {
