@@ -137,7 +137,7 @@ public class Runner {
     private void ShowObject(GameObject go) {
         this.output.WriteLine(PathOf(go.transform) + " active " + go.activeInHierarchy + " at " + Format(go.transform.position));
         foreach (Component component in go.GetComponents<Component>().Where(c => !(c is Transform))) {
-            this.output.WriteLine("  " + component.GetType().Name);
+            this.output.WriteLine("  " + component.GetType().Name + (component is Behaviour b && !b.enabled ? " (disabled)" : ""));
             Type type = component.GetType();
             foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance)) {
                 this.output.WriteLine("    " + field.Name + " = " + Format(field.GetValue(component)));

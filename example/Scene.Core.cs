@@ -341,6 +341,7 @@ public static partial class Scene {
         Make<UIEvents>(c, "UIEvents");
         Make<ApplicationController>(c, "ApplicationController");
         Make<PushNotifyController>(c, "PushNotifyController");
+        Make<SocialWindowsController>(c, "SocialWindowsController");
         Make<BillingController>(c, "BillingController");
         CoreSounds(c);
         Make<BuffController>(c, "BuffController");

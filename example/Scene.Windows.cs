@@ -26,6 +26,7 @@ public static partial class Scene {
     private static ComicsController comicsController;
 
     private static Dubler donatGold;
+    private static List<DonatWindowElement> shopRows = new List<DonatWindowElement>();
 
     private static void BuildWindows() {
         GameObject popups = popupCanvas.gameObject;
@@ -33,6 +34,7 @@ public static partial class Scene {
         WinStickers();
         WinHint();
         WinDonat(popups);
+        WinShop(popups);
         WinAlert(popups);
         WinDailyBonus(popups);
         WinFrameTutorial(popups);
@@ -225,6 +227,15 @@ public static partial class Scene {
         Off(go);
     }
 
+    /// <summary>The item shop: a row an item sold for gold or crystals, its button calls Buy.</summary>
+    private static void WinShop(GameObject parent) {
+        shopRows.Clear();
+        GameObject shop = Ui(parent, "ShopPanel", typeof(VerticalLayoutGroup));
+        foreach (string name in new[] { "TNT", "Pickaxe", "MasterKey" }) {
+            shopRows.Add(WinDonatRow(shop, name));
+        }
+    }
+
     private static DonatWindowElement WinDonatRow(GameObject parent, string name) {
         GameObject go = Ui(parent, name, typeof(Image), typeof(LayoutElement), typeof(DonatWindowElement));
         DonatWindowElement row = go.GetComponent<DonatWindowElement>();
@@ -388,5 +399,10 @@ public static partial class Scene {
         donatGold.targetTransform = Rt(coreGoldText.gameObject);
         donatGold.targetCam = popupCanvas;
         donatGold.cam = mainCamera;
+        foreach (DonatWindowElement row in shopRows) {
+            row.item = itemPrefabs[row.name];
+            row.lbl_name.text = row.item.Name;
+            row.gameObject.SetActive(true);
+        }
     }
 }

@@ -67,6 +67,11 @@ public static partial class Scene {
 
     private static void WireWorld() {
         portalTrigger.sleepController = sleepController;
+        // The portal parts buried in the field; their prefabs let a saved game make them again.
+        foreach (var (i, x, y) in new[] { (0, 38f, -1f), (1, 40f, -1f), (2, 36f, -1f), (3, 34f, -1f), (4, 32f, -1f) }) {
+            CorePlace(portal.partsPrefabs[i], itemsInField, x, y);
+        }
+        itemsController.prefabs.AddRange(portal.partsPrefabs);
         // Sleeping enemies placed in the scene, taken by a new game.
         foreach (var (prefab, x, y) in new[] { (enemyPrefabs[0], 20f, -12f), (enemyPrefabs[1], 34f, -25f) }) {
             EnemyBehaviour placed = UnityEngine.Object.Instantiate(prefab, enemiesRoot.transform);
@@ -372,10 +377,13 @@ public static partial class Scene {
         stonePartsPrefab.GetComponent<DropStonePartsBehaviour>().partSr = new[] {
             Pic(stonePartsPrefab, "Part1", -0.2f, 0f), Pic(stonePartsPrefab, "Part2", 0.2f, 0.1f), Pic(stonePartsPrefab, "Part3", 0f, -0.2f)
         };
+        // Stones placed in the scene, taken by a new game: a round one in the ground of row 2, a square one deeper.
+        UnityEngine.Object.Instantiate(round, stonesParent).transform.position = new Vector3(5f, -2f, 0f);
+        UnityEngine.Object.Instantiate(square, stonesParent).transform.position = new Vector3(12f, -3f, 0f);
     }
 
     private static EnemyBehaviour Enemy(string name, EnemiesTypes type, bool flying) {
-        GameObject go = Asset(name, typeof(AudioSource), typeof(EnemyBehaviour), typeof(EnemyAnimator));
+        GameObject go = Asset(name, typeof(MeshRenderer), typeof(AudioSource), typeof(EnemyBehaviour), typeof(EnemyAnimator));
         EnemyBehaviour enemy = go.GetComponent<EnemyBehaviour>();
         EnemyAnimator animator = go.GetComponent<EnemyAnimator>();
         enemy.type = type;
@@ -405,8 +413,6 @@ public static partial class Scene {
         Box(boxesParent.gameObject, "Box", BoxTypes.Box, cloud).transform.position = new Vector3(16f, -5f, 0f);
         BoxBehaviour chest = Box(boxesParent.gameObject, "Chest", BoxTypes.Chest, cloud);
         chest.transform.position = new Vector3(28f, -10f, 0f);
-        Trigger(Sub(chest.gameObject, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), 3f, 3f).GetComponent<FrameTutorialTrigger>().type =
-            FrameTutorialTypes.CHEST;
     }
 
     /// <summary>A box or chest; with no parent it is a prefab.</summary>
@@ -421,6 +427,9 @@ public static partial class Scene {
         box.openedSprite = Blank(name + "Opened");
         box.cloudPrefab = cloud;
         Trigger(Sub(go, "Trigger", typeof(BoxTrigger)), 1.5f, 1.5f).GetComponent<BoxTrigger>().ChestBehaviour = box;
+        if (type == BoxTypes.Chest) {
+            Trigger(Sub(go, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), 3f, 3f).GetComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.CHEST;
+        }
         return box;
     }
 

@@ -89,11 +89,10 @@ public abstract class AbstractEnemyAnimator : MonoBehaviour
 
         if (trackEntry.TrackIndex == 0)
         {
-            // After a dig ends, the head is restored in the opposite mood to isAgressive; this
-            // mirrors isAgressive and is kept as the code has it.
+            // After a dig ends, the head is restored in the mood of isAgressive.
             if (trackEntry.Animation.Name.Equals(ANIM_DIG_DOWN) || trackEntry.Animation.Name.Equals(ANIM_DIG_SIDE))
             {
-                if (isAgressive)
+                if (!isAgressive)
                 {
                     if (behaviour.isFlying())
                         animation.state.SetAnimation(1, ANIM_FLY_HEAD_P, true);

@@ -299,7 +299,6 @@ public class DBController : Singleton<DBController>
 		CellPathfind.Instance.Init ();
 
 		AddObject<DBParametrData> (new DBParametrData (2100));
-		Time.timeScale = 1;
 		autoSavingNow=false;
 	}
 
@@ -818,7 +817,7 @@ public class DBController : Singleton<DBController>
         if (pause)
         {
             // Saving needs the map, so nothing is saved before the scene has loaded it.
-            if(Singleton<MapController>.Instance ==null)
+            if(Singleton<MapController>.Instance ==null || !Singleton<MapController>.Instance.IsLoaded)
                 return;
             
 			// Skips the pause save while another save is running, to avoid writing the same
@@ -852,7 +851,7 @@ public class DBController : Singleton<DBController>
 	/// </summary>
 	public void SaveGameVersion()
 	{
-		versionData= new DBParametrData(4800);
+		versionData = versionData ?? GetParamData(4800) ?? new DBParametrData(4800);
 		string stringCount = Application.version.Trim();
 		stringCount = stringCount.Replace(".", string.Empty);
 		int count = int.Parse(stringCount); 

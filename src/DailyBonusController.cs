@@ -98,7 +98,7 @@ public class DailyBonusController : MonoBehaviour
 		IEnumerator OpenCoroutine ()
 		{
 				// Throws one item per second until the queue is empty. Then the chest fades out
-				// over about one second and is destroyed.
+				// over about one second and is switched off.
 				while (true) {
 						if (!openingNow) {
 								break;
@@ -121,7 +121,8 @@ public class DailyBonusController : MonoBehaviour
 						t += Time.deltaTime;
 						yield return null;
 				}
-				Destroy (gameObject);
+				// Switched off rather than destroyed, so DBController still saves today's time.
+				gameObject.SetActive (false);
 		}
 
 		/// <summary>

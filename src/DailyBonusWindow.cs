@@ -19,9 +19,9 @@ public class DailyBonusWindow : AbstractWindow<DailyBonusWindow>
 
 		void Start ()
 		{
-				// When the "Out" animation ends, the window is deactivated and the hide callback
-				// runs.
-				animation.state.End += state => {
+				// When the "Out" animation completes, the window is deactivated and the hide callback
+				// runs (a one-shot with nothing after it raises no End in Spine 3.5+).
+				animation.state.Complete += state => {
 						if (state.Animation.Name == "Out") {
 								gameObject.SetActive (false);
 								this.OnHide ();

@@ -374,7 +374,7 @@ public class DeathContoller : Singleton<DeathContoller>
             respCost.text = freeText;
         }
 
-        TimeText.text = (h != 0 ? h + ":" : string.Empty) + (min != 0 ? min_str + ":" : string.Empty) + sec_str;
+        TimeText.text = (h != 0 ? h + ":" : string.Empty) + (min != 0 || h != 0 ? min_str + ":" : string.Empty) + sec_str;
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ public class DeathContoller : Singleton<DeathContoller>
             }
         }
 
-        else if (Singleton<CrystalController>.Instance.Crystals < respCrystalPrice && !InterfaceController.instance.noGoldCloud.gameObject.activeSelf)
+        else if (Singleton<CrystalController>.Instance.Crystals < price && !InterfaceController.instance.noGoldCloud.gameObject.activeSelf)
         {
             InterfaceController.instance.UniversalAlertWindow.donatWindow.ForceShow(DonatType.DONAT);
 

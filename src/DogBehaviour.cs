@@ -182,6 +182,8 @@ public class DogBehaviour : MonoBehaviour {
     private void StartDig(FilledBlockController block, Direction direction) {
         this._digObject = block;
         this.SetState(MovementState.Dig);
+        // The first dig ends "go to the dig place" (and opens the dig pages).
+        IngameTutorial.FinishTutorial(IngameTutorialTypes.GO_TO_DIG_PLACE);
         bool flip = direction == Direction.Left || (direction != Direction.Right && this.dogAnimator.FlippedNow());
         this.dogAnimator.ShowAnimation(direction == Direction.Down ? DogAnimations.DigDown : DogAnimations.Dig, flip, true);
         this.StartCoroutine(this.DigCoroutine(direction));
@@ -239,6 +241,11 @@ public class DogBehaviour : MonoBehaviour {
         MovementState stepState = delta.y > 0 ? MovementState.Climb : delta.y < 0 ? MovementState.Fall : MovementState.Run;
         if (stepState != MovementState.Fall) {
             this.Land();
+        }
+        TopBlockController hole = stepState == MovementState.Fall && this.Cell.y == 1f ? Singleton<MapController>.Instance.getBC(next) as TopBlockController : null;
+        if (hole != null) {
+            // The hole's floor, that the dog walks over on the surface, lets it through until it has dropped below.
+            hole.DisableColliderUntilDrop(this.gameObject);
         }
         bool flip = delta.x != 0 ? delta.x < 0 : this.dogAnimator.FlippedNow();
         if (stepState != this.state) {

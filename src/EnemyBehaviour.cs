@@ -22,7 +22,8 @@ public class EnemyBehaviour : AbstractEnemyBehaviour {
     private bool moving;
     private Vector3 moveTarget;
     private float goOutTime;
-    private bool passive;
+    // Wakes with the passive head: its first step away from a torch turns it aggressive.
+    private bool passive = true;
 
     public override bool isFlying() {
         return this.flying;

@@ -142,13 +142,15 @@ public class FrameTutorialController : Singleton<FrameTutorialController>
 
     /// <summary>
     /// Runs when the first-game tutorial window closes. It sets the countdown to 1 and BoolValue,
-    /// then marks the record for saving.
+    /// then marks the record for saving; the key "GameRun" keeps the window from opening again.
     /// </summary>
     public void OnHideFirstGameTutorial()
     {
         dbParam.IntValue = 1;
         dbParam.BoolValue = true;
         save = true;
+        PlayerPrefs.SetInt("GameRun", 1);
+        PlayerPrefs.Save();
     }
 
     public void TryShowIngameTutorial(FrameTutorialTypes type)

@@ -272,6 +272,7 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
             disabledElements.Add(elem.gameObject);
         }
 
+        elements.Clear();
         framesList.Clear();
         Resources.UnloadUnusedAssets();
     }

@@ -6,8 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Keeps the items lying in the world (ItemsInField) in three lists: plain items, gold and crystal
 /// items, and useable items. A new game takes the items placed in the scene under ItemsInField; a
-/// saved game replaces them with the stored DBDateItem records. Keys and portal parts belong to
-/// ChestController and PortalController.
+/// saved game replaces them with the stored DBDateItem records. Keys belong to ChestController.
 /// </summary>
 public class ItemsController : Singleton<ItemsController> {
     /// <summary>
@@ -41,7 +40,7 @@ public class ItemsController : Singleton<ItemsController> {
         base.Awake();
         // Taken before any Start, when others begin to add their own items under ItemsInField.
         this.placedInScene = this.ItemsInField.GetComponentsInChildren<ItemBehaviour>(true)
-            .Where(i => !(i is KeyBehaviour) && !i.isPortalItem)
+            .Where(i => !(i is KeyBehaviour))
             .ToArray();
     }
 

@@ -19,8 +19,10 @@ public class Map : Singleton<Map> {
 
     private readonly BlockController[,] blocks = new BlockController[Width, Depth];
 
+    // A block is named after its cell (Block_x_row), so that it can be found.
     public void SetBlockController(int x, int row, BlockController bc) {
         this.blocks[x, row] = bc;
+        bc.name = "Block_" + x + "_" + row;
     }
 
     /// <summary>

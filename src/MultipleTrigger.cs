@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A zone (the kennel) whose buttons show while the dog is inside. triggered follows the dog;
-/// Show and Hide switch the zone's UI.
+/// Show and Hide switch the zone's UI and move a kennel tutorial's arrow onto it and back.
 /// </summary>
 public class MultipleTrigger : MonoBehaviour {
     public GameObject[] objects;
@@ -16,12 +16,18 @@ public class MultipleTrigger : MonoBehaviour {
         foreach (GameObject go in this.objects) {
             go.SetActive(true);
         }
+        if (IngameTutorial.instance != null) {
+            IngameTutorial.instance.OnKennel();
+        }
     }
 
     public void Hide() {
         this.isShowed = false;
         foreach (GameObject go in this.objects) {
             go.SetActive(false);
+        }
+        if (IngameTutorial.instance != null) {
+            IngameTutorial.instance.OffKennel();
         }
     }
 

@@ -48,10 +48,11 @@ public class PlayerController : Singleton<PlayerController> {
     }
 
     /// <summary>
-    /// Puts the (hidden) dog in the kennel; Spawn shows it again on revival.
+    /// Puts the dog in the kennel, hidden (also after a restart); Spawn shows it again on revival.
     /// </summary>
     public void Die() {
         transform.position = this.spawnPoint.position;
+        this.body.SetActive(false);
     }
 
     // The dog sells its bag when it comes to the sell place.

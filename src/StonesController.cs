@@ -3,8 +3,9 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the live stones: loads them from their DBDataStone records, creates new ones, saves and
-/// breaks them, and spawns the debris of a broken round stone.
+/// Keeps the live stones: takes those placed in the scene on a new game, else loads them from
+/// their DBDataStone records; creates new ones, saves and breaks them, and spawns the debris of a
+/// broken round stone.
 /// </summary>
 public class StonesController : Singleton<StonesController> {
     public DropStoneBehaviour roundStonePrefab;
@@ -17,6 +18,26 @@ public class StonesController : Singleton<StonesController> {
     private readonly List<SquareStoneBehaviour> squareStones = new List<SquareStoneBehaviour>();
 
     void Start() {
+        DropStoneBehaviour[] placedRound = this.stonesParent.GetComponentsInChildren<DropStoneBehaviour>();
+        SquareStoneBehaviour[] placedSquare = this.stonesParent.GetComponentsInChildren<SquareStoneBehaviour>();
+        // A new game (no parameter 2100 yet) takes the stones placed in the scene; the first full save stores them.
+        if (Singleton<DBController>.Instance.GetParamData(2100) == null) {
+            foreach (DropStoneBehaviour stone in placedRound) {
+                stone.data = new DBDataStone();
+                stone.SetToUndropState();
+                this.roundStones.Add(stone);
+            }
+            foreach (SquareStoneBehaviour stone in placedSquare) {
+                stone.data = new DBDataStone();
+                this.squareStones.Add(stone);
+            }
+            return;
+        }
+        foreach (MonoBehaviour stone in placedRound.Cast<MonoBehaviour>().Concat(placedSquare)) {
+            // off at once, so that it meets no loaded stone before the end of the frame
+            stone.gameObject.SetActive(false);
+            Destroy(stone.gameObject);
+        }
         foreach (DBDataStone data in Singleton<DBController>.Instance.GetObjects<DBDataStone>().ToList()) {
             Sprite sprite = SpriteSearcher.SearchIn(data.Sprite, new[] { this.stoneSprites.ToList() });
             if (!data.Circle) {

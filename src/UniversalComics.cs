@@ -6,7 +6,8 @@ using UnityEngine.UI;
 namespace Assets.Scripts {
     /// <summary>
     /// A comic that shows its images one by one, each with its caption, and waits for a tap after
-    /// each. With SetPortalPart it places the bagged portal parts when it ends.
+    /// each. With SetPortalPart it places the bagged portal parts when it ends, or shows the full
+    /// portal once every part is placed.
     /// </summary>
     public class UniversalComics : AbstractComics {
         public Text subText;
@@ -54,6 +55,9 @@ namespace Assets.Scripts {
             ComicsController.instance.DestroyCurrentComics();
             if (this.SetPortalPart && PortalController.instance != null) {
                 this.SetPortalPart = false;
+                if (PortalController.instance.AllPartsCollected()) {
+                    PortalController.instance.EnablePortalEffect();
+                }
                 PortalController.instance.SetPartsForce();
             }
         }

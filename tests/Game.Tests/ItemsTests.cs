@@ -1,19 +1,70 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ItemsTests {
-    private readonly ITestOutputHelper log;
-    public ItemsTests(ITestOutputHelper log) { this.log = log; }
+    // Closes the first-run pages, walks once and skips the comics that the first walk starts.
+    private static readonly string[] Start = {
+        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call StartGameComics(Clone) Skip", "wait 0.5"
+    };
+    // From the surface at x = 6: digs down to the bone buried at (6, -1) and falls onto it.
+    // The first dig opens the dig pages, which stop time until they are closed.
+    private static readonly string[] DigBone = { "touch 6 1", "wait 2", "touch 6 0", "wait 0.5", "call FrameTutorialWindow Hide", "wait 3", "touch 6 -1", "wait 2" };
+
+    private static ItemBehaviour Item(string name) {
+        return Singleton<ItemsController>.Instance.Items.Concat(Singleton<ItemsController>.Instance.crystalsItems)
+            .FirstOrDefault(i => i != null && i.name.StartsWith(name));
+    }
 
     [Fact]
-    public void Explore() {
+    public void DugItemsGoToBagOrCountersAndTheBagIsSoldAtTheSellPlace() {
         GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 6 0", "wait 1.5", "touch 6 -1", "wait 2", "touch 7 -1", "wait 1.5", "touch 7 -1");
-        for (int i = 0; i < 9; i++) {
-            EngineHost.Frame();
-            log.WriteLine(i + " ts=" + Time.timeScale + " pos=" + DogBehaviour.instance.transform.position.x + " " + DogBehaviour.instance.state + " " + string.Join(",", EngineHost.AllObjects.Where(o => o.activeInHierarchy && (o.name.Contains("Window") || o.name.Contains("Comics") || o.name.Contains("Pause"))).Select(o => o.name)));
+        game.Do(Start);
+        // With an empty bag the sell place only shows its cloud, which hides when the dog leaves.
+        game.Do("touch 11 1", "wait 3");
+        Assert.True(EngineHost.Find("World/SellPlace/Cloud").activeSelf);
+        game.Do("touch 9 1", "wait 3");
+        Assert.False(EngineHost.Find("World/SellPlace/Cloud").activeSelf);
+
+        game.Do(DigBone);
+        game.Do("move Dog 10 1", "touch 10 0", "wait 1.5", "touch 10 -1", "wait 3");
+        ItemBehaviour bone = Singleton<BagController>.Instance.Items.Single();
+        Assert.Equal(ItemBehaviour.ItemState.InBag, bone.state);
+        Assert.True(bone.haveBg);
+        Assert.True(Singleton<CollectionController>.Instance.IsItemCollected(bone.ItemGUIDString));
+        Assert.Null(Item("GoldItem"));
+        Assert.Equal(501, Singleton<MoneyController>.Instance.Money);
+
+        string screen = game.Do("move Dog 9 1", "touch 11 1", "wait 4", "show");
+        Assert.Contains("Canvas/TopPanel/Gold: " + (501 + bone.price), screen);
+        Assert.Empty(Singleton<BagController>.Instance.Items);
+        Assert.True(bone == null);
+    }
+
+    [Fact]
+    public void FullBagLeavesTheItemFreeAndBagAndFreeItemsComeBackAfterRestart() {
+        GameRun game = new GameRun();
+        Singleton<BagController>.Instance.capacity = 1;
+        game.Do(Start);
+        game.Do(DigBone);
+        // The can at (7, -2) is dug from above; the dog falls onto it with no room in the bag.
+        game.Do("touch 7 -1", "wait 1.5", "touch 7 -1", "wait 1.5", "touch 7 -2", "wait 2");
+        Assert.Equal(ItemBehaviour.ItemState.Free, Item("Can").state);
+        Assert.Equal(new[] { "Bone" }, Singleton<BagController>.Instance.Items.Select(i => i.name));
+        Assert.Equal(ItemBehaviour.ItemState.Underground, Item("GoldItem").state);
+
+        while (Singleton<DBController>.Instance.autoSavingNow) {
+            game.Do("wait 0.1");
         }
+        game.Do("pause", "resume");
+        game = game.Restart();
+        Singleton<BagController>.Instance.capacity = 1;
+        game.Do("wait 3");
+        Assert.Equal(new[] { "Bone(Clone)" }, Singleton<BagController>.Instance.Items.Select(i => i.name));
+        ItemBehaviour can = Item("Can");
+        Assert.Equal(ItemBehaviour.ItemState.Free, can.state);
+        Assert.Equal(new Vector2(7, -2), (Vector2)can.transform.position);
+        Assert.Equal(ItemBehaviour.ItemState.Underground, Item("GoldItem").state);
+        Assert.Single(Singleton<ItemsController>.Instance.Items, i => i.name.StartsWith("Bone"));
     }
 }

@@ -1,0 +1,60 @@
+using System;
+using ru.telvevex.edudog;
+using UnityEngine;
+using Xunit;
+
+public class DailyBonusTests {
+    private static GameRun Started() {
+        GameRun game = new GameRun();
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        return game;
+    }
+
+    [Fact]
+    public void ChestThrowsTheGoldOnceADayAndANewChestComesTheNextDay() {
+        GameRun game = Started();
+        string screen = game.Do("move DailyBonus 6 1", "wait 6", "show", "pause");
+        Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
+
+        game = game.Restart();
+        Assert.Contains("no object DailyBonus", game.Do("wait 1", "show DailyBonus"));
+        DBParametrData last = Singleton<DBController>.Instance.GetParamData((int)SystemParams.LastDailyBonusTime);
+        Assert.Equal(DateTime.UtcNow.Date, last.DateTimeValue.Date);
+        Assert.Null(Singleton<DBController>.Instance.GetParamData((int)SystemParams.DailyBonus_Item1));
+
+        last.DateTimeValue = DateTime.UtcNow.AddDays(-1);
+        Singleton<DBController>.Instance.UpdateParamData(last);
+        game = game.Restart();
+        Assert.Contains("CanGetBonus -> True", game.Do("wait 3", "call DailyBonus CanGetBonus"));
+        Assert.Contains("Canvas/TopPanel/Gold: 600", game.Do("move DailyBonus 6 1", "wait 6", "show"));
+    }
+
+    [Fact]
+    public void WindowShowsTheRewardAndGetTakesItThenCloses() {
+        GameRun game = Started();
+        DailyBonusWindow window = EngineHost.Find("DailyBonusWindow").GetComponent<DailyBonusWindow>();
+        window.Show();
+        Assert.Contains("Item1Count: 50", game.Do("wait 1", "show"));
+        string screen = game.Do("call DailyBonusWindow GetBonus", "wait 1", "show", "pause");
+        Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
+        Assert.False(window.gameObject.activeSelf);
+        Assert.False(DailyBonus().activeSelf);
+
+        game = game.Restart();
+        Assert.Contains("no object DailyBonus", game.Do("wait 1", "show DailyBonus"));
+    }
+
+    [Fact]
+    public void ChestIsPlacedOutsideTheRangeTheDogStandsIn() {
+        GameRun game = new GameRun();
+        DogBehaviour.instance.transform.position = new Vector3(17f, 1f, 0f);
+        game.Do("wait 0.5");
+        Assert.Equal(new[] { new Vector2(24f, 32f), new Vector2(34f, 40f) }, DailyBonusController.instance.coordinates);
+        float x = DailyBonus().transform.position.x;
+        Assert.True(x >= 24f && x <= 32f || x >= 34f && x <= 40f, "x " + x);
+    }
+
+    private static GameObject DailyBonus() {
+        return EngineHost.Find("DailyBonus");
+    }
+}

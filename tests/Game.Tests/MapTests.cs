@@ -1,0 +1,112 @@
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class MapTests {
+    private static readonly string[] Start = { "wait 3", "call FrameTutorialWindow Hide", "wait 1" };
+    // From the surface at x = 6: the surface blocks 6, 5 and 7, then 6 two rows down.
+    private static readonly string[] DigRowAndTwoDown = {
+        "touch 6 0", "wait 2", "touch 5 0", "wait 2", "touch 7 0", "wait 2", "touch 6 -1", "wait 2", "touch 6 -2", "wait 2"
+    };
+
+    private static BlockController Block(int x, int row) {
+        return Singleton<Map>.Instance.GetBlockController(x, row);
+    }
+
+    private static void AssertSurfaceHoles() {
+        var holes = new[] { 5, 6, 7 }.Select(x => Block(x, 0) as TopBlockController).ToArray();
+        Assert.Equal(new[] { "HoleLeft", "HoleFull", "HoleRight" }, holes.Select(h => h.Element.Hole));
+        Assert.Equal(new[] { true, false, false }, holes.Select(h => h.Element.HoleEdgeLeft));
+        Assert.Equal(new[] { false, false, true }, holes.Select(h => h.Element.HoleEdgeRight));
+        Assert.Equal(new[] { "Floor LeftSlope RightFlat", "Floor LeftFlat RightFlat", "Floor LeftFlat RightSlope" },
+            holes.Select(h => string.Join(" ", h.colliders.Select(c => c.name))));
+        Assert.IsType<FilledBlockController>(Block(4, 0));
+        Assert.IsType<FilledBlockController>(Block(6, 3));
+        EmptyBlockController shaft = (EmptyBlockController)Block(6, 1);
+        Assert.Equal(SpriteFlags.LeftBorder | SpriteFlags.RightBorder, SFHelper.StringToSpriteFlags(shaft.Element.Flags));
+        FilledBlockController beside = (FilledBlockController)Block(5, 1);
+        Assert.NotNull(beside.RightTopFill);
+        Assert.Null(beside.LeftTopFill);
+        Assert.True(beside.collider.enabled);
+        Assert.False(((FilledBlockController)Block(3, 5)).collider.enabled);
+    }
+
+    [Fact]
+    public void DugSurfaceRowAndShaftJoinTheirNeighboursAndComeBackAfterRestart() {
+        GameRun game = new GameRun();
+        game.Do(Start);
+        game.Do(DigRowAndTwoDown);
+        // Mistakes: an empty cell the dog cannot stand in, and a block not next to the dog.
+        game.Do("touch 6 -1", "wait 2", "touch 6 -5", "wait 2");
+        Assert.True(Vector3.Distance(new Vector3(6f, -2f, 0f), DogBehaviour.instance.transform.position) < 0.01f);
+        Assert.IsType<FilledBlockController>(Block(6, 5));
+        AssertSurfaceHoles();
+        Assert.True(CellPathfind.Instance.IsEmpty(6, -2));
+        // The floor of the hole the dog went down through stays off until the dog is more than 2 below it.
+        Assert.False(((TopBlockController)Block(6, 0)).colliders[0].enabled);
+
+        game.Do("pause");
+        game = game.Restart();
+        game.Do("wait 1");
+        AssertSurfaceHoles();
+        Assert.IsType<EmptyBlockController>(Block(6, 2));
+    }
+
+    [Fact]
+    public void RoundStoneOverADugBlockShakesThenBreaksItsOwnBlockAndBothKindsAreSaved() {
+        GameRun game = new GameRun();
+        game.Do(Start);
+        game.Do("touch 6 0", "wait 2", "touch 6 -1", "wait 2", "touch 6 -2", "wait 2", "touch 6 -3", "wait 2");
+        DropStoneBehaviour stone = Object.FindObjectsOfType<DropStoneBehaviour>().Single();
+        Assert.Equal(new Vector3(5f, -2f, 0f), stone.transform.position);
+        Assert.True(((TopBlockController)Block(6, 0)).colliders[0].enabled);
+        game.Do("touch 5 -3", "wait 1.5");
+        Assert.IsType<EmptyBlockController>(Block(5, 3));
+        // Still shaking: the shake lasts 3 s of real time.
+        Assert.IsType<FilledBlockController>(Block(5, 2));
+        Assert.False(stone.GetComponent<Collider2D>().enabled);
+        Thread.Sleep(3000);
+        game.Do("wait 0.2");
+        Assert.IsType<EmptyBlockController>(Block(5, 2));
+        Assert.True(stone.GetComponent<Collider2D>().enabled);
+
+        game.Do("pause");
+        game = game.Restart();
+        game.Do("wait 1");
+        stone = Object.FindObjectsOfType<DropStoneBehaviour>().Single();
+        Assert.Equal(new Vector3(5f, -2f, 0f), stone.transform.position);
+        Assert.True(stone.GetComponent<Collider2D>().enabled);
+        Assert.Contains(Object.FindObjectsOfType<SquareStoneBehaviour>(), s => !s.isAdmin && s.transform.position == new Vector3(12f, -3f, 0f));
+    }
+
+    [Fact]
+    public void MoveBlockPartsFollowItsValuesAndDustComesAfterTheDelay() {
+        EngineHost.Reset();
+        GameObject go = new GameObject("MoveBlock");
+        GameObject[] parts = new[] { "Block", "AntiT", "AntiB", "InnerLT", "InnerLB" }.Select(n => new GameObject(n)).ToArray();
+        parts[1].AddComponent<SpriteRenderer>();
+        parts[2].AddComponent<SpriteRenderer>();
+        parts[0].transform.localPosition = new Vector3(0.3f, 0f, 0f);
+        GameObject dust = EngineHost.Asset(new GameObject("Dust"));
+        EngineHost.Loading = true;
+        MoveBlockBehaviour move = go.AddComponent<MoveBlockBehaviour>();
+        (move.MoveBlock, move.AntiCutoffT, move.AntiCutoffB, move.InnerLeftTopBorder, move.InnerLeftBottomBorder, move.dustAnimation) =
+            (parts[0], parts[1].GetComponent<SpriteRenderer>(), parts[2].GetComponent<SpriteRenderer>(), parts[3], parts[4], dust);
+        move.dustDelay = 0.5f;
+        EngineHost.StartScene();
+
+        move.SetRotation(0.2f);
+        move.SetScaleX(-1f);
+        move.SetMoveBlockValue(0.5f);
+        Assert.Equal(0.2f, go.transform.localRotation.z);
+        Assert.All(parts.Skip(1), p => Assert.Equal(-0.2f, p.transform.localRotation.z));
+        Assert.Equal(-1f, parts[1].transform.localScale.x);
+        Assert.Equal(0.8f, parts[0].transform.localPosition.x, 4);
+
+        EngineHost.Run(0.4f);
+        Assert.DoesNotContain(EngineHost.AllObjects, o => o.name == "Dust(Clone)");
+        EngineHost.Run(0.2f);
+        Assert.Contains(EngineHost.AllObjects, o => o.name == "Dust(Clone)" && o.activeSelf);
+    }
+}
