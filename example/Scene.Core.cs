@@ -111,8 +111,8 @@ public static partial class Scene {
         coreRollSticker.SetActive(false);
         GameObject ui = Child(canvas, "Interface");
         interfaceController = ui.AddComponent<InterfaceController>();
-        interfaceController.topPanel = CorePanel(top);
-        interfaceController.bottomPanel = CorePanel(bottom);
+        interfaceController.topPanel = CorePanel(top, "Hidden");
+        interfaceController.bottomPanel = CorePanel(bottom, "Shown");
         interfaceController.TopInterfacePanel = top.GetComponent<InterfacePanel>();
         interfaceController.mainUiCanvas = canvas.GetComponent<Canvas>();
         popupCanvas = Make<Canvas>(canvas, "PopupCanvas");
@@ -205,11 +205,16 @@ public static partial class Scene {
         return bar;
     }
 
-    /// <summary>The panel's animator: Shown/Hidden poses, Show/Hide moves ending in OnEndAnimation.</summary>
-    private static Animator CorePanel(GameObject panel) {
+    /// <summary>The panel's animator: Shown/Hidden poses, Show/Hide moves ending in OnEndAnimation; "Switch" turns it.</summary>
+    private static Animator CorePanel(GameObject panel, string entry) {
         Animator animator = Animator(panel, 0.1f, "Shown", "Hidden");
         animator.AddClip(Clip("Show", 0.5f, (0.5f, "OnEndAnimation")));
         animator.AddClip(Clip("Hide", 0.5f, (0.5f, "OnEndAnimation")));
+        animator.AddTransition(null, entry);
+        animator.AddTransition("Shown", "Hide", "Switch");
+        animator.AddTransition("Hide", "Hidden");
+        animator.AddTransition("Hidden", "Show", "Switch");
+        animator.AddTransition("Show", "Shown");
         panel.GetComponent<InterfacePanel>().animator = animator;
         return animator;
     }

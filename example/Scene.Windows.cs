@@ -174,6 +174,7 @@ public static partial class Scene {
         GameObject go = Ui(parent, "DonatPopup", typeof(Image));
         donatPopup = go.AddComponent<DonatPopup>();
         donatPopup.animation = WinSpine(go, "Spine", ("In_big", 0.7f), ("Out_big", 0.7f), ("Idle_big", 1f));
+        donatPopup.animation.AnimationName = "In_big";
         donatPopup.closeButton = Animator(Ui(go, "Close", typeof(Button)), 0.3f, "In", "Out");
         donatPopup.title = Label(go, "Title");
         donatPopup.crystalSprite = Blank("Crystal");

@@ -172,6 +172,8 @@ public static partial class Scene {
             foreach (string slot in new[] { "Thor_png/lEar", "Thor_png/rEar", "Thor_png/Paw" }) {
                 skeleton.AddSlot(slot, slot);
             }
+            skeleton.AddSlot("hat", "cap");
+            skeleton.AddSlot("eyes", "glasses");
         }
         dogAnimator.slot = new[] { "Thor_png/lEar", "Thor_png/rEar" };
         dogAnimator.attach = new[] { "Thor_png/lEar", "Thor_png/rEar" };
@@ -201,6 +203,7 @@ public static partial class Scene {
         GameObject go = Sub(body, name, typeof(ParticleEmitter), typeof(ParticleRenderer), typeof(BalloonController));
         BalloonController balloon = go.GetComponent<BalloonController>();
         balloon.particles = go.GetComponent<ParticleEmitter>();
+        balloon.particles.emit = false;
         balloon.BalloonTransform = Sub(body, name + "Bone").transform;
         balloon.BalloonTransform.localPosition = new Vector3(x, 0.2f, 0f);
         return balloon;

@@ -4,7 +4,8 @@ using Game.Purchase.Android;
 
 /// <summary>
 /// Owns the special offers: the current one is the first not yet bought. When the store reports an
-/// offer's storeID, it delivers the crystals and the energy or wear. Bought offers are saved under
+/// offer's storeID, it delivers the crystals and the energy or wear; an unlimited energy row's
+/// storeID goes to that row. Bought offers are saved under
 /// param id 1720.
 /// </summary>
 public class ActionsController : Singleton<ActionsController> {
@@ -47,6 +48,9 @@ public class ActionsController : Singleton<ActionsController> {
     }
 
     public void OnBuy(string storeID) {
+        if (UnlimEnergyBehaviour.FinishBuy(storeID)) {
+            return;
+        }
         if (this.actions == null) {
             return;
         }

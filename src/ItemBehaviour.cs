@@ -690,6 +690,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
 			ifNormal = 0;
 
+			Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
 			Singleton<ItemsController>.Instance.Items.Remove(this);
 
             Destroy(gameObject);

@@ -311,6 +311,7 @@ namespace UnityEngine {
         internal RuntimeAnimatorController m_Controller;
         internal bool m_ApplyRootMotion;
         Dictionary<string, State> m_States = new Dictionary<string, State>();
+        List<(string from, string to, string trigger)> m_Transitions = new List<(string, string, string)>();
         Dictionary<string, object> m_Params = new Dictionary<string, object>();
         HashSet<string> m_Triggers = new HashSet<string>();
         string m_Current;
@@ -340,6 +341,23 @@ namespace UnityEngine {
         // Stand-in only: a state named after the clip; a negative speed plays it backwards from its end.
         public void AddClip(AnimationClip clip, float speed = 1f) => m_States[clip.name] = new State { clip = clip, speed = speed };
 
+        // Stand-in only: a transition of the controller. A null trigger leaves at the end of from's clip
+        // (exit time); a null from is the entry, taken when no state plays.
+        public void AddTransition(string from, string to, string trigger = null) {
+            Get(to);
+            m_Transitions.Add((from, to, trigger));
+        }
+
+        // Takes the transition out of the state that plays (or is about to) for a set trigger; a
+        // trigger is used up by its transition.
+        void Follow() {
+            string at = m_Pending ?? m_Current;
+            var t = m_Transitions.FirstOrDefault(x => x.from == at && (at == null || x.trigger != null && m_Triggers.Contains(x.trigger)));
+            if (t.to == null) return;
+            if (t.trigger != null) m_Triggers.Remove(t.trigger);
+            Play(t.to, -1, 0f);
+        }
+
         State Get(string name) {
             if (!m_States.TryGetValue(name, out State s)) m_States[name] = s = new State { clip = new AnimationClip(name, 1f) };
             return s;
@@ -358,10 +376,10 @@ namespace UnityEngine {
         public void CrossFade(string stateName, float transitionDuration, int layer) => Play(stateName, layer);
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
 
-        // A trigger naming a state plays it; any other trigger is only remembered.
+        // A trigger naming a state plays it; any other trigger is remembered until a transition uses it.
         public void SetTrigger(string name) {
             if (m_States.ContainsKey(name)) Play(name, -1, 0f);
-            else m_Triggers.Add(name);
+            else { m_Triggers.Add(name); Follow(); }
         }
         public void ResetTrigger(string name) => m_Triggers.Remove(name);
         public bool GetTrigger(string name) => m_Triggers.Contains(name);
@@ -392,7 +410,8 @@ namespace UnityEngine {
 
         // Applies a pending Play, then advances the current state by deltaTime * speed at once.
         public void Update(float deltaTime) {
-            if (m_Pending != null) {
+            if (m_Pending == null && m_Current == null) Follow();
+            for (int guard = 0; m_Pending != null && guard < 8; guard++) {
                 State p = m_States[m_Pending];
                 m_Current = m_Pending;
                 m_Pending = null;
@@ -401,6 +420,7 @@ namespace UnityEngine {
                 m_Playing = true;
                 m_Fresh = true;
                 m_Version++;
+                Follow();
             }
             if (!m_Playing || m_Current == null) return;
             State s = m_States[m_Current];
@@ -410,16 +430,19 @@ namespace UnityEngine {
             if (!s.clip.Advance(m_GameObject, ref t, delta, s.clip.isLooping, m_Fresh, () => m_Version == version, null, out bool ended)) return;
             if (delta != 0f) m_Fresh = false;
             m_Time = Math.Max(0f, t);
+            var exit = m_Transitions.FirstOrDefault(x => x.from == m_Current && x.trigger == null);
+            if (ended && exit.to != null) Play(exit.to, -1, 0f);
         }
 
         internal override void OnActivation(bool active) {
-            // The state machine resets when its object is disabled (no default state here).
+            // The state machine resets when its object is disabled (its entry transition, if any, starts it again).
             if (!active) { m_Current = null; m_Playing = false; m_Time = 0f; m_Version++; }
         }
 
         internal override void CopyFrom(Component source) {
             var a = (Animator)source;
             m_States = a.m_States.ToDictionary(kv => kv.Key, kv => new State { clip = kv.Value.clip, speed = kv.Value.speed });
+            m_Transitions = new List<(string, string, string)>(a.m_Transitions);
             m_Current = m_Pending = null;
             m_Playing = false;
             m_Time = 0f;

@@ -18,9 +18,7 @@ public class NeedsTests {
     [Fact]
     public void DiggingDrainsEnergyAndFoodAndSleepRefillsEnergy() {
         GameRun game = new GameRun();
-        string dbg = game.Do("wait 3") + " ts=" + Time.timeScale + " e=" + Energy.Value + " load=" + LoadingScreen.IS_LOADING_NOW;
-        dbg += game.Do("wait 5") + " ts=" + Time.timeScale + " e=" + Energy.Value;
-        System.IO.File.AppendAllText("/tmp/n10dbg.txt", dbg + "\n");
+        game.Do("wait 3", "wait 5");
         Assert.Equal(15f, Energy.Value, 3);
         int woke = 0;
         Sleep.OnWakeUp += () => woke++;
@@ -77,6 +75,10 @@ public class NeedsTests {
     [Fact]
     public void AnUpgradeRefillsWhileGoldLastsAndHungerHurtsOutsideSleep() {
         GameRun game = Started();
+        StatsController stats = StatsController.instance;
+        game.Do("call HealthController AddHealth -10", "call HealthController AddHealth -10");
+        Assert.True(stats.damageAnimRed.activeSelf && stats.damageAnimFirst.gameObject.activeSelf);
+        Assert.False(stats.damageAnimSecond.gameObject.activeSelf);
         Health.Upgrader.Upgrade();
         Energy.Upgrader.Upgrade();
         Assert.Equal(new[] { 300f, 20f }, new[] { Health._Value, Energy.Value });
@@ -87,7 +89,6 @@ public class NeedsTests {
         game.Do("call MoneyController Buy 100", "call FoodController AddFood -200", "touch 6 0", "wait 1");
         Assert.Equal(0f, Food.Value);
         Assert.InRange(Health._Value, 297f, 299.5f);
-        Assert.True(StatsController.instance.damageAnimFirst.gameObject.activeSelf);
 
         game.Do("wait 0.5", "call SleepController Sleep");
         float health = Health._Value;

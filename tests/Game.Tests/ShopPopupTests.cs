@@ -1,0 +1,87 @@
+using Game.Purchase.Android;
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+public class ShopPopupTests {
+    private const string Popup = "Canvas/PopupCanvas/DonatPopup";
+
+    private static GameRun Started() {
+        GameRun game = new GameRun();
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        return game;
+    }
+
+    [Fact]
+    public void MissingCrystalsOpenTheShopWhoseUnpaidPurchaseGivesNothing() {
+        GameRun game = Started();
+        Assert.Contains("Message: UI.Alert.NotCrystal", game.Do("call Canvas/PopupCanvas/ShopPanel/MasterKey Buy", "wait 0.5", "show"));
+        string shop = game.Do("call UniversalAlertWindow OnOk", "wait 0.3", "call DonatPopup Hide", "wait 1", "show");
+        Assert.Contains(Popup + "/Title: UI.Donat.Title", shop);
+        Assert.Contains(Popup + "/DonatContent/CrystalPack2/Price: 0.99 $", shop);
+        Assert.Contains(Popup + "/DonatContent/CrystalPack3/Price: 0.99 $", shop);
+
+        Assert.Contains("ScreenBlocker active True", game.Do("call " + Popup + "/DonatContent/CrystalPack2 Buy", "show " + Popup + "/ScreenBlocker"));
+        Assert.True(BillingController.PurchaseNow);
+        Assert.Contains("ScreenBlocker active False", game.Do("wait 0.1", "show " + Popup + "/ScreenBlocker"));
+        Assert.False(BillingController.PurchaseNow);
+        Assert.Equal(0, Singleton<CrystalController>.Instance.Crystals);
+
+        Assert.Contains("DonatPopup active True", game.Do("call DonatPopup Hide", "wait 0.5", "call DonatPopup Hide", "show " + Popup));
+        Assert.Contains("DonatPopup active False", game.Do("wait 1", "show " + Popup));
+        Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
+    }
+
+    [Fact]
+    public void PaidAnswersGiveCrystalsUnlimitedEnergyAndTheOffer() {
+        GameRun game = Started();
+        DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
+        popup.ShowAsEnergy();
+        game.Do("wait 1", "call DonatPopup Hide", "wait 1.5");
+        EnergyController energy = Singleton<EnergyController>.Instance;
+        energy.AddEnergy(-10, false);
+        float low = energy.Value;
+
+        Billing.SimulateTransaction("crystal_pack_2", eBillingTransactionState.PURCHASED);
+        Billing.SimulateTransaction("crystal_pack_1", eBillingTransactionState.RESTORED);
+        Assert.Equal(60, Singleton<CrystalController>.Instance.Crystals);
+
+        Billing.SimulateTransaction("unlim_energy_month", eBillingTransactionState.PURCHASED);
+        Assert.True(energy.Value > low);
+        energy.AddEnergy(-5, false);
+        Assert.Equal(energy.Upgrader.GetMaxValue(), energy.Value, 2);
+
+        ActionsController actions = Singleton<ActionsController>.Instance;
+        Billing.SimulateTransaction("action_energy", eBillingTransactionState.PURCHASED);
+        Assert.Equal(110, Singleton<CrystalController>.Instance.Crystals);
+        Assert.Equal("action_cap", actions.GetCurrentAction().storeID);
+        string offer = game.Do("call ActionsController ShowAction", "wait 0.1", "show");
+        Assert.Contains(Popup + "/Title: UI.Donat.Action", offer);
+        Assert.Contains(Popup + "/ActionContent/CrystalsCount: 100", offer);
+        Assert.Contains(Popup + "/ActionContent/Price: 0.99$", offer);
+        Billing.SimulateTransaction("action_cap", eBillingTransactionState.PURCHASED);
+        Assert.Equal(WearState.Owned, Singleton<WearController>.Instance.GetState(actions.actions[1].wear.guid));
+        Assert.Null(actions.GetCurrentAction());
+    }
+
+    [Fact]
+    public void WithoutPricesOfferShowsZeroAndPauseClosesUnlessAPurchaseRuns() {
+        GameRun game = new GameRun();
+        NPSettings.Billing.Products = new BillingProduct[0];
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        string offer = game.Do("call ActionsController ShowAction", "wait 1", "show");
+        Assert.Contains(Popup + "/ActionContent/Price: 0$", offer);
+        Assert.DoesNotContain("CrystalPack", offer);
+
+        Assert.Contains("DonatPopup active True", game.Do("call DonatPopup BuyAction", "pause", "show " + Popup));
+        Assert.Contains("DonatPopup active False", game.Do("resume", "wait 0.1", "pause", "show " + Popup));
+        Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
+
+        DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
+        game.Do("resume");
+        popup.ShowAsEnergy();
+        Assert.Contains(Popup + "/Title: UI.Donat.TitleEnergy", game.Do("wait 1", "show"));
+        Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
+        Assert.Contains("DonatPopup active False", game.Do("pause", "show " + Popup));
+    }
+}
