@@ -480,7 +480,6 @@ public class DogAnimator : MonoBehaviour
         if (anim == DogAnimations.Dig || anim == DogAnimations.DigDown ||
             anim == DogAnimations.EatIdle || anim == DogAnimations.FoodEnd)
             return;
-        disabledSlots.Clear();
         LoadWearAndSet();
         // Any worn item with disableEars hides both ears. Otherwise each ear gets the first
         // attachment its skin has for that slot.
@@ -903,9 +902,8 @@ public class DogAnimator : MonoBehaviour
             var slot = currentAnimator.skeleton.FindSlot(slotName);
             if (slot == null)
                 continue;
-            if (disabledSlots.ContainsKey(slot.ToString()))
-                continue;
-            disabledSlots.Add(slot.ToString(), slot.attachment);
+            if (!disabledSlots.ContainsKey(slot.ToString()))
+                disabledSlots.Add(slot.ToString(), slot.attachment);
             slot.attachment = null;
         }
     }

@@ -6,6 +6,7 @@ public class StickerRunCloser : MonoBehaviour {
 	public ToggleAnimation animation;
 	
 	void Start () {
+		DogBehaviour.instance.OnStateChange += InstanceOnOnStateChange;
 	}
 
 	/// <summary>

@@ -22,7 +22,8 @@ public class NeedsTests {
         Assert.Equal(15f, Energy.Value, 3);
         int woke = 0;
         Sleep.OnWakeUp += () => woke++;
-        game.Do("call FrameTutorialWindow Hide", "wait 1", "call SleepController Sleep");
+        // Falling asleep hides the top panel; a tap while it hides is ignored like one under a window.
+        game.Do("call FrameTutorialWindow Hide", "wait 1", "call SleepController Sleep", "wait 1");
         Assert.True(Sleep.IsSleepingHouse);
         game.Do("touch 6 0", "wait 1.5");
         Assert.Equal(1, woke);

@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests {
+    private static float Rad() => Singleton<LightController>.Instance.LightMaterial.GetVector("_Point").w;
+
+    private static GameRun Started() {
+        GameRun game = new GameRun();
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        return game;
+    }
+
+    [Fact]
+    public void BirdsFlyAndLightFollowsDepthTorchesSleepAndDeath() {
+        GameRun game = Started();
+        game.Do("wait 20");
+        GameBird[] birds = EngineHost.AllObjects.Select(o => o.GetComponent<GameBird>())
+            .Where(b => b != null && b.gameObject.activeSelf && b.name.EndsWith("(Clone)")).ToArray();
+        Assert.InRange(birds.Length, 3, 7);
+        Assert.Contains(birds, b => b.transform.parent.name == "UnderTitle");
+        Assert.All(birds, b => Assert.InRange(b.transform.position.x, -1f, 58f));
+        Assert.Equal(14.4f, Rad(), 1);
+        LightController light = Singleton<LightController>.Instance;
+        game.Do("call SleepController Sleep", "wait 3");
+        Assert.True(light.sleeplightGO.activeSelf);
+        Assert.InRange(light.sleepRad, 0.5f, 0.6f);
+        game.Do("call SleepController WakeUp", "wait 4");
+        Assert.False(light.sleeplightGO.activeSelf);
+
+        game.Do("move Dog 26 -2", "wait 3");
+        Assert.Equal(2.2f, Rad(), 1);
+        game.Do("move Dog 26 -30", "wait 3");
+        Assert.Equal(1f, Rad(), 1);
+
+        Camera.main.transform.position = new Vector3(26f, -30f, -10f);
+        GameObject second = new GameObject("Torch2");
+        second.transform.position = new Vector3(27.5f, -30.25f, 0f);
+        second.AddComponent<LighterBehaviour>();
+        game.Do("wait 0.1");
+        Assert.Equal(2, light.LightMaterial.GetInt("_LightsSize"));
+        Texture2D lights = (Texture2D)light.LightMaterial.GetTexture("_Lights");
+        Assert.Equal((Color)new Color32(0, 26, 0, 0), lights.GetPixel(0, 0));
+        Assert.Equal((Color)new Color32(255, 30, 25, 0), lights.GetPixel(0, 4));
+        Assert.Equal((Color)new Color32(0, 3, 0, 0), lights.GetPixel(0, 5));
+        Assert.True(light.IsActiveTorchNearPlayer(new Vector2(29f, -30f)));
+        Assert.False(light.IsActiveTorchNearPlayer(new Vector2(31.5f, -30.25f)));
+        Assert.True(light.IsNearEnemyLight(new Vector3(31.5f, -30.25f, 0f)));
+        Assert.Equal("Torch2", light.GetNearestFire(new Vector3(28f, -30f, 0f)).name);
+        Assert.Null(light.GetNearestFire(new Vector3(40f, -30f, 0f)));
+
+        game.Do("call FrameTutorialWindow Hide", "wait 1", "call DeathContoller Die", "call DeathContoller FinishDie", "wait 0.5");
+        Assert.True(light.uilightGO.activeSelf);
+        game.Do("wait 4");
+        Assert.False(light.uilightGO.activeSelf);
+        Assert.InRange(light.sleepRad, 1.9f, 2.1f);
+    }
+
+    [Theory]
+    [InlineData(12.3456f, 34, 56)]
+    [InlineData(-0.25f, 25, 0)]
+    [InlineData(7f, 0, 0)]
+    public void GetNextByteKeepsTwoDecimalDigitsAByte(float f, byte first, byte second) {
+        float rest;
+        Assert.Equal(first, LightController.GetNextByte(f, out rest));
+        Assert.Equal(second, LightController.GetNextByte(rest, out rest));
+    }
+
+    [Fact]
+    public void TorchBeyond255ThrowsAndSoundsBowlsAndDebrisFollowTheirRules() {
+        GameRun game = Started();
+        GameObject far = new GameObject("FarTorch");
+        far.transform.position = new Vector3(300f, 1f, 0f);
+        Camera.main.transform.position = new Vector3(290f, 1f, -10f);
+        far.AddComponent<LighterBehaviour>();
+        Assert.Contains("Encoded number > 255", Record.Exception(() => Singleton<LightController>.Instance.UpdateLights()).Message);
+        Object.Destroy(far);
+
+        AudioSourceDistanceBeacon hum = EngineHost.Find("Portal").GetComponent<AudioSourceDistanceBeacon>();
+        game.Do("move Dog 40 1", "wait 0.1");
+        Assert.Equal(0.5f, hum.source.volume, 1);
+        game.Do("move Dog 34.5 1", "wait 0.1");
+        Assert.Equal((0f, true), (hum.source.volume, hum.source.enabled));
+        game.Do("move Dog 30 1", "wait 0.1");
+        Assert.False(hum.source.enabled);
+
+        BowlSpawner bowls = BowlSpawner.instance;
+        bowls.SpawnBowl(new Vector3(6f, 1f, 0f));
+        bowls.SpawnBowl(new Vector3(8f, 1f, 0f));
+        Animator first = bowls.transform.GetChild(0).GetComponent<Animator>();
+        game.Do("wait 9.5");
+        Assert.Equal((2, 0f), (bowls.transform.childCount, first.speed));
+        game.Do("wait 2");
+        Assert.Equal(1f, first.speed);
+        game.Do("wait 1");
+        bowls.SpawnBowl(new Vector3(9f, 1f, 0f));
+        Assert.Equal(2, bowls.transform.childCount);
+
+        Singleton<StonesController>.Instance.CreateStoneParts(new Vector3(6f, -3f, 0f));
+        DropStonePartsBehaviour debris = Object.FindObjectsOfType<DropStonePartsBehaviour>().Single(d => d.gameObject.activeSelf);
+        game.Do("wait 2.9");
+        Assert.Equal(1f, debris.partSr[0].color.a);
+        game.Do("wait 0.6");
+        Assert.InRange(debris.partSr[0].color.a, 0.3f, 0.7f);
+        game.Do("pause", "resume", "wait 0.1");
+        Assert.True(debris == null);
+    }
+}
