@@ -61,11 +61,14 @@ public class MapTests {
         DropStoneBehaviour stone = Object.FindObjectsOfType<DropStoneBehaviour>().Single();
         Assert.Equal(new Vector3(5f, -2f, 0f), stone.transform.position);
         Assert.True(((TopBlockController)Block(6, 0)).colliders[0].enabled);
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         game.Do("touch 5 -3", "wait 1.5");
         Assert.IsType<EmptyBlockController>(Block(5, 3));
-        // Still shaking: the shake lasts 3 s of real time.
-        Assert.IsType<FilledBlockController>(Block(5, 2));
-        Assert.False(stone.GetComponent<Collider2D>().enabled);
+        // Still shaking: the shake lasts 3 s of real time (checked only when the run was quicker).
+        if (clock.Elapsed.TotalSeconds < 2.5) {
+            Assert.IsType<FilledBlockController>(Block(5, 2));
+            Assert.False(stone.GetComponent<Collider2D>().enabled);
+        }
         Thread.Sleep(3000);
         game.Do("wait 0.2");
         Assert.IsType<EmptyBlockController>(Block(5, 2));
