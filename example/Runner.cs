@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -93,14 +94,14 @@ public class Runner {
     private void Call(GameObject go, string method, string[] args) {
         foreach (Component component in go.GetComponents<Component>()) {
             MethodInfo info = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == method && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+                .FirstOrDefault(m => m.Name == method && m.GetParameters().Count(p => !Omittable(p)) <= args.Length && m.GetParameters().Length >= args.Length);
             if (info == null) {
                 continue;
             }
             ParameterInfo[] parameters = info.GetParameters();
             object[] values = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++) {
-                values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+                values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].IsOptional ? parameters[i].DefaultValue : null;
             }
             object result = info.Invoke(component, values);
             if (result is System.Collections.IEnumerator routine && component is MonoBehaviour behaviour) {
@@ -113,7 +114,15 @@ public class Runner {
         throw new ArgumentException("no public method " + method + " with " + args.Length + " arguments on " + go.name);
     }
 
+    // A press (a button's OnPointerClick) may leave out its event data, which the engine would hand in.
+    private static bool Omittable(ParameterInfo parameter) {
+        return parameter.IsOptional || typeof(BaseEventData).IsAssignableFrom(parameter.ParameterType);
+    }
+
     private static object Convert(string text, Type type) {
+        if (type == typeof(Guid)) {
+            return Guid.Parse(text);
+        }
         if (type.IsEnum) {
             return Enum.Parse(type, text, true);
         }

@@ -24,6 +24,7 @@ public static partial class Scene {
     private static TutorialText tutorialText;
     private static PausePanel pausePanel;
     private static ComicsController comicsController;
+    private static StickerChanger questStatus;
 
     private static Dubler donatGold;
     private static List<DonatWindowElement> shopRows = new List<DonatWindowElement>();
@@ -38,8 +39,8 @@ public static partial class Scene {
         WinAlert(popups);
         WinDailyBonus(popups);
         WinFrameTutorial(popups);
-        WinQuest<CompleteDailyQuestController>(popups, "CompleteDailyQuest");
-        WinQuest<ShowDailyQuestController>(popups, "ShowDailyQuest");
+        WinQuest<CompleteDailyQuestController>(popups, "CompleteDailyQuest", questStatus.completeButton);
+        WinQuest<ShowDailyQuestController>(popups, "ShowDailyQuest", questStatus.uncompleted);
         WinComics();
     }
 
@@ -112,12 +113,12 @@ public static partial class Scene {
         top.animator = Animator(quest, 0.5f, "Idle");
         top.disableToDIsable = new List<string> { "Place" };
         top.content = Off(Ui(quest, "Content"));
-        StickerChanger changer = Ui(top.content, "Status", typeof(StickerChanger)).GetComponent<StickerChanger>();
+        StickerChanger changer = questStatus = Ui(top.content, "Status", typeof(StickerChanger)).GetComponent<StickerChanger>();
         changer.animator = Animator(changer.gameObject, 0.5f, "ChangeStatus");
         changer.completeButton = Off(Ui(changer.gameObject, "CompleteButton", typeof(Button)));
         Animator(changer.completeButton, 0.5f, "Idle");
         changer.completedImage = Off(Ui(changer.gameObject, "Completed", typeof(Image)));
-        changer.uncompleted = Ui(changer.gameObject, "Uncompleted", typeof(Image));
+        changer.uncompleted = Ui(changer.gameObject, "Uncompleted", typeof(Image), typeof(Button));
         Label(changer.uncompleted, "Text").text = "UI.Quest.Uncompleted";
 
         StickerTutorial tutorial = quest.AddComponent<StickerTutorial>();
@@ -327,8 +328,11 @@ public static partial class Scene {
         Off(go);
     }
 
-    /// <summary>A daily quest window: its animator (Hide) and three target rows.</summary>
-    private static void WinQuest<T>(GameObject parent, string name) where T : MonoBehaviour {
+    /// <summary>
+    /// A daily quest window: its animator (Hide) and three target rows. Its Show body is empty, so the
+    /// quest sticker's button that opens it activates it.
+    /// </summary>
+    private static void WinQuest<T>(GameObject parent, string name, GameObject opener) where T : MonoBehaviour {
         GameObject go = Ui(parent, name, typeof(Image));
         Animator(go, 0.6f, "Show", "Hide");
         T window = go.AddComponent<T>();
@@ -351,6 +355,7 @@ public static partial class Scene {
             show.TargetsControllers = rows;
             show.TimeLeftText = Label(go, "TimeLeft");
         }
+        opener.GetComponent<Button>().onClick.AddListener(() => go.SetActive(true));
         Off(go);
     }
 

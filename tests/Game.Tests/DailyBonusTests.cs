@@ -33,15 +33,24 @@ public class DailyBonusTests {
     public void WindowShowsTheRewardAndGetTakesItThenCloses() {
         GameRun game = Started();
         DailyBonusWindow window = EngineHost.Find("DailyBonusWindow").GetComponent<DailyBonusWindow>();
-        window.Show();
-        Assert.Contains("Item1Count: 50", game.Do("wait 1", "show"));
+        Assert.Contains("Item1Count: 50", game.Do("call World/DailyBonus/WindowButton OnPointerClick", "wait 1", "show"));
         string screen = game.Do("call DailyBonusWindow GetBonus", "wait 1", "show", "pause");
         Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
         Assert.False(window.gameObject.activeSelf);
         Assert.False(DailyBonus().activeSelf);
+        Assert.Contains("no active object World/DailyBonus/WindowButton", game.Do("call World/DailyBonus/WindowButton OnPointerClick"));
 
         game = game.Restart();
         Assert.Contains("no object DailyBonus", game.Do("wait 1", "show DailyBonus"));
+    }
+
+    [Fact]
+    public void PauseWhileTheChestOpensThrowsTheRewardAtOnce() {
+        GameRun game = Started();
+        game.Do("move DailyBonus 6 1", "wait 0.6");
+        Assert.Null(EngineHost.Find("World/ItemsInField/GoldItem(Clone)"));
+        Assert.Contains("World/ItemsInField/GoldItem(Clone)/Count: 50", game.Do("pause", "resume", "show"));
+        Assert.Contains("Canvas/TopPanel/Gold: 550", game.Do("wait 3", "show"));
     }
 
     [Fact]

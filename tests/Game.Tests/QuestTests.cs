@@ -3,8 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Nothing in src/ opens the quest windows (their Show bodies are empty, QuestTrigger's Canvas is never
-/// read), so each test opens them as their absent opener would: by activating them.
+/// The quest windows' Show bodies are empty; the quest sticker's status and complete button open them.
 /// </summary>
 public class QuestTests {
     private const string Show = "Canvas/PopupCanvas/ShowDailyQuest";
@@ -12,10 +11,8 @@ public class QuestTests {
 
     private static GameRun OpenBoth() {
         GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        EngineHost.Find(Show).SetActive(true);
-        EngineHost.Find(Complete).SetActive(true);
-        game.Do("wait 0.1");
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1", "call QuestSticker Click", "call Uncompleted OnPointerClick",
+            "call Status Change", "call CompleteButton OnPointerClick", "wait 0.1");
         return game;
     }
 
