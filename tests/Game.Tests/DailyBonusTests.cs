@@ -4,15 +4,9 @@ using UnityEngine;
 using Xunit;
 
 public class DailyBonusTests {
-    private static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     [Fact]
     public void ChestThrowsTheGoldOnceADayAndANewChestComesTheNextDay() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         string screen = game.Do("move DailyBonus 6 1", "wait 6", "show", "pause");
         Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
 
@@ -31,7 +25,7 @@ public class DailyBonusTests {
 
     [Fact]
     public void WindowShowsTheRewardAndGetTakesItThenCloses() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         DailyBonusWindow window = EngineHost.Find("DailyBonusWindow").GetComponent<DailyBonusWindow>();
         Assert.Contains("Item1Count: 50", game.Do("call World/DailyBonus/WindowButton OnPointerClick", "wait 1", "show"));
         string screen = game.Do("call DailyBonusWindow GetBonus", "wait 1", "show", "pause");
@@ -46,7 +40,7 @@ public class DailyBonusTests {
 
     [Fact]
     public void PauseWhileTheChestOpensThrowsTheRewardAtOnce() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         game.Do("move DailyBonus 6 1", "wait 0.6");
         Assert.Null(EngineHost.Find("World/ItemsInField/GoldItem(Clone)"));
         Assert.Contains("World/ItemsInField/GoldItem(Clone)/Count: 50", game.Do("pause", "resume", "show"));

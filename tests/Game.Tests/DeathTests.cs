@@ -16,8 +16,7 @@ public class DeathTests {
 
     /// <summary>The dog dies; then, as a save would hold, the free revival is used, `paid` revivals were paid and `secondsLeft` remain.</summary>
     private static GameRun Dead(int secondsLeft, int paid, params string[] before) {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        GameRun game = GameRun.Started();
         game.Do(before);
         game.Do("call HealthController AddHealth -1000", "wait 0.5");
         Set("respData", new DBParametrData(3000));

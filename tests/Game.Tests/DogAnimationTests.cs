@@ -5,12 +5,6 @@ using Xunit;
 public class DogAnimationTests {
     private static DogAnimator Anim => DogBehaviour.instance.dogAnimator;
 
-    private static GameRun Start() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     private static string Shown() {
         return string.Join(",", new[] { Anim.baseAnimations, Anim.fearAnimations, Anim.sleepAnimations, Anim.eatAnimations }
             .Where(s => s.gameObject.activeSelf).Select(s => s.name));
@@ -18,7 +12,7 @@ public class DogAnimationTests {
 
     [Fact]
     public void DogStandsRunsSleepsAndWakesOnOneSkeletonAtATimeKeepingItsFacing() {
-        GameRun game = Start();
+        GameRun game = GameRun.Started();
         Assert.Equal(("Base", "Idle"), (Shown(), Anim.GetCurrentAnimation()));
 
         game.Do("call SleepController Sleep", "call FrameTutorialWindow Hide", "wait 1");
@@ -38,7 +32,7 @@ public class DogAnimationTests {
 
     [Fact]
     public void SkeletonsFollowAnimationsEndCallbackFiresJetpackPlaysOnFacingSideAndWearsSetSlots() {
-        GameRun game = Start();
+        GameRun game = GameRun.Started();
         foreach (var (anim, skeleton) in new[] { (DogAnimations.EatIdle, "Eat"), (DogAnimations.FearIdle, "Fear"), (DogAnimations.Dig, "Base") }) {
             Anim.ShowAnimation(anim, false);
             Assert.Equal((skeleton, anim.ToString()), (Shown(), Anim.GetCurrentAnimation()));
@@ -76,7 +70,7 @@ public class DogAnimationTests {
 
     [Fact]
     public void PiPlaysInThreePartsAroundPiIdleThenCallsBack() {
-        GameRun game = Start();
+        GameRun game = GameRun.Started();
         DogAnimations ended = DogAnimations.None;
         Anim.ShowAnimation(DogAnimations.Pi, a => ended = a, false, false);
         game.Do("wait 1.2");

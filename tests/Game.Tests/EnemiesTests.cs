@@ -6,15 +6,9 @@ public class EnemiesTests {
     private static EnemiesController Enemies => Singleton<EnemiesController>.Instance;
     private static EnemyBehaviour Enemy(string name) => (EnemyBehaviour)Enemies.Enemies.First(e => e.name.StartsWith(name + "("));
 
-    private static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     [Fact]
     public void SlugWakesFollowsBitesIsSavedAwakeAndOnceKilledStaysGone() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
         game.Do("move Dog 20 -10", "wait 0.5");
         Assert.Equal(EnemyState.WakingUp, slug.state);
@@ -43,7 +37,7 @@ public class EnemiesTests {
 
     [Fact]
     public void DogDeathSendsAwakeEnemiesBackToSleepAndTheyDoNotWakeWhileItIsDead() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
         game.Do("move Dog 20 -10", "wait 3");
         Assert.Equal(EnemyState.Follow, slug.state);
@@ -56,7 +50,7 @@ public class EnemiesTests {
     [InlineData(20f, -12f, "CrawlingHead2", true)]
     [InlineData(26f, -28f, "CrawlingHead1", false)]
     public void AwakeEnemyTurnsAggressiveAwayFromATorchAndKeepsPassiveAndStillNearOne(float x, float y, string head, bool moved) {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
         game.Do($"move World/Enemies/Slug {x} {y}", $"move Dog {x} {y + 2}", "wait 2.7");
         Assert.Equal(EnemyState.Follow, slug.state);
@@ -66,7 +60,7 @@ public class EnemiesTests {
 
     [Fact]
     public void FirstSightOfAnEnemyShowsTheEnemiesTutorialOnce() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         FrameTutorialController tutorials = Singleton<FrameTutorialController>.Instance;
         Assert.True(tutorials.CanShowTutorial(FrameTutorialTypes.ENEMIES));
         Camera.main.transform.position = new Vector3(20f, -12f, -10f);

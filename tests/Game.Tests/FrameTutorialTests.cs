@@ -44,8 +44,7 @@ public class FrameTutorialTests {
 
     [Fact]
     public void ChestTriggerShowsOnceForThePlayerOnlyAndStaysSeenAfterRestart() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        GameRun game = GameRun.Started();
         game.Do("move World/Boxes/Box 28 -10", "wait 0.5");
         FrameTutorialController tutorials = Singleton<FrameTutorialController>.Instance;
         Assert.False(WindowOpen());
@@ -72,8 +71,7 @@ public class FrameTutorialTests {
     [InlineData("ShowFullTutorial", 14, "MOVE", "DIG", "call PausePanel ShowPause true")]
     [InlineData("ShowDigTutorial", 4, "DIG", "PORTAL", "wait 0")]
     public void PageListsShowWholeInOrderOnEveryOpening(string method, int count, string first, string last, string before) {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        GameRun game = GameRun.Started();
 
         for (int i = 0; i < 2; i++) {
             game.Do(before, "call FrameTutorialController " + method, "wait 1");

@@ -22,6 +22,13 @@ public sealed class GameRun {
         this.runner = new Runner(this.output);
     }
 
+    /// <summary>A new game whose first-run pages are closed.</summary>
+    public static GameRun Started() {
+        GameRun game = new GameRun();
+        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        return game;
+    }
+
     /// <summary>Runs the commands and returns what they printed.</summary>
     public string Do(params string[] lines) {
         this.output.GetStringBuilder().Clear();

@@ -12,8 +12,7 @@ public class IngameTutorialTests {
 
     /// <summary>A new game whose player has run (MOVE) and has the comics and the dig place behind him.</summary>
     private static GameRun PastFirstHints() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
+        GameRun game = GameRun.Started();
         IngameTutorial.SetKey(T.FIRST_COMICS, S.FINISHED);
         IngameTutorial.SetKey(T.GO_TO_DIG_PLACE, S.FINISHED);
         game.Do("touch 12 1", "wait 4");

@@ -2,12 +2,6 @@ using UnityEngine;
 using Xunit;
 
 public class InterfaceTests {
-    private static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     private static string State(Animator animator) {
         foreach (string name in new[] { "Shown", "Hide", "Hidden", "Show" }) {
             if (animator.GetCurrentAnimatorStateInfo(0).IsName(name)) {
@@ -19,7 +13,7 @@ public class InterfaceTests {
 
     [Fact]
     public void PanelsSwitchHideAndShowAndCallBackOnceAtTheEndOfHide() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         InterfaceController ui = InterfaceController.instance;
         Assert.Equal("Shown", State(ui.topPanel));
         Assert.Equal("Shown", State(ui.bottomPanel));
@@ -52,7 +46,7 @@ public class InterfaceTests {
 
     [Fact]
     public void WindowRegistersOnceAndClosesOnceWhenOpenedOrClosedTwice() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         InterfaceController ui = InterfaceController.instance;
         int opened = 0, closed = 0;
         ui.OnOpenWindow += () => opened++;
@@ -70,7 +64,7 @@ public class InterfaceTests {
 
     [Fact]
     public void OpenMenuStickerClosesWhenTheDogRunsAndResumeOnGroundShowsNoPause() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         ToggleAnimation menu = EngineHost.Find("MenuSticker").GetComponent<ToggleAnimation>();
         game.Do("call MenuSticker Toggle", "wait 0.5", "touch 8 1");
         Assert.True(menu.anim.IsPlaying("Close"));
@@ -83,7 +77,7 @@ public class InterfaceTests {
 
     [Fact]
     public void KennelStickerShowsAfterItsDelayHidesToDisabledAndStopResetsRenderers() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         KennelSticker sticker = EngineHost.Find("RespawnTimer").GetComponent<KennelSticker>();
         sticker.delay = 0.5f;
         sticker.Show();

@@ -9,12 +9,6 @@ public class NeedsTests {
     static SleepController Sleep => Singleton<SleepController>.Instance;
     static float Alpha => EngineHost.Find("Canvas/DepthMeter").GetComponent<CanvasGroup>().alpha;
 
-    static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     [Fact]
     public void DiggingDrainsEnergyAndFoodAndSleepRefillsEnergy() {
         GameRun game = new GameRun();
@@ -43,7 +37,7 @@ public class NeedsTests {
 
     [Fact]
     public void EmptyEnergyStartsABlockedSleepThatTheNextMoveEnds() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         int woke = 0;
         Sleep.OnWakeUp += () => woke++;
         game.Do("call EnergyController AddEnergy -20 false");
@@ -56,7 +50,7 @@ public class NeedsTests {
 
     [Fact]
     public void NoLossWhileAWindowIsOpenOrUnlimitedEnergyRunsAndItsPeriodIsSaved() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         float energy = Energy.Value;
         game.Do("call UniversalAlertWindow ShowAndInitAsNotSlot",
             "call EnergyController AddEnergy -5 false", "call FoodController AddFood -50", "call HealthController AddHealth -50");
@@ -75,7 +69,7 @@ public class NeedsTests {
 
     [Fact]
     public void AnUpgradeRefillsWhileGoldLastsAndHungerHurtsOutsideSleep() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         StatsController stats = StatsController.instance;
         game.Do("call HealthController AddHealth -10", "call HealthController AddHealth -10");
         Assert.True(stats.damageAnimRed.activeSelf && stats.damageAnimFirst.gameObject.activeSelf);
@@ -99,7 +93,7 @@ public class NeedsTests {
 
     [Fact]
     public void ResumeCostsTheMinutesAwayAtMostOneAboveTheFivePercentBoundary() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         foreach ((float food, double secondsAway, float expected) in new[] { (80f, 600.0, 79f), (80f, 30.0, 79.5f), (4f, 600.0, 4f) }) {
             Food.SetFood(food, true);
             game.Do("pause");

@@ -6,15 +6,9 @@ using Xunit;
 public class ShopPopupTests {
     private const string Popup = "Canvas/PopupCanvas/DonatPopup";
 
-    private static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     [Fact]
     public void MissingCrystalsOpenTheShopWhoseUnpaidPurchaseGivesNothing() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         Assert.Contains("Message: UI.Alert.NotCrystal", game.Do("call Canvas/PopupCanvas/ShopPanel/MasterKey Buy", "wait 0.5", "show"));
         string shop = game.Do("call UniversalAlertWindow OnOk", "wait 0.3", "call DonatPopup Hide", "wait 1", "show");
         Assert.Contains(Popup + "/Title: UI.Donat.Title", shop);
@@ -34,7 +28,7 @@ public class ShopPopupTests {
 
     [Fact]
     public void PaidAnswersGiveCrystalsUnlimitedEnergyAndTheOffer() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
         popup.ShowAsEnergy();
         game.Do("wait 1", "call DonatPopup Hide", "wait 1.5");

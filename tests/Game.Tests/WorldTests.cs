@@ -5,15 +5,9 @@ using Xunit;
 public class WorldTests {
     private static float Rad() => Singleton<LightController>.Instance.LightMaterial.GetVector("_Point").w;
 
-    private static GameRun Started() {
-        GameRun game = new GameRun();
-        game.Do("wait 3", "call FrameTutorialWindow Hide", "wait 1");
-        return game;
-    }
-
     [Fact]
     public void BirdsFlyAndLightFollowsDepthTorchesSleepAndDeath() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         game.Do("wait 20");
         GameBird[] birds = EngineHost.AllObjects.Select(o => o.GetComponent<GameBird>())
             .Where(b => b != null && b.gameObject.activeSelf && b.name.EndsWith("(Clone)")).ToArray();
@@ -68,7 +62,7 @@ public class WorldTests {
 
     [Fact]
     public void TorchBeyond255ThrowsAndSoundsBowlsAndDebrisFollowTheirRules() {
-        GameRun game = Started();
+        GameRun game = GameRun.Started();
         GameObject far = new GameObject("FarTorch");
         far.transform.position = new Vector3(300f, 1f, 0f);
         Camera.main.transform.position = new Vector3(290f, 1f, -10f);
