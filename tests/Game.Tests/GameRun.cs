@@ -22,6 +22,11 @@ public sealed class GameRun {
         this.runner = new Runner(this.output);
     }
 
+    /// <summary>Closes the first-run pages, walks once and skips the comics that the first walk starts.</summary>
+    public static readonly string[] PastStartComics = {
+        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call StartGameComics(Clone) Skip", "wait 0.5"
+    };
+
     /// <summary>A new game whose first-run pages are closed.</summary>
     public static GameRun Started() {
         GameRun game = new GameRun();

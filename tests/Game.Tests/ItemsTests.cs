@@ -3,10 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class ItemsTests {
-    // Closes the first-run pages, walks once and skips the comics that the first walk starts.
-    private static readonly string[] Start = {
-        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call StartGameComics(Clone) Skip", "wait 0.5"
-    };
     // From the surface at x = 6: digs down to the bone buried at (6, -1) and falls onto it.
     // The first dig opens the dig pages, which stop time until they are closed.
     private static readonly string[] DigBone = { "touch 6 1", "wait 2", "touch 6 0", "wait 0.5", "call FrameTutorialWindow Hide", "wait 3", "touch 6 -1", "wait 2" };
@@ -19,7 +15,7 @@ public class ItemsTests {
     [Fact]
     public void DugItemsGoToBagOrCountersAndTheBagIsSoldAtTheSellPlace() {
         GameRun game = new GameRun();
-        game.Do(Start);
+        game.Do(GameRun.PastStartComics);
         // With an empty bag the sell place only shows its cloud, which hides when the dog leaves.
         game.Do("touch 11 1", "wait 3");
         Assert.True(EngineHost.Find("World/SellPlace/Cloud").activeSelf);
@@ -45,7 +41,7 @@ public class ItemsTests {
     public void FullBagLeavesTheItemFreeAndBagAndFreeItemsComeBackAfterRestart() {
         GameRun game = new GameRun();
         Singleton<BagController>.Instance.capacity = 1;
-        game.Do(Start);
+        game.Do(GameRun.PastStartComics);
         game.Do(DigBone);
         // The can at (7, -2) is dug from above; the dog falls onto it with no room in the bag.
         game.Do("touch 7 -1", "wait 1.5", "touch 7 -1", "wait 1.5", "touch 7 -2", "wait 2");

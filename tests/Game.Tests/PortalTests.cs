@@ -3,11 +3,6 @@ using UnityEngine;
 using Xunit;
 
 public class PortalTests {
-    // Closes the first-run pages, walks once and skips the comics that the first walk starts.
-    private static readonly string[] Start = {
-        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call StartGameComics(Clone) Skip", "wait 0.5"
-    };
-
     // Walks to x on the surface, digs down to the part buried at (x, -1) and waits for its flight
     // to the bag; the frame tutorial that the first dig opens is closed.
     private static string[] Dig(int x, int walk) {
@@ -28,7 +23,7 @@ public class PortalTests {
     [Fact]
     public void DugPartsArePlacedAfterTheFirstComicsAndComeBackAfterRestart() {
         GameRun game = new GameRun();
-        game.Do(Start);
+        game.Do(GameRun.PastStartComics);
         game.Do(Dig(38, 18));
         game.Do(Dig(40, 4));
         Assert.True(Active("World/Portal/Sticker"));
@@ -59,7 +54,7 @@ public class PortalTests {
     [Fact]
     public void TheBarNeedsPartsInTheBagAndLeavingBeforeItFillsPlacesNothing() {
         GameRun game = new GameRun();
-        game.Do(Start);
+        game.Do(GameRun.PastStartComics);
         game.Do("touch 44 1", "wait 20", "call FrameTutorialWindow Hide", "wait 3");
         Assert.False(Active("World/Portal/ProgressBar"));
 
@@ -78,7 +73,7 @@ public class PortalTests {
     [Fact]
     public void AllPartsShowTheFinalComicsOnceThenTheFullPortalAlsoAfterRestart() {
         GameRun game = new GameRun();
-        game.Do(Start);
+        game.Do(GameRun.PastStartComics);
         game.Do(Dig(38, 18));
         foreach (int x in new[] { 40, 36, 34, 32 }) {
             game.Do(Dig(x, x == 36 ? 6 : 4));
