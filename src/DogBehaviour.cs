@@ -108,7 +108,7 @@ public class DogBehaviour : MonoBehaviour {
         }
         // A cell the dog would only climb into to drop back from is no place to go.
         Vector2 previous = path.Count > 1 ? path[path.Count - 2] : cell;
-        if (target.y > previous.y && !this.IsStandable(target)) {
+        if (target.y > previous.y && target.y != 1f && !this.IsStandable(target)) {
             return;
         }
         this.StartCoroutine(this.MoveCoroutine(path));
@@ -218,7 +218,7 @@ public class DogBehaviour : MonoBehaviour {
         foreach (Vector2 next in path) {
             yield return this.StartCoroutine(this.StepCoroutine(next));
         }
-        if (!this.IsStandable(this.Cell)) {
+        if (this.Cell.y != 1f && !this.IsStandable(this.Cell)) {
             yield return this.StartCoroutine(this.FallCoroutine());
         }
         this.Stand();

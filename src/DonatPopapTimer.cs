@@ -22,8 +22,8 @@ public class DonatPopapTimer : MonoBehaviour
         if (sec < 1)
             DonatPopup.Instance.InitADSlot();
 
-        // Hours and minutes are shown only when they are not zero. For example, 3725 s gives
-        // "1:02:05".
+        // Hours are shown only when they are not zero, minutes also when hours show. For example,
+        // 3725 s gives "1:02:05".
         int min = (int)sec / 60;
         if (min != 0) sec %= 60;
         int hours = min / 60;
@@ -33,6 +33,6 @@ public class DonatPopapTimer : MonoBehaviour
         string y = min.ToString();
         if (p.Length < 2) p = "0" + p;
         if (y.Length < 2) y = "0" + min;
-        timer.text = (hours != 0 ? hours + ":" : string.Empty) + (min!=0 ? y +":" : string.Empty) + p;
+        timer.text = (hours != 0 ? hours + ":" : string.Empty) + (min!=0 || hours!=0 ? y +":" : string.Empty) + p;
     }
 }

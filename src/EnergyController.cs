@@ -120,12 +120,12 @@ public class EnergyController : Singleton<EnergyController>
             if (deathController.IsAlive)
             {
                 // Every sleeping branch gives the same regeneration rate. Digging drains at
-                // lostEnergyDigPerSecond, and every other state at lostEnergyPerSecond.
+                // lostEnergyDigPerSecond, and every other state at lostEnergyPerSecond, 0.6 of it when slowed.
                 var value =
                     sleepController.IsSleeping ?
                     sleepController.IsSleepingHouse ? 
                     RES_IN_SEC / frequency : Singleton<PlayerController>.Instance.transform.position.y > 0.8 ?
-                    RES_IN_SEC / frequency : RES_IN_SEC / frequency : dogBehaviour.state == MovementState.Dig ? -(lostEnergyDigPerSecond / frequency) : SlowDogController.IsSlowDog() ? -energyLost : -energyLost;
+                    RES_IN_SEC / frequency : RES_IN_SEC / frequency : dogBehaviour.state == MovementState.Dig ? -(lostEnergyDigPerSecond / frequency) : SlowDogController.IsSlowDog() ? -energyLost * 0.6f : -energyLost;
 
                 if (sleepController.IsSleeping)
                 {
@@ -152,8 +152,8 @@ public class EnergyController : Singleton<EnergyController>
     public float GetSecondsForTimer()
     {
         var energyLost = lostEnergyPerSecond / frequency;
-        // This mirrors the per-tick rate in EnergyTimer. It also applies a 0.6 drain factor when
-        // any stat is under its boundary, which the timer itself does not use.
+        // This mirrors the per-tick rate in EnergyTimer, with its 0.6 drain factor when any stat is
+        // under its boundary.
         var h =
              sleepController.IsSleeping ?
              sleepController.IsSleepingHouse ?

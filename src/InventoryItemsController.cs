@@ -1262,9 +1262,8 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
     public void UnBlockInventorySlot(int i)
     {
-        // Needs strictly more crystals than the price, e.g. a price of 50 fails with exactly 50
-        // crystals and shows the purchase window instead.
-        if (crystalsForUnlockBlock[i] < CrystalController.Instance.Crystals)
+        // Needs at least the price in crystals, else shows the purchase window instead.
+        if (crystalsForUnlockBlock[i] <= CrystalController.Instance.Crystals)
         {
             CrystalController.Instance.AddCrystals(-crystalsForUnlockBlock[i]);
 

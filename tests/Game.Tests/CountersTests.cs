@@ -101,7 +101,7 @@ public class CountersTests {
         popup.gameObject.SetActive(true);
         GameObject waiting = popup.donatNotAvailable[0];
         Text timer = waiting.GetComponent<DonatPopapTimer>().timer;
-        foreach ((double seconds, string text) in new[] { (3725.5, "1:02:05"), (125.5, "02:05"), (5.5, "05") }) {
+        foreach ((double seconds, string text) in new[] { (3605.5, "1:00:05"), (125.5, "02:05"), (5.5, "05") }) {
             ad.DateTimeValue = DateTime.UtcNow.AddSeconds(seconds);
             waiting.SetActive(false);
             waiting.SetActive(true);

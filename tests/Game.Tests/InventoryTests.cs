@@ -62,13 +62,13 @@ public class InventoryTests {
     }
 
     [Fact]
-    public void UnlockNeedsMoreCrystalsThanThePriceAndPressureDropActsAsTap() {
+    public void UnlockNeedsThePriceInCrystalsAndPressureDropActsAsTap() {
         GameRun game = new GameRun();
         CrystalController crystals = Singleton<CrystalController>.Instance;
-        game.Do("wait 1", "call Canvas/PopupCanvas/ItemPanel Open true", "call CrystalController AddCrystals 10",
+        game.Do("wait 1", "call Canvas/PopupCanvas/ItemPanel Open true", "call CrystalController AddCrystals 9",
             "call InventoryItemsController UnBlockInventorySlot 3");
         Assert.True(Inventory.IsBlocked(3));
-        Assert.Equal(10, crystals.Crystals);
+        Assert.Equal(9, crystals.Crystals);
         Assert.False(Inventory.itemPanelController.IsOpened());
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
 
@@ -78,13 +78,13 @@ public class InventoryTests {
         try {
             crystals.AddCrystals(1);
             slots[2].GetComponent<PressurePointerUpHandler>().OnDrop(null);
-            Assert.Equal(11, crystals.Crystals);
+            Assert.Equal(10, crystals.Crystals);
             slots[3].GetComponent<PressurePointerUpHandler>().OnDrop(null);
         } finally {
             TouchBehaviour.PRESSURE_TOUCH = false;
         }
         Assert.False(Inventory.IsBlocked(3) || slots[3].IsBlocked);
-        Assert.Equal(1, crystals.Crystals);
+        Assert.Equal(0, crystals.Crystals);
     }
 
     [Fact]

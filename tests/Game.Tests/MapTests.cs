@@ -51,6 +51,9 @@ public class MapTests {
         game.Do("wait 1");
         AssertSurfaceHoles();
         Assert.IsType<EmptyBlockController>(Block(6, 2));
+        // The dog climbs its own shaft back to the surface and stays there.
+        game.Do("touch 6 1", "wait 5");
+        Assert.True(Vector3.Distance(new Vector3(6f, 1f, 0f), DogBehaviour.instance.transform.position) < 0.01f);
     }
 
     [Fact]

@@ -49,6 +49,16 @@ public class NeedsTests {
     }
 
     [Fact]
+    public void ASlowedDogLosesEnergyAtSixTenthsOfTheRate() {
+        GameRun game = GameRun.Started();
+        game.Do("call EnergyController AddEnergy -13.6 false", "wait 1");
+        Assert.True(SlowDogController.IsSlowDog());
+        float energy = Energy.Value;
+        game.Do("wait 10");
+        Assert.Equal(0.06f, energy - Energy.Value, 3);
+    }
+
+    [Fact]
     public void NoLossWhileAWindowIsOpenOrUnlimitedEnergyRunsAndItsPeriodIsSaved() {
         GameRun game = GameRun.Started();
         float energy = Energy.Value;
