@@ -578,8 +578,7 @@ public static partial class Scene {
             .Concat(canvas.GetComponentsInChildren<UnlimEnergyBehaviour>(true).Select(row => row.storeID))
             .Where(id => !string.IsNullOrEmpty(id)).Distinct()
             .Select(id => new BillingProduct {
-                ProductIdentifier = id, Name = id, Description = id, IsConsumable = true, Price = 0.99f,
-                LocalizedPrice = "$0.99", CurrencyCode = "USD", CurrencySymbol = "$"
+                ProductIdentifier = id, Price = 0.99f, CurrencySymbol = "$"
             }).ToArray();
     }
 }

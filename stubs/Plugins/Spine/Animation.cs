@@ -20,9 +20,5 @@ namespace Spine {
             get { return duration; }
             set { duration = value; }
         }
-
-        public override string ToString() {
-            return name;
-        }
     }
 }

@@ -91,9 +91,5 @@ namespace Spine.Unity {
         public void AddSlot(string slot, params string[] attachments) {
             data.AddSlot(slot, attachments);
         }
-
-        public void AddSkin(string name) {
-            data.AddSkin(name);
-        }
     }
 }

@@ -42,13 +42,6 @@ namespace Spine {
             return skins.Find(s => s.Name == name);
         }
 
-        public Skin AddSkin(string name) {
-            var skin = FindSkin(name);
-            if (skin == null)
-                skins.Add(skin = new Skin(name, this));
-            return skin;
-        }
-
         public int FindSlotIndex(string name) {
             return slots.FindIndex(s => s.name == name);
         }

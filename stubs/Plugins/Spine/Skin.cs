@@ -21,9 +21,5 @@ namespace Spine {
             if (slotIndex >= 0 && slotIndex < data.slots.Count)
                 attachments.AddRange(data.slots[slotIndex].attachments);
         }
-
-        public override string ToString() {
-            return name;
-        }
     }
 }

@@ -35,9 +35,5 @@ namespace Spine {
         public bool IsComplete {
             get { return trackTime >= animation.Duration; }
         }
-
-        public override string ToString() {
-            return animation == null ? "<none>" : animation.name;
-        }
     }
 }

@@ -1,10 +1,10 @@
 // Stand-in for the Siaqodb object database: the configurator keeps the licence key it is given (no key is made or checked here).
 namespace Sqo {
     public static class SiaqodbConfigurator {
-        internal static string LicenseKey { get; private set; }
+        static string licenseKey;
 
         public static void SetLicense(string licenseKey) {
-            LicenseKey = licenseKey;
+            SiaqodbConfigurator.licenseKey = licenseKey;
         }
     }
 }

@@ -13,14 +13,6 @@ namespace Sqo {
             return Enumerable.Any(query.Where(expression));
         }
 
-        public static int Count<T>(this ISqoQuery<T> query, Expression<Func<T, bool>> expression) {
-            return Enumerable.Count(query.Where(expression));
-        }
-
-        public static T First<T>(this ISqoQuery<T> query, Expression<Func<T, bool>> expression) {
-            return Enumerable.First(query.Where(expression));
-        }
-
         public static T FirstOrDefault<T>(this ISqoQuery<T> query, Expression<Func<T, bool>> expression) {
             return Enumerable.FirstOrDefault(query.Where(expression));
         }

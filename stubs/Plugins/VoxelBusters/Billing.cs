@@ -43,9 +43,7 @@ namespace VoxelBusters.NativePlugins {
         public void BuyProduct(string productId) {
             Raise(new BillingTransaction {
                 ProductIdentifier = productId,
-                TransactionState = eBillingTransactionState.FAILED,
-                VerificationState = eBillingTransactionVerificationState.NOT_CHECKED,
-                Error = "The purchase was not paid"
+                TransactionState = eBillingTransactionState.FAILED
             });
         }
 

@@ -5,6 +5,5 @@ namespace VoxelBusters.NativePlugins {
         public string TransactionIdentifier { get; set; }
         public eBillingTransactionState TransactionState { get; set; }
         public eBillingTransactionVerificationState VerificationState { get; set; }
-        public string Error { get; set; }
     }
 }

@@ -3,7 +3,6 @@ namespace VoxelBusters.NativePlugins {
     public enum eBillingTransactionState {
         PURCHASED,
         FAILED,
-        RESTORED,
-        REFUNDED
+        RESTORED
     }
 }

@@ -2,7 +2,6 @@
 namespace VoxelBusters.NativePlugins {
     public enum eBillingTransactionVerificationState {
         SUCCESS,
-        FAILED,
-        NOT_CHECKED
+        FAILED
     }
 }
