@@ -18,7 +18,6 @@ namespace Spine {
 
         public float Duration {
             get { return duration; }
-            set { duration = value; }
         }
     }
 }

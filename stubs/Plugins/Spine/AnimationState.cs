@@ -28,7 +28,7 @@ namespace Spine {
         /// Replaces the track's entry and its queue: End for the old entry, then Start for the new one.
         /// </summary>
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) {
-            var entry = new TrackEntry(trackIndex, data.FindAnimation(animationName), loop);
+            var entry = new TrackEntry(trackIndex, FindAnimation(animationName), loop);
             SetCurrent(trackIndex, entry);
             return entry;
         }
@@ -39,7 +39,7 @@ namespace Spine {
         /// starts now and its time runs after the delay.
         /// </summary>
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) {
-            var entry = new TrackEntry(trackIndex, data.FindAnimation(animationName), loop);
+            var entry = new TrackEntry(trackIndex, FindAnimation(animationName), loop);
             var last = GetCurrent(trackIndex);
             if (last == null) {
                 SetCurrent(trackIndex, entry);
@@ -108,6 +108,13 @@ namespace Spine {
                     SetCurrent(i, next);
                 }
             }
+        }
+
+        Animation FindAnimation(string animationName) {
+            var animation = data.FindAnimation(animationName);
+            if (animation == null)
+                throw new ArgumentException("Animation not found: " + animationName, "animationName");
+            return animation;
         }
 
         void SetCurrent(int trackIndex, TrackEntry entry) {

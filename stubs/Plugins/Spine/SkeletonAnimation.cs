@@ -50,7 +50,7 @@ namespace Spine.Unity {
 
         /// <summary>
         /// Builds a new skeleton and state (handlers and attachment changes are lost), sets the initial
-        /// skin and plays the animation name set last.
+        /// skin and plays the animation name set last if the data has it.
         /// </summary>
         public void Initialize(bool overwrite) {
             if (state != null && !overwrite)
@@ -60,7 +60,7 @@ namespace Spine.Unity {
             if (!string.IsNullOrEmpty(initialSkinName))
                 skeleton.SetSkin(initialSkinName);
             state = new Spine.AnimationState(data);
-            if (!string.IsNullOrEmpty(_animationName)) {
+            if (!string.IsNullOrEmpty(_animationName) && data.FindAnimation(_animationName) != null) {
                 state.SetAnimation(0, _animationName, loop);
                 Update(0);
             }
@@ -78,10 +78,10 @@ namespace Spine.Unity {
         // Stand-in only: the skeleton data the scene's asset would hold.
 
         /// <summary>
-        /// Declares an animation and its length (names never declared last 1 s).
+        /// Declares an animation and its length.
         /// </summary>
         public void AddAnimation(string name, float duration) {
-            data.FindAnimation(name).Duration = duration;
+            data.animations.Add(new Animation(name, duration));
         }
 
         /// <summary>

@@ -8,8 +8,6 @@ namespace Spine {
     /// </summary>
     [Serializable]
     public class SkeletonData {
-        public const float DefaultDuration = 1f;
-
         [Serializable]
         internal class SlotData {
             public string name;
@@ -17,7 +15,7 @@ namespace Spine {
         }
 
         internal List<SlotData> slots = new List<SlotData>();
-        List<Animation> animations = new List<Animation>();
+        internal List<Animation> animations = new List<Animation>();
         List<Skin> skins = new List<Skin>();
 
         public SkeletonData() {
@@ -25,15 +23,12 @@ namespace Spine {
         }
 
         /// <summary>
-        /// A name the scene did not declare gets an animation of the default length.
+        /// Null for a name the scene did not declare.
         /// </summary>
         public Animation FindAnimation(string name) {
             if (name == null)
                 throw new ArgumentNullException("name");
-            var animation = animations.Find(a => a.name == name);
-            if (animation == null)
-                animations.Add(animation = new Animation(name, DefaultDuration));
-            return animation;
+            return animations.Find(a => a.name == name);
         }
 
         public Skin FindSkin(string name) {
