@@ -17,28 +17,13 @@ public class CircleBarBehaviour : MonoBehaviour {
     private float value = 1f;
     private float shown = 1f;
     private float speed;
-    private bool low;
-    private bool glowing;
 
     public float Value {
         get { return this.value; }
     }
 
-    public float ShownValue {
-        get { return this.shown; }
-    }
-
-    public bool IsLow {
-        get { return this.low; }
-    }
-
-    public bool IsGlowing {
-        get { return this.glowing; }
-    }
-
     public void SetValue(float value01, bool instant, bool low = false) {
         this.value = Mathf.Min(1f, Mathf.Max(0f, value01));
-        this.low = low;
         if (this.lowIndicator != null) {
             this.lowIndicator.SetActive(low);
         }
@@ -52,7 +37,6 @@ public class CircleBarBehaviour : MonoBehaviour {
     }
 
     public void Glow(bool on) {
-        this.glowing = on;
         if (this.glow != null) {
             this.glow.SetActive(on);
         }

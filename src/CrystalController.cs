@@ -29,8 +29,6 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
 
     public int Crystals { get; private set; }
 
-    public event Action<int> CrystalsChanged;
-
     protected override void Awake() {
         base.Awake();
         this.data = Singleton<DBController>.Instance.GetParamData(CRYSTALS_PARAM_ID);
@@ -75,9 +73,6 @@ public class CrystalController : Singleton<CrystalController>, ICurrencyControll
         int newValue = Math.Max(0, this.Crystals + value);
         StartCoroutine(CurrencyControllerEnumerator.Coroutine(this.Crystals, newValue, s => WriteValue(s)));
         this.Crystals = newValue;
-        if (this.CrystalsChanged != null) {
-            this.CrystalsChanged(this.Crystals);
-        }
     }
 
     public bool CanBuy(int value) {

@@ -43,12 +43,12 @@ public class InventoryTests {
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
 
         MoneyController money = Singleton<MoneyController>.Instance;
-        money.SetMoney(7);
-        game.Do("call BuffController ActivateBuff TntDiscount 60", Shop + "TNT Buy");
+        money.SetMoney(14);
+        game.Do(Shop + "TNT Buy");
         Assert.Equal("UI.Alert.NotGold", alert.message.text);
         Assert.True(alert.icon.gameObject.activeSelf);
-        Assert.Equal(7, money.Money);
-        money.SetMoney(8);
+        Assert.Equal(14, money.Money);
+        money.SetMoney(15);
         game.Do(Shop + "TNT Buy");
         Assert.Equal(0, money.Money);
         Assert.Equal("TNT,TNT,TNT,-,-,-", Bag());
