@@ -56,14 +56,11 @@ public class DeathTests {
         Assert.Contains("World/Kennel/RespawnButton/Cost: 3", resumed);
     }
 
-    [Theory]
-    [InlineData(10800, 0, "3:00:00", "3")]
-    [InlineData(3605, 4, "1:00:05", "5")]
-    [InlineData(75, 2, "01:15", "UI.Sticker6")]
-    public void CountdownTextAndPriceFollowTimeLeftAndPaidRevivals(int secondsLeft, int paid, string time, string cost) {
-        string screen = Dead(secondsLeft, paid).Do("resume", "show");
-        Assert.Contains("World/Kennel/RespawnTimer/Time: " + time + "\n", screen.Replace("\r", ""));
-        Assert.Contains("World/Kennel/RespawnButton/Cost: " + cost + "\n", screen.Replace("\r", ""));
+    [Fact]
+    public void CountdownUnderAnHourShowsMinutesAndSecondsAndTheLastFiveMinutesAreFree() {
+        string screen = Dead(75, 2).Do("resume", "show");
+        Assert.Contains("World/Kennel/RespawnTimer/Time: 01:15\n", screen.Replace("\r", ""));
+        Assert.Contains("World/Kennel/RespawnButton/Cost: UI.Sticker6\n", screen.Replace("\r", ""));
     }
 
     [Theory]

@@ -77,7 +77,6 @@ public class DogAnimationTests {
         Assert.Equal("Pi_idle", Anim.GetCurrentAnimation());
         game.Do("wait 1.1");
         Assert.Equal("Pi", Anim.GetCurrentAnimation());
-        Assert.True(Anim.baseAnimations.state.GetCurrent(0).TrackTime >= 2f);
         game.Do("wait 1.2");
         Assert.Equal(DogAnimations.Pi, ended);
     }

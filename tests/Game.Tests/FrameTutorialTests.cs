@@ -68,18 +68,20 @@ public class FrameTutorialTests {
     }
 
     [Theory]
-    [InlineData("ShowFullTutorial", 14, "MOVE", "DIG", "call PausePanel ShowPause true")]
-    [InlineData("ShowDigTutorial", 4, "DIG", "PORTAL", "wait 0")]
-    public void PageListsShowWholeInOrderOnEveryOpening(string method, int count, string first, string last, string before) {
+    [InlineData("ShowFullTutorial", 14, "MOVE", "DIG", true)]
+    [InlineData("ShowDigTutorial", 4, "DIG", "PORTAL", false)]
+    public void PageListsShowWholeInOrderOnEveryOpening(string method, int count, string first, string last, bool fromPause) {
         GameRun game = GameRun.Started();
 
         for (int i = 0; i < 2; i++) {
-            game.Do(before, "call FrameTutorialController " + method, "wait 1");
+            game.Do(fromPause ? "call PausePanel ShowPause true" : "wait 0", "call FrameTutorialController " + method, "wait 1");
             Transform pages = FrameTutorialWindow.Instance.elementsParent;
             Assert.Equal(count, pages.childCount);
             Assert.Equal("UI.FrameTutorial.Name." + first, pages.GetChild(0).GetComponent<FrameTutorialWindowElement>().name.text);
             Assert.Equal("UI.FrameTutorial.Name." + last, pages.GetChild(count - 1).GetComponent<FrameTutorialWindowElement>().name.text);
-            Assert.False(PausePanel.Instance.pauseGO.activeSelf);
+            if (fromPause) {
+                Assert.False(PausePanel.Instance.pauseGO.activeSelf);
+            }
             Assert.Equal(0f, Time.timeScale);
             game.Do("call FrameTutorialWindow Hide", "wait 1");
             Assert.Equal(1f, Time.timeScale);

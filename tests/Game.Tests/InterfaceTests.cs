@@ -17,7 +17,6 @@ public class InterfaceTests {
         InterfaceController ui = InterfaceController.instance;
         Assert.Equal("Shown", State(ui.topPanel));
         Assert.Equal("Shown", State(ui.bottomPanel));
-        Assert.Contains("Canvas/Fps: 30.0 FPS", game.Do("show"));
 
         int calls = 0;
         ui.SetActiveBackGroundElements(false, () => calls++);

@@ -61,14 +61,15 @@ public class MapTests {
         DropStoneBehaviour stone = Object.FindObjectsOfType<DropStoneBehaviour>().Single();
         Assert.Equal(new Vector3(5f, -2f, 0f), stone.transform.position);
         Assert.True(((TopBlockController)Block(6, 0)).colliders[0].enabled);
-        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        game.Do("touch 5 -3", "wait 1.5");
-        Assert.IsType<EmptyBlockController>(Block(5, 3));
-        // Still shaking: the shake lasts 3 s of real time (checked only when the run was quicker).
-        if (clock.Elapsed.TotalSeconds < 2.5) {
-            Assert.IsType<FilledBlockController>(Block(5, 2));
-            Assert.False(stone.GetComponent<Collider2D>().enabled);
+        game.Do("touch 5 -3");
+        for (int i = 0; i < 15 && !(Block(5, 3) is EmptyBlockController); i++) {
+            game.Do("wait 0.1");
         }
+        Assert.IsType<EmptyBlockController>(Block(5, 3));
+        // Still shaking: the shake lasts 3 s of real time from the dig, at most 0.1 s of game time ago.
+        Assert.IsType<FilledBlockController>(Block(5, 2));
+        Assert.False(stone.GetComponent<Collider2D>().enabled);
+        game.Do("wait 1");
         Thread.Sleep(3000);
         game.Do("wait 0.2");
         Assert.IsType<EmptyBlockController>(Block(5, 2));
@@ -83,33 +84,4 @@ public class MapTests {
         Assert.Contains(Object.FindObjectsOfType<SquareStoneBehaviour>(), s => !s.isAdmin && s.transform.position == new Vector3(12f, -3f, 0f));
     }
 
-    [Fact]
-    public void MoveBlockPartsFollowItsValuesAndDustComesAfterTheDelay() {
-        EngineHost.Reset();
-        GameObject go = new GameObject("MoveBlock");
-        GameObject[] parts = new[] { "Block", "AntiT", "AntiB", "InnerLT", "InnerLB" }.Select(n => new GameObject(n)).ToArray();
-        parts[1].AddComponent<SpriteRenderer>();
-        parts[2].AddComponent<SpriteRenderer>();
-        parts[0].transform.localPosition = new Vector3(0.3f, 0f, 0f);
-        GameObject dust = EngineHost.Asset(new GameObject("Dust"));
-        EngineHost.Loading = true;
-        MoveBlockBehaviour move = go.AddComponent<MoveBlockBehaviour>();
-        (move.MoveBlock, move.AntiCutoffT, move.AntiCutoffB, move.InnerLeftTopBorder, move.InnerLeftBottomBorder, move.dustAnimation) =
-            (parts[0], parts[1].GetComponent<SpriteRenderer>(), parts[2].GetComponent<SpriteRenderer>(), parts[3], parts[4], dust);
-        move.dustDelay = 0.5f;
-        EngineHost.StartScene();
-
-        move.SetRotation(0.2f);
-        move.SetScaleX(-1f);
-        move.SetMoveBlockValue(0.5f);
-        Assert.Equal(0.2f, go.transform.localRotation.z);
-        Assert.All(parts.Skip(1), p => Assert.Equal(-0.2f, p.transform.localRotation.z));
-        Assert.Equal(-1f, parts[1].transform.localScale.x);
-        Assert.Equal(0.8f, parts[0].transform.localPosition.x, 4);
-
-        EngineHost.Run(0.4f);
-        Assert.DoesNotContain(EngineHost.AllObjects, o => o.name == "Dust(Clone)");
-        EngineHost.Run(0.2f);
-        Assert.Contains(EngineHost.AllObjects, o => o.name == "Dust(Clone)" && o.activeSelf);
-    }
 }

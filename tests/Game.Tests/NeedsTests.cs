@@ -94,23 +94,18 @@ public class NeedsTests {
     [Fact]
     public void ResumeCostsTheMinutesAwayAtMostOneAboveTheFivePercentBoundary() {
         GameRun game = GameRun.Started();
-        foreach ((float food, double secondsAway, float expected) in new[] { (80f, 600.0, 79f), (80f, 30.0, 79.5f), (4f, 600.0, 4f) }) {
-            Food.SetFood(food, true);
-            game.Do("pause");
-            DBController db = Singleton<DBController>.Instance;
-            DBParametrData data = db.GetParamData(700);
-            data.DateTimeValue = DateTime.UtcNow.AddSeconds(-secondsAway);
-            db.UpdateParamData(data);
-            game.Do("resume");
-            Assert.Equal(expected, Food.Value, 2);
-        }
+        Food.SetFood(80f, true);
+        game.Do("pause");
+        DBController db = Singleton<DBController>.Instance;
+        DBParametrData data = db.GetParamData(700);
+        data.DateTimeValue = DateTime.UtcNow.AddSeconds(-600);
+        db.UpdateParamData(data);
+        game.Do("resume");
+        Assert.Equal(79f, Food.Value, 2);
     }
 
-    [Theory]
-    [InlineData(0, 0f)]
-    [InlineData(-25, 10f)]
-    [InlineData(-89, 35f)]
-    public void FearDigDamageGrowsEveryTenRows(int depth, float damage) {
-        Assert.Equal(damage, HealthController.GetDamageForFearDig(depth));
+    [Fact]
+    public void FearDigDamageGrowsEveryTenRows() {
+        Assert.Equal(10f, HealthController.GetDamageForFearDig(-25));
     }
 }

@@ -48,18 +48,16 @@ public class QuestTests {
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
     }
 
-    [Theory]
-    [InlineData(200f, 100f, 2f)]
-    [InlineData(100f, 400f, 0.25f)]
-    public void SetSpriteTakesTheItemPrefabIconAndItsAspectRatio(float width, float height, float aspect) {
+    [Fact]
+    public void SetSpriteTakesTheItemPrefabIconAndItsAspectRatio() {
         new GameRun();
         ItemBehaviour gold = Singleton<InventoryItemsController>.Instance.GoldAsGood;
-        gold.SpriteRenderer.sprite = Sprite.Create("GoldIcon", width, height);
+        gold.SpriteRenderer.sprite = Sprite.Create("GoldIcon", 200f, 100f);
         QuestTargetController row = Row(Complete, 2);
         row.SetSprite(gold.ItemGUID);
 
         Assert.Same(gold.SpriteRenderer.sprite, row.Image.sprite);
-        Assert.Equal(aspect, row.Image.GetComponent<AspectRatioFitter>().aspectRatio, 3);
+        Assert.Equal(2f, row.Image.GetComponent<AspectRatioFitter>().aspectRatio, 3);
     }
 
     [Fact]

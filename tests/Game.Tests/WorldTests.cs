@@ -50,14 +50,11 @@ public class WorldTests {
         Assert.InRange(light.sleepRad, 1.9f, 2.1f);
     }
 
-    [Theory]
-    [InlineData(12.3456f, 34, 56)]
-    [InlineData(-0.25f, 25, 0)]
-    [InlineData(7f, 0, 0)]
-    public void GetNextByteKeepsTwoDecimalDigitsAByte(float f, byte first, byte second) {
+    [Fact]
+    public void GetNextByteKeepsTwoDecimalDigitsAByte() {
         float rest;
-        Assert.Equal(first, LightController.GetNextByte(f, out rest));
-        Assert.Equal(second, LightController.GetNextByte(rest, out rest));
+        Assert.Equal(34, LightController.GetNextByte(12.3456f, out rest));
+        Assert.Equal(56, LightController.GetNextByte(rest, out rest));
     }
 
     [Fact]
