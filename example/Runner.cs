@@ -92,6 +92,9 @@ public class Runner {
     }
 
     private void Call(GameObject go, string method, string[] args) {
+        if (method.StartsWith("OnBuy") || method == "FinishBuy") {
+            throw new ArgumentException(method + " delivers a purchase: paid goods come only from the store");
+        }
         foreach (Component component in go.GetComponents<Component>()) {
             MethodInfo info = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == method && m.GetParameters().Count(p => !Omittable(p)) <= args.Length && m.GetParameters().Length >= args.Length);

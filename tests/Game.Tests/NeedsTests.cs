@@ -56,8 +56,10 @@ public class NeedsTests {
             "call EnergyController AddEnergy -5 false", "call FoodController AddFood -50", "call HealthController AddHealth -50");
         Assert.Equal(new[] { energy, 100f, 200f }, new[] { Energy.Value, Food.Value, Health._Value });
 
-        game.Do("call UniversalAlertWindow Hide", "call EnergyController AddEnergy -5 false",
-            "call EnergyController OnBuyUnlimEnergy WEEK", "call EnergyController OnBuyUnlimEnergy WEEK", "pause");
+        game.Do("call UniversalAlertWindow Hide", "call EnergyController AddEnergy -5 false");
+        Energy.OnBuyUnlimEnergy(UnlimEnergyType.WEEK);
+        Energy.OnBuyUnlimEnergy(UnlimEnergyType.WEEK);
+        game.Do("pause");
         Assert.Equal(15f, Energy.Value);
         DateTime end = Singleton<DBController>.Instance.GetParamData(4400).DateTimeValue;
         Assert.InRange((end - DateTime.UtcNow).TotalDays, 13.9, 14.1);
