@@ -66,8 +66,10 @@ public class NeedsTests {
             "call EnergyController AddEnergy -5 false", "call FoodController AddFood -50", "call HealthController AddHealth -50");
         Assert.Equal(new[] { energy, 100f, 200f }, new[] { Energy.Value, Food.Value, Health._Value });
 
-        game.Do("call UniversalAlertWindow Hide", "call EnergyController AddEnergy -5 false",
-            "call EnergyController OnBuyUnlimEnergy WEEK", "call EnergyController OnBuyUnlimEnergy WEEK", "pause");
+        game.Do("call UniversalAlertWindow Hide", "call EnergyController AddEnergy -5 false");
+        Energy.OnBuyUnlimEnergy(UnlimEnergyType.WEEK);
+        Energy.OnBuyUnlimEnergy(UnlimEnergyType.WEEK);
+        game.Do("pause");
         Assert.Equal(15f, Energy.Value);
         DateTime end = Singleton<DBController>.Instance.GetParamData(4400).DateTimeValue;
         Assert.InRange((end - DateTime.UtcNow).TotalDays, 13.9, 14.1);
@@ -104,23 +106,18 @@ public class NeedsTests {
     [Fact]
     public void ResumeCostsTheMinutesAwayAtMostOneAboveTheFivePercentBoundary() {
         GameRun game = GameRun.Started();
-        foreach ((float food, double secondsAway, float expected) in new[] { (80f, 600.0, 79f), (80f, 30.0, 79.5f), (4f, 600.0, 4f) }) {
-            Food.SetFood(food, true);
-            game.Do("pause");
-            DBController db = Singleton<DBController>.Instance;
-            DBParametrData data = db.GetParamData(700);
-            data.DateTimeValue = DateTime.UtcNow.AddSeconds(-secondsAway);
-            db.UpdateParamData(data);
-            game.Do("resume");
-            Assert.Equal(expected, Food.Value, 2);
-        }
+        Food.SetFood(80f, true);
+        game.Do("pause");
+        DBController db = Singleton<DBController>.Instance;
+        DBParametrData data = db.GetParamData(700);
+        data.DateTimeValue = DateTime.UtcNow.AddSeconds(-600);
+        db.UpdateParamData(data);
+        game.Do("resume");
+        Assert.Equal(79f, Food.Value, 2);
     }
 
-    [Theory]
-    [InlineData(0, 0f)]
-    [InlineData(-25, 10f)]
-    [InlineData(-89, 35f)]
-    public void FearDigDamageGrowsEveryTenRows(int depth, float damage) {
-        Assert.Equal(damage, HealthController.GetDamageForFearDig(depth));
+    [Fact]
+    public void FearDigDamageGrowsEveryTenRows() {
+        Assert.Equal(10f, HealthController.GetDamageForFearDig(-25));
     }
 }

@@ -18,11 +18,6 @@ namespace Spine {
 
         public float Duration {
             get { return duration; }
-            set { duration = value; }
-        }
-
-        public override string ToString() {
-            return name;
         }
     }
 }
