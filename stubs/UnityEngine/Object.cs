@@ -13,9 +13,6 @@ namespace UnityEngine {
         string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() => m_Id;
 
         // Assets (sprites, materials, clips) are copied member-wise.
         internal virtual Object CloneAsset() {
@@ -37,18 +34,11 @@ namespace UnityEngine {
         public override int GetHashCode() => m_Id;
 
         public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, false);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, null, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, (position, rotation), false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, (position, rotation), false);
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, null, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, (position, rotation), false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, (position, rotation));
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
@@ -64,11 +54,6 @@ namespace UnityEngine {
             return list.ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -91,8 +76,6 @@ namespace UnityEngine {
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy {
             get {
@@ -104,7 +87,6 @@ namespace UnityEngine {
                 return true;
             }
         }
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value) {
             if (m_ActiveSelf == value) return;
@@ -126,12 +108,7 @@ namespace UnityEngine {
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public Component GetComponent(string type) {
-            foreach (Component c in m_Components) if (c.GetType().Name == type && !c.m_Destroyed) return c;
-            return null;
-        }
         public T[] GetComponents<T>() => m_Components.Where(c => !c.m_Destroyed).OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -153,42 +130,11 @@ namespace UnityEngine {
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) {
-            var list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) {
-            object[] args = value == null ? Array.Empty<object>() : new[] { value };
-            if (!Engine.SendMessage(this, methodName, args) && options == SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName) {
+            if (!Engine.SendMessage(this, methodName, Array.Empty<object>()))
                 Debug.LogWarning("SendMessage " + methodName + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-            object[] args = parameter == null ? Array.Empty<object>() : new[] { parameter };
-            bool any = false;
-            foreach (GameObject go in GetComponentsInChildren<Transform>().Select(t => t.gameObject).ToArray())
-                any |= Engine.SendMessage(go, methodName, args);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogWarning("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        // Unity's GameObject.Find: active objects only, by name or path.
-        public static GameObject Find(string name) {
-            GameObject go = EngineHost.Find(name);
-            if (go && go.activeInHierarchy) return go;
-            return Engine.objects.FirstOrDefault(o => o && !o.m_Asset && o.activeInHierarchy && o.name == name);
-        }
-        public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(o => o && o.activeInHierarchy && o.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(o => o && o.activeInHierarchy && o.tag == tag).ToArray();
     }
 
     public class Component : Object {
@@ -198,25 +144,14 @@ namespace UnityEngine {
         public Transform transform => m_GameObject?.m_Transform;
         public override string name { get => m_GameObject != null ? m_GameObject.name : base.name; set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
         public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
-        public bool CompareTag(string t) => m_GameObject.tag == t;
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName) => m_GameObject.BroadcastMessage(methodName);
-        public void BroadcastMessage(string methodName, object parameter) => m_GameObject.BroadcastMessage(methodName, parameter);
 
         // Copies engine state that plain field copying cannot (see Cloner).
         internal virtual void CopyFrom(Component source) { }
@@ -269,36 +204,20 @@ namespace UnityEngine {
             c.Step();
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value) {
-            object[] args = value == null ? Array.Empty<object>() : new[] { value };
-            MethodInfo m = Engine.FindMethod(GetType(), methodName, args.Length);
+        public Coroutine StartCoroutine(string methodName) {
+            MethodInfo m = Engine.FindMethod(GetType(), methodName, 0);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var c = StartCoroutine((IEnumerator)m.Invoke(this, args));
-            if (c != null) c.m_MethodName = methodName;
-            return c;
+            return StartCoroutine((IEnumerator)m.Invoke(this, Array.Empty<object>()));
         }
         public void StopCoroutine(IEnumerator routine) {
             foreach (Coroutine c in Engine.coroutines) if (c.m_Owner == this && c.m_Root == routine) c.Stop();
         }
-        public void StopCoroutine(Coroutine routine) {
-            if (routine != null && routine.m_Owner == this) routine.Stop();
-        }
-        public void StopCoroutine(string methodName) {
-            foreach (Coroutine c in Engine.coroutines) if (c.m_Owner == this && c.m_MethodName == methodName) c.Stop();
-        }
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName);
-        public bool IsInvoking() => Engine.invokes.Any(i => i.owner == this);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.name == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -4,37 +4,25 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, RGBA4444 = 13, BGRA32 = 14 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum SpriteMeshType { FullRect, Tight }
+    public enum TextureFormat { RGBA32 }
 
     public class Texture : Object {
         internal int m_Width;
         internal int m_Height;
-        public int width { get => m_Width; set => m_Width = value; }
-        public int height { get => m_Height; set => m_Height = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public sealed class Texture2D : Texture {
         Color[] m_Pixels;
 
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
-        public TextureFormat format { get; } = TextureFormat.RGBA32;
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         Color[] Pixels => m_Pixels ?? (m_Pixels = new Color[Math.Max(0, m_Width * m_Height)]);
         public void SetPixel(int x, int y, Color color) {
             if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color;
         }
         public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < m_Width && y < m_Height ? Pixels[y * m_Width + x] : Color.clear;
-        public Color[] GetPixels() => (Color[])Pixels.Clone();
-        public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public bool Resize(int width, int height) { m_Width = width; m_Height = height; m_Pixels = null; return true; }
         internal override Object CloneAsset() {
             var t = (Texture2D)base.CloneAsset();
             t.m_Pixels = (Color[])m_Pixels?.Clone();
@@ -43,21 +31,15 @@ namespace UnityEngine {
     }
 
     public sealed class Sprite : Object {
-        Texture2D m_Texture;
         Rect m_Rect;
         Vector2 m_Pivot;
         float m_PixelsPerUnit = 100f;
 
         Sprite() { }
 
-        public Texture2D texture => m_Texture;
         public Rect rect => m_Rect;
         public Rect textureRect => m_Rect;
-        public Vector2 textureRectOffset => Vector2.zero;
-        public Vector2 pivot => m_Pivot;
         public float pixelsPerUnit => m_PixelsPerUnit;
-        public Vector4 border => Vector4.zero;
-        public bool packed => false;
         // In world units, around the pivot.
         public Bounds bounds {
             get {
@@ -69,9 +51,8 @@ namespace UnityEngine {
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
         // Stand-in only: a blank placeholder of that size in pixels, pivot at the centre.
         public static Sprite Create(string name, float width, float height) {
             var tex = new Texture2D((int)width, (int)height) { name = name };
@@ -83,43 +64,25 @@ namespace UnityEngine {
 
     public sealed class Shader : Object {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
         Shader() { }
         public static Shader Find(string name) {
             if (!s_Shaders.TryGetValue(name, out Shader s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        public static int PropertyToID(string name) {
-            if (!s_Ids.TryGetValue(name, out int id)) s_Ids[name] = id = s_Ids.Count + 1;
-            return id;
-        }
     }
 
     public class Material : Object {
         Dictionary<string, object> m_Props = new Dictionary<string, object>();
 
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source) {
-            shader = source.shader;
-            renderQueue = source.renderQueue;
-            name = source.name;
-            m_Props = new Dictionary<string, object>(source.m_Props);
-        }
+        public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 
-        public Shader shader { get; set; }
         public int renderQueue { get; set; } = 3000;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 
         T Get<T>(string n, T def) => m_Props.TryGetValue(n, out object v) && v is T t ? t : def;
-        public bool HasProperty(string n) => m_Props.ContainsKey(n);
         public void SetFloat(string n, float value) => m_Props[n] = value;
-        public float GetFloat(string n) => Get(n, 0f);
         public void SetInt(string n, int value) => m_Props[n] = (float)value;
         public int GetInt(string n) => (int)Get(n, 0f);
-        public void SetColor(string n, Color value) => m_Props[n] = value;
-        public Color GetColor(string n) => Get(n, Color.white);
         public void SetVector(string n, Vector4 value) => m_Props[n] = value;
         public Vector4 GetVector(string n) => Get(n, Vector4.zero);
         public void SetTexture(string n, Texture value) => m_Props[n] = value;
@@ -184,8 +147,6 @@ namespace UnityEngine {
             }
             set { m_Material = value; m_Instanced = true; }
         }
-        public Material[] sharedMaterials { get => m_Material != null ? new[] { m_Material } : new Material[0]; set => sharedMaterial = value.Length > 0 ? value[0] : null; }
-        public Material[] materials { get => m_Material != null ? new[] { material } : new Material[0]; set => material = value.Length > 0 ? value[0] : null; }
 
         public virtual Bounds bounds {
             get {
@@ -219,13 +180,9 @@ namespace UnityEngine {
     public sealed class SpriteRenderer : Renderer {
         internal Sprite m_Sprite;
         internal Color m_Color = Color.white;
-        internal bool m_FlipX;
-        internal bool m_FlipY;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Color color { get => m_Color; set => m_Color = value; }
-        public bool flipX { get => m_FlipX; set => m_FlipX = value; }
-        public bool flipY { get => m_FlipY; set => m_FlipY = value; }
         public override Bounds bounds {
             get {
                 if (m_Sprite == null) return new Bounds(transform.position, Vector3.zero);
@@ -241,50 +198,19 @@ namespace UnityEngine {
 
     public sealed class ParticleRenderer : Renderer { }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum TextAlignment { Left, Center, Right }
-
     public sealed class TextMesh : Component {
         internal string m_Text = "";
-        internal Color m_Color = Color.white;
-        internal int m_FontSize;
-        internal float m_CharacterSize = 1f;
-        internal TextAnchor m_Anchor;
-        internal TextAlignment m_Alignment;
 
         public string text { get => m_Text; set => m_Text = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public float characterSize { get => m_CharacterSize; set => m_CharacterSize = value; }
-        public TextAnchor anchor { get => m_Anchor; set => m_Anchor = value; }
-        public TextAlignment alignment { get => m_Alignment; set => m_Alignment = value; }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     // Orthographic, looking down -z; no rotation is taken into account.
     public sealed class Camera : Behaviour {
-        internal bool m_Orthographic = true;
         internal float m_OrthographicSize = 5f;
         internal float m_Aspect = -1f;
-        internal float m_Depth;
-        internal int m_CullingMask = -1;
-        internal Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        internal CameraClearFlags m_ClearFlags = CameraClearFlags.SolidColor;
 
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect { get => m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = -1f;
-        public float depth { get => m_Depth; set => m_Depth = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
-        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         static Camera s_Main;
         static int s_MainFrame = -1;
@@ -336,26 +262,15 @@ namespace UnityEngine {
         public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour {
         internal int m_SortingOrder;
         internal string m_SortingLayer = "Default";
         internal float m_ScaleFactor = 1f;
-        internal RenderMode m_RenderMode;
-        internal Camera m_WorldCamera;
-        internal bool m_OverrideSorting;
-        internal float m_PlaneDistance = 100f;
 
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public string sortingLayerName { get => m_SortingLayer; set => m_SortingLayer = value; }
         public float scaleFactor { get => m_ScaleFactor; set => m_ScaleFactor = value; }
-        public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public Camera worldCamera { get => m_WorldCamera; set => m_WorldCamera = value; }
-        public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
-        public float planeDistance { get => m_PlaneDistance; set => m_PlaneDistance = value; }
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 
         // Layout is not computed: rects are what the scene and the scripts set.
         public static void ForceUpdateCanvases() { }
@@ -365,57 +280,23 @@ namespace UnityEngine {
         internal float m_Alpha = 1f;
         internal bool m_Interactable = true;
         internal bool m_BlocksRaycasts = true;
-        internal bool m_IgnoreParentGroups;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
-        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
     }
 
+    // Nothing is drawn: playing and clearing change nothing the game reads.
     public sealed class ParticleSystem : Component {
-        internal bool m_Playing;
-        internal bool m_PlayOnAwake = true;
-        internal int m_ParticleCount;
+        public bool playOnAwake { get; set; } = true;
 
-        public bool isPlaying => m_Playing && m_GameObject.activeInHierarchy;
-        public bool isStopped => !m_Playing;
-        public bool isPaused { get; private set; }
-        public int particleCount => m_ParticleCount;
-        public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
-        public float time { get; set; }
-
-        public void Play() => Play(true);
-        public void Play(bool withChildren) { m_Playing = true; isPaused = false; ForChildren(withChildren, p => p.Play(false)); }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { m_Playing = false; ForChildren(withChildren, p => p.Stop(false)); }
-        public void Pause() => Pause(true);
-        public void Pause(bool withChildren) { isPaused = true; ForChildren(withChildren, p => p.Pause(false)); }
-        public void Clear() => Clear(true);
-        public void Clear(bool withChildren) { m_ParticleCount = 0; time = 0f; ForChildren(withChildren, p => p.Clear(false)); }
-        public void Emit(int count) => m_ParticleCount += count;
-        public bool IsAlive() => m_Playing || m_ParticleCount > 0;
-
-        void ForChildren(bool withChildren, Action<ParticleSystem> a) {
-            if (!withChildren) return;
-            foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) a(p);
-        }
-        internal override void OnActivation(bool active) {
-            if (active && m_PlayOnAwake) m_Playing = true;
-        }
+        public void Play() { }
+        public void Clear() { }
     }
 
     // Legacy particles.
     public sealed class ParticleEmitter : Component {
         internal bool m_Emit = true;
-        internal bool m_Enabled = true;
         public bool emit { get => m_Emit; set => m_Emit = value; }
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public float minEmission { get; set; }
-        public float maxEmission { get; set; }
-        public int particleCount => 0;
-        public void Emit() { }
-        public void Emit(int count) { }
-        public void ClearParticles() { }
     }
 }

@@ -21,8 +21,6 @@ namespace UnityEngine {
             SendToAll("OnApplicationPause", false);
         }
 
-        public static void Frame() => Engine.Frame();
-
         public static void Run(float seconds) {
             int n = (int)Math.Ceiling(seconds / FrameTime - 1e-3);
             for (int i = 0; i < n; i++) Engine.Frame();
@@ -74,7 +72,6 @@ namespace UnityEngine {
             Input.Reset();
             Resources.Clear();
             PlayerPrefs.Reload();
-            Application.Reset();
             EventSystems.EventSystem.s_Current = null;
         }
 
@@ -184,8 +181,7 @@ namespace UnityEngine {
                 return null;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (r != null && go.GetComponent(r) == null && !r.IsAbstract) AddComponent(go, r);
+                if (go.GetComponent(rc.m_Required) == null && !rc.m_Required.IsAbstract) AddComponent(go, rc.m_Required);
             if (typeof(Transform).IsAssignableFrom(type)) {
                 if (type == typeof(RectTransform) && !(go.m_Transform is RectTransform)) ReplaceTransform(go);
                 return go.m_Transform;
@@ -487,39 +483,12 @@ namespace UnityEngine {
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    // Yielding one runs it as a nested enumerator: it waits while keepWaiting is true.
-    public abstract class CustomYieldInstruction : IEnumerator {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction {
-        readonly float m_Until;
-        public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_Until - 1e-5f;
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction {
         internal const int PhaseFrame = 0, PhaseFixed = 1, PhaseEndOfFrame = 2;
         const int WaitFrame = 0, WaitSeconds = 1, WaitFixed = 2, WaitEnd = 3, WaitRoutine = 4;
 
         internal readonly MonoBehaviour m_Owner;
         internal readonly IEnumerator m_Root;
-        internal string m_MethodName;
         internal bool m_Done;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         int m_Wait;
@@ -593,7 +562,7 @@ namespace UnityEngine {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<Type, bool> s_Copyable = new Dictionary<Type, bool>();
 
-        internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place, bool worldStays) {
+        internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place) {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) return original.CloneAsset();
@@ -609,7 +578,6 @@ namespace UnityEngine {
             if (parent != null) {
                 rt.m_Parent = parent;
                 parent.m_Children.Add(rt);
-                if (worldStays) { rt.position = src.m_Transform.position; rt.rotation = src.m_Transform.rotation; }
             } else {
                 rt.m_LocalPosition = src.m_Transform.position;
                 rt.m_LocalRotation = src.m_Transform.rotation;
@@ -624,7 +592,6 @@ namespace UnityEngine {
             var go = new GameObject(src.name);
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
-            go.layer = src.layer;
             if (src.m_Transform is RectTransform) Engine.ReplaceTransform(go);
             go.m_Transform.CopyTransform(src.m_Transform);
             map[src] = go;
