@@ -103,33 +103,27 @@ namespace UnityEngine {
         public AnimationClip clip { get => m_Clip; set => m_Clip = value; }
         public bool isPlaying => m_States.Any(s => s.m_Enabled);
 
-        // Unknown names get a state with a default clip of 1 s, so a scene need not list every clip.
-        public AnimationState this[string name] => State(name);
-
-        AnimationState State(string name) {
-            AnimationState s = m_States.FirstOrDefault(x => x.m_Name == name);
-            if (s == null) {
-                AnimationClip c = m_Clip != null && m_Clip.name == name ? m_Clip : new AnimationClip(name, 1f);
-                s = new AnimationState { m_Clip = c, m_Name = name };
-                m_States.Add(s);
-            }
-            return s;
-        }
+        // The state of a clip the scene added; null for an unknown name, as in the engine.
+        public AnimationState this[string name] => m_States.FirstOrDefault(x => x.m_Name == name);
 
         public void AddClip(AnimationClip clip, string newName) {
-            AnimationState s = m_States.FirstOrDefault(x => x.m_Name == newName);
+            AnimationState s = this[newName];
             if (s == null) m_States.Add(new AnimationState { m_Clip = clip, m_Name = newName });
             else s.m_Clip = clip;
         }
 
         public bool Play() {
             if (m_Clip == null) return false;
-            AnimationState s = m_States.FirstOrDefault(x => x.m_Clip == m_Clip) ?? State(m_Clip.name);
-            return Play(s.m_Name);
+            AnimationState s = m_States.FirstOrDefault(x => x.m_Clip == m_Clip);
+            return Play(s != null ? s.m_Name : m_Clip.name);
         }
         public bool Play(string animation) {
             if (!m_GameObject.activeInHierarchy) return false;
-            AnimationState s = State(animation);
+            AnimationState s = this[animation];
+            if (s == null) {
+                Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!");
+                return false;
+            }
             foreach (AnimationState o in m_States)
                 if (o != s && o.m_Enabled) { o.m_Enabled = false; o.m_Time = 0f; o.m_Version++; }
             if (!s.m_Enabled) s.m_Fresh = true;
@@ -206,10 +200,7 @@ namespace UnityEngine {
 
         // Stand-in only: a transition of the controller. A null trigger leaves at the end of from's clip
         // (exit time); a null from is the entry, taken when no state plays.
-        public void AddTransition(string from, string to, string trigger = null) {
-            Get(to);
-            m_Transitions.Add((from, to, trigger));
-        }
+        public void AddTransition(string from, string to, string trigger = null) => m_Transitions.Add((from, to, trigger));
 
         // Takes the transition out of the state that plays (or is about to) for a set trigger; a
         // trigger is used up by its transition.
@@ -221,14 +212,13 @@ namespace UnityEngine {
             Play(t.to, -1, 0f);
         }
 
-        AnimationClip Get(string name) {
-            if (!m_States.TryGetValue(name, out AnimationClip c)) m_States[name] = c = new AnimationClip(name, 1f);
-            return c;
-        }
-
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        // An unknown state plays nothing, as in the engine.
         public void Play(string stateName, int layer, float normalizedTime) {
-            Get(stateName);
+            if (!m_States.ContainsKey(stateName)) {
+                Debug.LogWarning("Animator.GotoState: State could not be found: " + stateName + " on " + name);
+                return;
+            }
             if (float.IsNegativeInfinity(normalizedTime) && m_Pending == null && m_Playing && m_Current == stateName) return;
             m_Pending = stateName;
             m_PendingTime = normalizedTime;
