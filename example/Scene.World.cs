@@ -219,6 +219,7 @@ public static partial class Scene {
         kennelTrigger.objects = new[] { buttons };
 
         respawnButton = Sticker(go, "RespawnButton", 1.2f, Clip("RespButtonBlink", 1f));
+        respawnButton.gameObject.AddComponent<Button>().onClick.AddListener(deathController.InstantRessurect);
         respawnCostText = Sub(respawnButton.gameObject, "Cost", typeof(Text)).GetComponent<Text>();
         respawnTimer = Sticker(go, "RespawnTimer", 2f);
         respawnTimeText = Sub(respawnTimer.gameObject, "Time", typeof(Text)).GetComponent<Text>();

@@ -53,7 +53,11 @@ public class DogBehaviour : MonoBehaviour {
     private void Start() {
         bool asleep = Singleton<SleepController>.Instance != null && Singleton<SleepController>.Instance.IsSleeping;
         bool dead = Singleton<DeathContoller>.Instance != null && !Singleton<DeathContoller>.Instance.IsAlive;
-        if (!asleep && !dead) {
+        if (dead) {
+            // A dog dead before the restart lies hidden in the kennel, as FinishDie leaves it.
+            this.dogAnimator.ShowAnimation(DogAnimations.Death, false);
+            Singleton<PlayerController>.Instance.Hide();
+        } else if (!asleep) {
             this.dogAnimator.ShowIdle(this.dogAnimator.FlippedNow());
         }
     }

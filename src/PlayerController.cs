@@ -45,14 +45,15 @@ public class PlayerController : Singleton<PlayerController> {
     public void Spawn() {
         transform.position = this.spawnPoint.position;
         this.body.SetActive(true);
+        DogBehaviour.instance.dogAnimator.ShowIdle(DogBehaviour.instance.dogAnimator.FlippedNow());
     }
 
     /// <summary>
-    /// Puts the dog in the kennel, hidden (also after a restart); Spawn shows it again on revival.
+    /// Puts the dog in the kennel; FinishDie hides it, or DogBehaviour.Start after a restart, once the
+    /// body's skeletons have woken. Spawn shows it again on revival.
     /// </summary>
     public void Die() {
         transform.position = this.spawnPoint.position;
-        this.body.SetActive(false);
     }
 
     // The dog sells its bag when it comes to the sell place.

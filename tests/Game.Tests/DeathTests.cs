@@ -5,6 +5,7 @@ using Xunit;
 
 public class DeathTests {
     private static DeathContoller Death => Singleton<DeathContoller>.Instance;
+    private static DogAnimator Anim => DogBehaviour.instance.dogAnimator;
     private static bool BodyShown => Singleton<PlayerController>.Instance.body.activeSelf;
 
     private static void Set(string field, object value) {
@@ -89,5 +90,21 @@ public class DeathTests {
         Assert.True(Death.IsAlive);
         Assert.True(BodyShown);
         Assert.Contains("Canvas/StatsLog/Health: 200", screen);
+    }
+
+    [Fact]
+    public void ADogDeadBeforeARestartIsRevivedWholeByTheButtonAndByTheCountdownEnd() {
+        GameRun game = GameRun.Started();
+        foreach (string revival in new[] { "call World/Kennel/RespawnButton OnPointerClick", "resume" }) {
+            game.Do("call HealthController AddHealth -1000", "wait 4", "pause");
+            game = game.Restart();
+            game.Do("wait 1");
+            Assert.Equal(("Death", false), (Anim.GetCurrentAnimation(), BodyShown));
+            Set("ResTime", DateTime.UtcNow.AddSeconds(1.4));
+            string screen = game.Do(revival, "wait 1.2", "show");
+            Assert.True(Death.IsAlive);
+            Assert.Contains("Canvas/StatsLog/Health: 200", screen);
+            Assert.Equal(("Idle", "Thor_png/lEar"), (Anim.GetCurrentAnimation(), Anim.baseAnimations.skeleton.FindSlot("Thor_png/lEar").attachment?.Name));
+        }
     }
 }
