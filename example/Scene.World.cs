@@ -172,8 +172,9 @@ public static partial class Scene {
             foreach (string slot in new[] { "Thor_png/lEar", "Thor_png/rEar", "Thor_png/Paw" }) {
                 skeleton.AddSlot(slot, slot);
             }
-            skeleton.AddSlot("hat", "cap");
-            skeleton.AddSlot("eyes", "glasses");
+            // The setup pose wears nothing: DogAnimator puts on what the dog wears.
+            skeleton.AddSlot("hat", null, "cap");
+            skeleton.AddSlot("eyes", null, "glasses");
         }
         dogAnimator.slot = new[] { "Thor_png/lEar", "Thor_png/rEar" };
         dogAnimator.attach = new[] { "Thor_png/lEar", "Thor_png/rEar" };

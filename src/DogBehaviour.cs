@@ -51,6 +51,11 @@ public class DogBehaviour : MonoBehaviour {
     }
 
     private void Start() {
+        // The animator wires its skeletons in its own Start, after this one: the dog starts then.
+        this.dogAnimator.OnStart += this.StartAnimation;
+    }
+
+    private void StartAnimation() {
         bool asleep = Singleton<SleepController>.Instance != null && Singleton<SleepController>.Instance.IsSleeping;
         bool dead = Singleton<DeathContoller>.Instance != null && !Singleton<DeathContoller>.Instance.IsAlive;
         if (dead) {

@@ -31,6 +31,14 @@ public class DogAnimationTests {
     }
 
     [Fact]
+    public void TheFirstIdleAfterTheStartSwitchesToTheSmellIdleWhenABoxComesNear() {
+        GameRun game = GameRun.Started();
+        Assert.Equal("Idle", Anim.GetCurrentAnimation());
+        game.Do("move World/Boxes/Box 6 -1.5", "wait 2.5");
+        Assert.Equal("IdleSmell", Anim.GetCurrentAnimation());
+    }
+
+    [Fact]
     public void SkeletonsFollowAnimationsEndCallbackFiresJetpackPlaysOnFacingSideAndWearsSetSlots() {
         GameRun game = GameRun.Started();
         foreach (var (anim, skeleton) in new[] { (DogAnimations.EatIdle, "Eat"), (DogAnimations.FearIdle, "Fear"), (DogAnimations.Dig, "Base") }) {
@@ -51,6 +59,7 @@ public class DogAnimationTests {
 
         WearController wears = Singleton<WearController>.Instance;
         string cap = wears.wears[0].guid;
+        Assert.Null(Anim.baseAnimations.skeleton.FindSlot("hat").attachment);
         wears.PutOn(cap);
         Assert.Equal(WearState.NotOwned, wears.GetState(cap));
         wears.Buy(cap);

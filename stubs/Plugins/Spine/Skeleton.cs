@@ -47,13 +47,13 @@ namespace Spine {
         }
 
         /// <summary>
-        /// Slots mirror the data's (same indices); a new slot starts with the first attachment the
-        /// data declares for it (the setup pose).
+        /// Slots mirror the data's (same indices); a new slot starts with the attachment of the setup
+        /// pose.
         /// </summary>
         void Sync() {
             for (int i = slots.Count; i < data.slots.Count; i++) {
                 var s = data.slots[i];
-                slots.Add(new Slot(s.name, s.attachments.Count > 0 ? s.attachments[0] : null));
+                slots.Add(new Slot(s.name, s.attachments.Find(a => a.Name == s.attachmentName)));
             }
         }
     }

@@ -85,8 +85,9 @@ namespace Spine.Unity {
         }
 
         /// <summary>
-        /// Declares a slot and its attachments; the first one is shown in the setup pose. Every skin
-        /// holds them. Skeletons built before keep their slots until Initialize(true).
+        /// Declares a slot and its attachments; the first one is shown in the setup pose (a null first
+        /// leaves the slot empty). Every skin holds them. Skeletons built before keep their slots until
+        /// Initialize(true).
         /// </summary>
         public void AddSlot(string slot, params string[] attachments) {
             data.AddSlot(slot, attachments);

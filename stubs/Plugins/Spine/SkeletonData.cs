@@ -13,6 +13,8 @@ namespace Spine {
         [Serializable]
         internal class SlotData {
             public string name;
+            // The attachment the setup pose shows; null leaves the slot empty.
+            public string attachmentName;
             public List<Attachment> attachments = new List<Attachment>();
         }
 
@@ -59,11 +61,12 @@ namespace Spine {
         internal int AddSlot(string name, params string[] attachmentNames) {
             int index = FindSlotIndex(name);
             if (index < 0) {
-                slots.Add(new SlotData { name = name });
+                slots.Add(new SlotData { name = name, attachmentName = attachmentNames.Length > 0 ? attachmentNames[0] : null });
                 index = slots.Count - 1;
             }
             foreach (var a in attachmentNames)
-                FindAttachment(index, a);
+                if (a != null)
+                    FindAttachment(index, a);
             return index;
         }
 
