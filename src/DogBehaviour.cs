@@ -51,9 +51,18 @@ public class DogBehaviour : MonoBehaviour {
     }
 
     private void Start() {
+        // The animator wires its skeletons in its own Start, after this one: the dog starts then.
+        this.dogAnimator.OnStart += this.StartAnimation;
+    }
+
+    private void StartAnimation() {
         bool asleep = Singleton<SleepController>.Instance != null && Singleton<SleepController>.Instance.IsSleeping;
         bool dead = Singleton<DeathContoller>.Instance != null && !Singleton<DeathContoller>.Instance.IsAlive;
-        if (!asleep && !dead) {
+        if (dead) {
+            // A dog dead before the restart lies hidden in the kennel, as FinishDie leaves it.
+            this.dogAnimator.ShowAnimation(DogAnimations.Death, false);
+            Singleton<PlayerController>.Instance.Hide();
+        } else if (!asleep) {
             this.dogAnimator.ShowIdle(this.dogAnimator.FlippedNow());
         }
     }
