@@ -193,6 +193,7 @@ public static partial class Scene {
             row.customUnlimEnergy = row.gameObject.AddComponent<UnlimEnergyBehaviour>();
             row.customUnlimEnergy.type = type;
             row.customUnlimEnergy.storeID = "unlim_energy_" + type.ToString().ToLowerInvariant();
+            row.elementButtonOpened.onClick.AddListener(row.customUnlimEnergy.Buy);
             // The row's own item: the store product that the row sells and shows the price of.
             SimpleItem item = EngineHost.Asset(new GameObject(row.name + "Item")).AddComponent<SimpleItem>();
             item.Name = "Items." + row.name;
@@ -405,6 +406,8 @@ public static partial class Scene {
         donatGold.targetTransform = Rt(coreGoldText.gameObject);
         donatGold.targetCam = popupCanvas;
         donatGold.cam = mainCamera;
+        // The HUD's energy stat opens the shop's unlimited energy rows.
+        coreBars["Energy"].gameObject.AddComponent<Button>().onClick.AddListener(donatPopup.ShowAsEnergy);
         foreach (DonatWindowElement row in shopRows) {
             row.item = itemPrefabs[row.name];
             row.lbl_name.text = row.item.Name;

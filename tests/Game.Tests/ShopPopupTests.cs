@@ -27,6 +27,25 @@ public class ShopPopupTests {
     }
 
     [Fact]
+    public void EnergyStatOpensTheEnergyRowsWhoseButtonsBuyUnpaidAndNothingStaysOpen() {
+        GameRun game = GameRun.Started();
+        string shop = game.Do("call Canvas/TopPanel/EnergyBar OnPointerClick", "wait 1", "show");
+        Assert.Contains(Popup + "/Title: UI.Donat.TitleEnergy", shop);
+        Assert.Contains(Popup + "/EnergyContent/UnlimEnergyMONTH/Price: 0.99 $", shop);
+
+        string buy = game.Do("call " + Popup + "/EnergyContent/UnlimEnergyMONTH/Buy OnPointerClick", "show " + Popup + "/ScreenBlocker");
+        Assert.Contains("ScreenBlocker active True", buy);
+        Assert.True(BillingController.PurchaseNow);
+        Assert.Contains("ScreenBlocker active False", game.Do("wait 0.1", "show " + Popup + "/ScreenBlocker"));
+        EnergyController energy = Singleton<EnergyController>.Instance;
+        energy.AddEnergy(-5, false);
+        Assert.InRange(energy.Value, 9f, 10.1f);
+
+        Assert.Contains("DonatPopup active False", game.Do("call DonatPopup Hide", "wait 1.5", "show " + Popup));
+        Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
+    }
+
+    [Fact]
     public void PaidAnswersGiveCrystalsUnlimitedEnergyAndTheOffer() {
         GameRun game = GameRun.Started();
         DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
