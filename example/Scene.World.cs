@@ -319,8 +319,8 @@ public static partial class Scene {
         trigger.controller = dailyBonus;
         trigger.animator = animator;
         trigger.triggerName = "Open";
-        // The chest's button opens the daily bonus window, where the reward can be taken instead.
-        Sub(go, "WindowButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => dailyBonusWindow.Show());
+        // While the bonus can be taken, the chest's button opens the daily bonus window, where it can be taken instead.
+        Sub(go, "WindowButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => { if (dailyBonus.CanGetBonus()) { dailyBonusWindow.Show(); } });
     }
 
     private static void BuildSpawners() {

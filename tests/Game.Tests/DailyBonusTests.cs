@@ -7,8 +7,10 @@ public class DailyBonusTests {
     [Fact]
     public void ChestThrowsTheGoldOnceADayAndANewChestComesTheNextDay() {
         GameRun game = GameRun.Started();
-        string screen = game.Do("move DailyBonus 6 1", "wait 6", "show", "pause");
+        // The chest's button, pressed while the opened chest fades, opens no second reward.
+        string screen = game.Do("move DailyBonus 6 1", "wait 2.5", "call World/DailyBonus/WindowButton OnPointerClick", "wait 3.5", "show", "pause");
         Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
+        Assert.DoesNotContain("Item1Count", screen);
 
         game = game.Restart();
         Assert.Contains("no object DailyBonus", game.Do("wait 1", "show DailyBonus"));
