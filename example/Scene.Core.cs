@@ -488,6 +488,10 @@ public static partial class Scene {
         tnt.IsUseableItem = true;
         tnt.useableItem = itemPrefabs["TNT"];
         tnt.SpriteRenderer.sprite = tnt.useableItem.icon;
+        // Plain finds left of the bone, along rows -1 and -2: with it the first nine fill the bag, the last finds it full.
+        for (int i = 0; i < 10; i++) {
+            CorePlace(items.prefabs[2 + i % 2], itemsInField, i < 6 ? 5 - i : i - 6, i < 6 ? -1f : -2f);
+        }
     }
 
     private static WearBehaviour CoreWear(GameObject parent, string name, string slot) {

@@ -265,10 +265,12 @@ public static partial class Scene {
 
         portal.partsPrefabs = new List<ItemBehaviour>();
         portal.PartsOnGround = new GameObject[5];
+        Collection parts = Make<Collection>(go, "PortalParts");
         for (int i = 0; i < portal.PartsOnGround.Length; i++) {
             portal.PartsOnGround[i] = Pic(go, "Part" + i, -1f + 0.5f * i, 0.5f).gameObject;
             PortalPartItem item = CoreWorldItem<PortalPartItem>("PortalPart" + i, 0);
             item.isPortalItem = true;
+            item.AchievmentGroup = parts;
             portal.partsPrefabs.Add(item);
         }
 

@@ -7,6 +7,11 @@ public class ItemsTests {
     // The first dig opens the dig pages, which stop time until they are closed.
     private static readonly string[] DigBone = { "touch 6 1", "wait 2", "touch 6 0", "wait 0.5", "call FrameTutorialWindow Hide", "wait 3", "touch 6 -1", "wait 2" };
 
+    // Digs the block at (x, y) beside or below the dog, then walks into it.
+    private static string[] Cell(int x, int y) {
+        return new[] { $"touch {x} {y}", "wait 2", $"touch {x} {y}", "wait 2" };
+    }
+
     private static ItemBehaviour Item(string name) {
         return Singleton<ItemsController>.Instance.Items.Concat(Singleton<ItemsController>.Instance.crystalsItems)
             .FirstOrDefault(i => i != null && i.name.StartsWith(name));
@@ -62,5 +67,33 @@ public class ItemsTests {
         Assert.Equal(new Vector2(7, -2), (Vector2)can.transform.position);
         Assert.Equal(ItemBehaviour.ItemState.Underground, Item("GoldItem").state);
         Assert.Single(Singleton<ItemsController>.Instance.Items, i => i.name.StartsWith("Bone"));
+    }
+
+    [Fact]
+    public void FindsBuriedBesideTheBoneFillTheBagWithinANewGamesEnergyAndTheNextOneFindsItFull() {
+        GameRun game = new GameRun();
+        game.Do(GameRun.PastStartComics);
+        game.Do(DigBone);
+        // Left along row -1 to x = 0, down, then right along row -2.
+        game.Do(new[] { (5, -1), (4, -1), (3, -1), (2, -1), (1, -1), (0, -1), (0, -2), (1, -2), (2, -2) }.SelectMany(c => Cell(c.Item1, c.Item2)).ToArray());
+        BagController bag = Singleton<BagController>.Instance;
+        Assert.True(bag.IsFull());
+        Assert.False(EngineHost.Find("Canvas/Stats/Bag").activeSelf);
+
+        game.Do("touch 3 -2", "wait 2", "touch 3 -2", "wait 0.5");
+        ItemBehaviour left = Singleton<ItemsController>.Instance.Items.Single(i => i != null && (Vector2)i.transform.position == new Vector2(3, -2));
+        Assert.Equal(ItemBehaviour.ItemState.Free, left.state);
+        Assert.True(EngineHost.Find("Canvas/Stats/Bag").activeSelf);
+        Assert.Equal(10, bag.Items.Count);
+        Assert.True(Singleton<EnergyController>.Instance.Value > 0f);
+    }
+
+    [Fact]
+    public void ADugPortalPartGetsThePortalHighlight() {
+        GameRun game = new GameRun();
+        game.Do(GameRun.PastStartComics);
+        game.Do("move Dog 38 1", "touch 38 0", "wait 1.5", "call FrameTutorialWindow Hide", "wait 2", "touch 38 -1", "wait 1");
+        Assert.True(Item("PortalPart0").haveBg);
+        Assert.Contains(EngineHost.AllObjects, o => o.name == "SpecialTeleport(Clone)");
     }
 }
