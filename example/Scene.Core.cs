@@ -465,6 +465,7 @@ public static partial class Scene {
         foreach (string name in new[] { "Bone", "Skull", "Ammonite", "Tooth" }) {
             ItemBehaviour found = CoreWorldItem<ItemBehaviour>(name, price += 10);
             found.AchievmentGroup = fossils;
+            Trigger(Child(found.gameObject, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), 0.8f, 0.8f).GetComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.COLLECTIONS;
             itemsController.items.Add(found);
         }
         foreach (string name in new[] { "Can", "Bottle", "Boot", "Coin" }) {

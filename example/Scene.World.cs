@@ -289,9 +289,6 @@ public static partial class Scene {
         progress.action = new UnityEngine.Events.UnityEvent();
         progress.action.AddListener(portal.OnTrigger);
         portalTrigger.progressBar = progress;
-        // On the way to the portal, clear of its trigger: a trigger tells any collider's entry.
-        Surface(At(world, "PortalTutorial", new Vector2(PortalX - 5f, 1f), typeof(FrameTutorialTrigger)), 2f)
-            .GetComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.PORTAL;
 
         AudioSourceDistanceBeacon hum = go.GetComponent<AudioSourceDistanceBeacon>();
         hum.source = go.GetComponent<AudioSource>();

@@ -67,6 +67,16 @@ public class FrameTutorialTests {
         Assert.False(WindowOpen());
     }
 
+    [Fact]
+    public void MeetingACollectionItemShowsTheCollectionsPageOnce() {
+        GameRun game = GameRun.Started();
+        Assert.Empty(Pages(game.Do("touch 6 0", "wait 2", "show")));
+        Assert.Equal(new[] { "COLLECTIONS" }, Pages(game.Do("touch 6 -1", "wait 1", "show")));
+        Assert.False(Singleton<FrameTutorialController>.Instance.CanShowTutorial(FrameTutorialTypes.COLLECTIONS));
+        game.Do(Next, "wait 1", "move Dog 12 -4", "wait 0.5");
+        Assert.False(WindowOpen());
+    }
+
     [Theory]
     [InlineData("ShowFullTutorial", 14, "MOVE", "DIG", "call PausePanel ShowPause true")]
     [InlineData("ShowDigTutorial", 4, "DIG", "PORTAL", "wait 0")]

@@ -4,8 +4,10 @@ using Xunit;
 
 public class ItemsTests {
     // From the surface at x = 6: digs down to the bone buried at (6, -1) and falls onto it.
-    // The first dig opens the dig pages, which stop time until they are closed.
-    private static readonly string[] DigBone = { "touch 6 1", "wait 2", "touch 6 0", "wait 0.5", "call FrameTutorialWindow Hide", "wait 3", "touch 6 -1", "wait 2" };
+    // The first dig opens the dig pages and the bone the collections page, which stop time until they are closed.
+    private static readonly string[] DigBone = {
+        "touch 6 1", "wait 2", "touch 6 0", "wait 0.5", "call FrameTutorialWindow Hide", "wait 3", "touch 6 -1", "wait 1", "call FrameTutorialWindow Hide", "wait 2"
+    };
 
     // Digs the block at (x, y) beside or below the dog, then walks into it.
     private static string[] Cell(int x, int y) {

@@ -5,9 +5,9 @@ using Xunit;
 
 public class MapTests {
     private static readonly string[] Start = { "wait 3", "call FrameTutorialWindow Hide", "wait 1" };
-    // From the surface at x = 6: the surface blocks 6, 5 and 7, then 6 two rows down.
+    // From the surface at x = 6: the surface blocks 6, 5 and 7, then 6 two rows down; the bone at (6, -1) opens the collections page.
     private static readonly string[] DigRowAndTwoDown = {
-        "touch 6 0", "wait 2", "touch 5 0", "wait 2", "touch 7 0", "wait 2", "touch 6 -1", "wait 2", "touch 6 -2", "wait 2"
+        "touch 6 0", "wait 2", "touch 5 0", "wait 2", "touch 7 0", "wait 2", "touch 6 -1", "wait 1", "call FrameTutorialWindow Hide", "wait 1", "touch 6 -2", "wait 2"
     };
 
     private static BlockController Block(int x, int row) {
@@ -57,10 +57,14 @@ public class MapTests {
     public void RoundStoneOverADugBlockShakesThenBreaksItsOwnBlockAndBothKindsAreSaved() {
         GameRun game = new GameRun();
         game.Do(Start);
-        game.Do("touch 6 0", "wait 2", "touch 6 -1", "wait 2", "touch 6 -2", "wait 2", "touch 6 -3", "wait 2");
+        game.Do("touch 6 0", "wait 2", "touch 6 -1", "wait 1", "call FrameTutorialWindow Hide", "wait 1", "touch 6 -2", "wait 2", "touch 6 -3", "wait 2");
         DropStoneBehaviour stone = Object.FindObjectsOfType<DropStoneBehaviour>().Single();
         Assert.Equal(new Vector3(5f, -2f, 0f), stone.transform.position);
         Assert.True(((TopBlockController)Block(6, 0)).colliders[0].enabled);
+        // The pause below saves nothing while an autosave runs: the one at 10 s is waited out first.
+        while (Time.time < 10f || Singleton<DBController>.Instance.autoSavingNow) {
+            game.Do("wait 0.1");
+        }
         System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         game.Do("touch 5 -3", "wait 1.5");
         Assert.IsType<EmptyBlockController>(Block(5, 3));

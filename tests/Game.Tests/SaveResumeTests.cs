@@ -18,7 +18,7 @@ public class SaveResumeTests {
         GameRun game = new GameRun();
         game.Do(CloseTutorial);
         game.Do("call Controllers/MoneyController Buy 120", "call Controllers/CrystalController AddCrystals 7",
-            "call Controllers/MoneyController Buy 99999", "touch 6 0", "wait 3", "touch 6 -1", "wait 3", save);
+            "call Controllers/MoneyController Buy 99999", "touch 6 0", "wait 3", "touch 6 -1", "wait 1", "call FrameTutorialWindow Hide", "wait 2", save);
         game = game.Restart();
         string screen = game.Do("wait 1", "show");
 
