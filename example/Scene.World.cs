@@ -39,13 +39,13 @@ public static partial class Scene {
     private static BoxBehaviour[] boxPrefabs;
 
     private static void BuildWorld() {
-        mainCamera = At(world, "Main Camera", new Vector2(KennelX, -1f), typeof(Camera)).GetComponent<Camera>();
-        mainCamera.tag = "MainCamera";
-        mainCamera.transform.position += new Vector3(0f, 0f, -10f);
-        mainCamera.orthographicSize = 5f;
-
         BuildMap();
         BuildDog();
+        // The camera follows the dog, held under it: the dog faces by flipping its skeleton, not its transform.
+        mainCamera = Sub(dog.gameObject, "Main Camera", typeof(Camera)).GetComponent<Camera>();
+        mainCamera.tag = "MainCamera";
+        mainCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+        mainCamera.orthographicSize = 5f;
         BuildKennel();
         BuildPortal();
         BuildDailyBonus();

@@ -5,12 +5,15 @@ using Xunit;
 public class EnemiesTests {
     private static EnemiesController Enemies => Singleton<EnemiesController>.Instance;
     private static EnemyBehaviour Enemy(string name) => (EnemyBehaviour)Enemies.Enemies.First(e => e.name.StartsWith(name + "("));
+    // The camera follows the dog: the first enemy in view opens the enemies page, closed here while time stands still.
+    private static string[] InView(params string[] lines) => lines.Concat(new[] { "wait 0.1", "call FrameTutorialWindow Hide", "wait 0.5" }).ToArray();
 
     [Fact]
     public void SlugWakesFollowsBitesIsSavedAwakeAndOnceKilledStaysGone() {
         GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
-        game.Do("move Dog 20 -10", "wait 0.5");
+        game.Do(InView("move Dog 20 -10"));
+        game.Do("wait 0.5");
         Assert.Equal(EnemyState.WakingUp, slug.state);
         game.Do("call World/Enemies/Slug WakeUp", "wait 5.5");
         Assert.Equal(EnemyState.GoOut, slug.state);
@@ -39,7 +42,8 @@ public class EnemiesTests {
     public void DogDeathSendsAwakeEnemiesBackToSleepAndTheyDoNotWakeWhileItIsDead() {
         GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
-        game.Do("move Dog 20 -10", "wait 3");
+        game.Do(InView("move Dog 20 -10"));
+        game.Do("wait 3");
         Assert.Equal(EnemyState.Follow, slug.state);
         game.Do("call HealthController AddHealth -1000", "wait 2", "call World/Enemies/Slug WakeUp", "wait 1");
         Assert.Equal(EnemyState.Sleep, slug.state);
@@ -52,7 +56,8 @@ public class EnemiesTests {
     public void AwakeEnemyTurnsAggressiveAwayFromATorchAndKeepsPassiveAndStillNearOne(float x, float y, string head, bool moved) {
         GameRun game = GameRun.Started();
         EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
-        game.Do($"move World/Enemies/Slug {x} {y}", $"move Dog {x} {y + 2}", "wait 2.7");
+        game.Do(InView($"move World/Enemies/Slug {x} {y}", $"move Dog {x} {y + 2}"));
+        game.Do("wait 2.7");
         Assert.Equal(EnemyState.Follow, slug.state);
         Assert.Equal(head, slug.animator.animation.state.GetCurrent(1).Animation.Name);
         Assert.Equal(moved, slug.transform.position.y > y);
@@ -63,8 +68,7 @@ public class EnemiesTests {
         GameRun game = GameRun.Started();
         FrameTutorialController tutorials = Singleton<FrameTutorialController>.Instance;
         Assert.True(tutorials.CanShowTutorial(FrameTutorialTypes.ENEMIES));
-        Camera.main.transform.position = new Vector3(20f, -12f, -10f);
-        game.Do("wait 0.1");
+        game.Do("move Dog 20 -10", "wait 0.1");
         Assert.True(tutorials.window.gameObject.activeSelf);
         Assert.False(tutorials.CanShowTutorial(FrameTutorialTypes.ENEMIES));
         Assert.Equal(0f, Time.timeScale);

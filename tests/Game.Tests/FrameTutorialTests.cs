@@ -45,14 +45,15 @@ public class FrameTutorialTests {
     [Fact]
     public void ChestTriggerShowsOnceForThePlayerOnlyAndStaysSeenAfterRestart() {
         GameRun game = GameRun.Started();
-        game.Do("move World/Boxes/Box 28 -10", "wait 0.5");
+        // The chest and a box go where no enemy is in the view that follows the dog.
+        game.Do("move World/Boxes/Chest 44 -10", "move World/Boxes/Box 44 -10", "wait 0.5");
         FrameTutorialController tutorials = Singleton<FrameTutorialController>.Instance;
         Assert.False(WindowOpen());
         Assert.True(tutorials.CanShowTutorial(FrameTutorialTypes.CHEST));
 
-        Assert.Equal(new[] { "CHEST" }, Pages(game.Do("move Dog 28 -10", "wait 0.2", "show")));
+        Assert.Equal(new[] { "CHEST" }, Pages(game.Do("move Dog 44 -10", "wait 0.2", "show")));
         Assert.False(tutorials.CanShowTutorial(FrameTutorialTypes.CHEST));
-        game.Do(Next, "wait 1", "move Dog 10 1", "wait 0.5", "move Dog 28 -10", "wait 0.5");
+        game.Do(Next, "wait 1", "move Dog 10 1", "wait 0.5", "move Dog 44 -10", "wait 0.5");
         Assert.False(WindowOpen());
 
         game.Do("pause");
@@ -63,7 +64,7 @@ public class FrameTutorialTests {
         GameObject trigger = EngineHost.Find("World/Boxes/Chest(Clone)/FrameTutorialTrigger");
         Assert.True(trigger.activeInHierarchy);
         Assert.Null(trigger.GetComponent<FrameTutorialTrigger>());
-        game.Do("move Dog 28 -10", "wait 0.5");
+        game.Do("move Dog 44 -10", "wait 0.5");
         Assert.False(WindowOpen());
     }
 

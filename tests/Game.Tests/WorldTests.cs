@@ -14,6 +14,10 @@ public class WorldTests {
         Assert.InRange(birds.Length, 3, 7);
         Assert.Contains(birds, b => b.transform.parent.name == "UnderTitle");
         Assert.All(birds, b => Assert.InRange(b.transform.position.x, -1f, 58f));
+        // The view follows the dog: near the birds, one watched for 10 s counts.
+        game.Do("move Dog 42 1", "wait 11");
+        Assert.True(AchievementsController.instance.GetProgress("LOOK_FOR_BIRD").progress >= 1f);
+        game.Do("move Dog 6 1", "wait 1");
         Assert.Equal(14.4f, Rad(), 1);
         LightController light = Singleton<LightController>.Instance;
         game.Do("call SleepController Sleep", "wait 3");
@@ -24,10 +28,10 @@ public class WorldTests {
 
         game.Do("move Dog 26 -2", "wait 3");
         Assert.Equal(2.2f, Rad(), 1);
-        game.Do("move Dog 26 -30", "wait 3");
+        // The flying slug comes into view: the enemies page is closed.
+        game.Do("move Dog 26 -30", "wait 0.1", "call FrameTutorialWindow Hide", "wait 3.5");
         Assert.Equal(1f, Rad(), 1);
 
-        Camera.main.transform.position = new Vector3(26f, -30f, -10f);
         GameObject second = new GameObject("Torch2");
         second.transform.position = new Vector3(27.5f, -30.25f, 0f);
         second.AddComponent<LighterBehaviour>();
@@ -43,7 +47,7 @@ public class WorldTests {
         Assert.Equal("Torch2", light.GetNearestFire(new Vector3(28f, -30f, 0f)).name);
         Assert.Null(light.GetNearestFire(new Vector3(40f, -30f, 0f)));
 
-        game.Do("call FrameTutorialWindow Hide", "wait 1", "call DeathContoller Die", "call DeathContoller FinishDie", "wait 0.5");
+        game.Do("call DeathContoller Die", "call DeathContoller FinishDie", "wait 0.5");
         Assert.True(light.uilightGO.activeSelf);
         game.Do("wait 4");
         Assert.False(light.uilightGO.activeSelf);
