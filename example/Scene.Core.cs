@@ -465,6 +465,7 @@ public static partial class Scene {
         foreach (string name in new[] { "Bone", "Skull", "Ammonite", "Tooth" }) {
             ItemBehaviour found = CoreWorldItem<ItemBehaviour>(name, price += 10);
             found.AchievmentGroup = fossils;
+            Trigger(Child(found.gameObject, "FrameTutorialTrigger", typeof(FrameTutorialTrigger)), 0.8f, 0.8f).GetComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.COLLECTIONS;
             itemsController.items.Add(found);
         }
         foreach (string name in new[] { "Can", "Bottle", "Boot", "Coin" }) {
@@ -488,6 +489,10 @@ public static partial class Scene {
         tnt.IsUseableItem = true;
         tnt.useableItem = itemPrefabs["TNT"];
         tnt.SpriteRenderer.sprite = tnt.useableItem.icon;
+        // Plain finds left of the bone, along rows -1 and -2: with it the first nine fill the bag, the last finds it full.
+        for (int i = 0; i < 10; i++) {
+            CorePlace(items.prefabs[2 + i % 2], itemsInField, i < 6 ? 5 - i : i - 6, i < 6 ? -1f : -2f);
+        }
     }
 
     private static WearBehaviour CoreWear(GameObject parent, string name, string slot) {

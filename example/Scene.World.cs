@@ -39,13 +39,13 @@ public static partial class Scene {
     private static BoxBehaviour[] boxPrefabs;
 
     private static void BuildWorld() {
-        mainCamera = At(world, "Main Camera", new Vector2(KennelX, -1f), typeof(Camera)).GetComponent<Camera>();
-        mainCamera.tag = "MainCamera";
-        mainCamera.transform.position += new Vector3(0f, 0f, -10f);
-        mainCamera.orthographicSize = 5f;
-
         BuildMap();
         BuildDog();
+        // The camera follows the dog, held under it: the dog faces by flipping its skeleton, not its transform.
+        mainCamera = Sub(dog.gameObject, "Main Camera", typeof(Camera)).GetComponent<Camera>();
+        mainCamera.tag = "MainCamera";
+        mainCamera.transform.localPosition = new Vector3(0f, 0f, -10f);
+        mainCamera.orthographicSize = 5f;
         BuildKennel();
         BuildPortal();
         BuildDailyBonus();
@@ -267,10 +267,12 @@ public static partial class Scene {
 
         portal.partsPrefabs = new List<ItemBehaviour>();
         portal.PartsOnGround = new GameObject[5];
+        Collection parts = Make<Collection>(go, "PortalParts");
         for (int i = 0; i < portal.PartsOnGround.Length; i++) {
             portal.PartsOnGround[i] = Pic(go, "Part" + i, -1f + 0.5f * i, 0.5f).gameObject;
             PortalPartItem item = CoreWorldItem<PortalPartItem>("PortalPart" + i, 0);
             item.isPortalItem = true;
+            item.AchievmentGroup = parts;
             portal.partsPrefabs.Add(item);
         }
 
@@ -289,9 +291,6 @@ public static partial class Scene {
         progress.action = new UnityEngine.Events.UnityEvent();
         progress.action.AddListener(portal.OnTrigger);
         portalTrigger.progressBar = progress;
-        // On the way to the portal, clear of its trigger: a trigger tells any collider's entry.
-        Surface(At(world, "PortalTutorial", new Vector2(PortalX - 5f, 1f), typeof(FrameTutorialTrigger)), 2f)
-            .GetComponent<FrameTutorialTrigger>().type = FrameTutorialTypes.PORTAL;
 
         AudioSourceDistanceBeacon hum = go.GetComponent<AudioSourceDistanceBeacon>();
         hum.source = go.GetComponent<AudioSource>();
@@ -321,8 +320,8 @@ public static partial class Scene {
         trigger.controller = dailyBonus;
         trigger.animator = animator;
         trigger.triggerName = "Open";
-        // The chest's button opens the daily bonus window, where the reward can be taken instead.
-        Sub(go, "WindowButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => dailyBonusWindow.Show());
+        // While the bonus can be taken, the chest's button opens the daily bonus window, where it can be taken instead.
+        Sub(go, "WindowButton", typeof(RectTransform), typeof(Button)).GetComponent<Button>().onClick.AddListener(() => { if (dailyBonus.CanGetBonus()) { dailyBonusWindow.Show(); } });
     }
 
     private static void BuildSpawners() {
