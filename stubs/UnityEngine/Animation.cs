@@ -131,7 +131,6 @@ namespace UnityEngine {
             s.m_Version++;
             return true;
         }
-        public bool IsPlaying(string name) => m_States.Any(s => s.m_Name == name && s.m_Enabled);
         public void Stop() {
             foreach (AnimationState s in m_States) { s.m_Enabled = false; s.m_Time = 0f; s.m_Version++; }
         }

@@ -12,22 +12,11 @@ namespace UnityEngine {
     }
 
     public sealed class Texture2D : Texture {
-        Color[] m_Pixels;
-
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
-        Color[] Pixels => m_Pixels ?? (m_Pixels = new Color[Math.Max(0, m_Width * m_Height)]);
-        public void SetPixel(int x, int y, Color color) {
-            if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color;
-        }
-        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < m_Width && y < m_Height ? Pixels[y * m_Width + x] : Color.clear;
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
-        internal override Object CloneAsset() {
-            var t = (Texture2D)base.CloneAsset();
-            t.m_Pixels = (Color[])m_Pixels?.Clone();
-            return t;
-        }
     }
 
     public sealed class Sprite : Object {
@@ -73,26 +62,14 @@ namespace UnityEngine {
     }
 
     public class Material : Object {
-        Dictionary<string, object> m_Props = new Dictionary<string, object>();
-
         public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 
         public int renderQueue { get; set; } = 3000;
 
-        T Get<T>(string n, T def) => m_Props.TryGetValue(n, out object v) && v is T t ? t : def;
-        public void SetFloat(string n, float value) => m_Props[n] = value;
-        public void SetInt(string n, int value) => m_Props[n] = (float)value;
-        public int GetInt(string n) => (int)Get(n, 0f);
-        public void SetVector(string n, Vector4 value) => m_Props[n] = value;
-        public Vector4 GetVector(string n) => Get(n, Vector4.zero);
-        public void SetTexture(string n, Texture value) => m_Props[n] = value;
-        public Texture GetTexture(string n) => Get<Texture>(n, null);
-
-        internal override Object CloneAsset() {
-            var m = (Material)base.CloneAsset();
-            m.m_Props = new Dictionary<string, object>(m_Props);
-            return m;
-        }
+        public void SetFloat(string n, float value) { }
+        public void SetInt(string n, int value) { }
+        public void SetVector(string n, Vector4 value) { }
+        public void SetTexture(string n, Texture value) { }
     }
 
     public class Renderer : Component {

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -65,10 +66,11 @@ public class InterfaceTests {
     public void OpenMenuStickerClosesWhenTheDogRunsAndResumeOnGroundShowsNoPause() {
         GameRun game = GameRun.Started();
         ToggleAnimation menu = EngineHost.Find("MenuSticker").GetComponent<ToggleAnimation>();
+        FieldInfo opened = typeof(ToggleAnimation).GetField("opened", BindingFlags.NonPublic | BindingFlags.Instance);
         game.Do("call MenuSticker Toggle", "wait 0.5", "touch 8 1");
-        Assert.True(menu.anim.IsPlaying("Close"));
+        Assert.False((bool)opened.GetValue(menu));
         game.Do("wait 0.5", "call MenuSticker Toggle");
-        Assert.True(menu.anim.IsPlaying("Open"));
+        Assert.True((bool)opened.GetValue(menu));
 
         game.Do("pause", "resume");
         Assert.False(PausePanel.Instance.pauseGO.activeSelf);

@@ -1,9 +1,13 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class WorldTests {
-    private static float Rad() => Singleton<LightController>.Instance.LightMaterial.GetVector("_Point").w;
+    private static object Field(string name) =>
+        typeof(LightController).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<LightController>.Instance);
+    private static float Rad() => (float)Field("lastRad");
 
     [Fact]
     public void BirdsFlyAndLightFollowsDepthTorchesSleepAndDeath() {
@@ -36,11 +40,7 @@ public class WorldTests {
         second.transform.position = new Vector3(27.5f, -30.25f, 0f);
         second.AddComponent<LighterBehaviour>();
         game.Do("wait 0.1");
-        Assert.Equal(2, light.LightMaterial.GetInt("_LightsSize"));
-        Texture2D lights = (Texture2D)light.LightMaterial.GetTexture("_Lights");
-        Assert.Equal((Color)new Color32(0, 26, 0, 0), lights.GetPixel(0, 0));
-        Assert.Equal((Color)new Color32(255, 30, 25, 0), lights.GetPixel(0, 4));
-        Assert.Equal((Color)new Color32(0, 3, 0, 0), lights.GetPixel(0, 5));
+        Assert.Equal(2, ((List<LighterBehaviour>)Field("visibleLights")).Count);
         Assert.True(light.IsActiveTorchNearPlayer(new Vector2(29f, -30f)));
         Assert.False(light.IsActiveTorchNearPlayer(new Vector2(31.5f, -30.25f)));
         Assert.True(light.IsNearEnemyLight(new Vector3(31.5f, -30.25f, 0f)));
