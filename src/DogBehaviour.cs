@@ -117,7 +117,7 @@ public class DogBehaviour : MonoBehaviour {
         }
         // A cell the dog would only climb into to drop back from is no place to go.
         Vector2 previous = path.Count > 1 ? path[path.Count - 2] : cell;
-        if (target.y > previous.y && target.y != 1f && !this.IsStandable(target)) {
+        if (target.y > previous.y && !this.CanStay(target)) {
             return;
         }
         this.StartCoroutine(this.MoveCoroutine(path));
@@ -227,7 +227,7 @@ public class DogBehaviour : MonoBehaviour {
         foreach (Vector2 next in path) {
             yield return this.StartCoroutine(this.StepCoroutine(next));
         }
-        if (this.Cell.y != 1f && !this.IsStandable(this.Cell)) {
+        if (!this.CanStay(this.Cell)) {
             yield return this.StartCoroutine(this.FallCoroutine());
         }
         this.Stand();
@@ -323,6 +323,13 @@ public class DogBehaviour : MonoBehaviour {
     }
 
     /// <summary>
+    /// A walk ends where the dog stands, or on the surface, which it walks over holes.
+    /// </summary>
+    private bool CanStay(Vector2 cell) {
+        return cell.y == 1f || this.IsStandable(cell);
+    }
+
+    /// <summary>
     /// Shortest way over passable cells. Where the dog stands, or on the surface, it may go any way.
     /// Where it hangs it keeps falling, unless it got there by climbing: then it may climb on, drop,
     /// or step sideways onto ground.
@@ -344,7 +351,7 @@ public class DogBehaviour : MonoBehaviour {
                 return path;
             }
             // On the surface the dog walks over holes; it drops into one only on its way down.
-            bool standing = cell.y == 1f || this.IsStandable(cell);
+            bool standing = this.CanStay(cell);
             foreach (Vector2 step in steps) {
                 Vector2 next = cell + step;
                 (Vector2, bool) key = (next, step.y > 0f);
