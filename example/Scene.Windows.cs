@@ -177,6 +177,7 @@ public static partial class Scene {
         donatPopup.animation = WinSpine(go, "Spine", ("In_big", 0.7f), ("Out_big", 0.7f), ("Idle_big", 1f));
         donatPopup.animation.AnimationName = "In_big";
         donatPopup.closeButton = Animator(Ui(go, "Close", typeof(Button)), 0.3f, "In", "Out");
+        donatPopup.closeButton.GetComponent<Button>().onClick.AddListener(donatPopup.Hide);
         donatPopup.title = Label(go, "Title");
         donatPopup.crystalSprite = Blank("Crystal");
         donatGold = Ui(go, "GoldIcon", typeof(Image), typeof(Dubler)).GetComponent<Dubler>();
@@ -186,7 +187,9 @@ public static partial class Scene {
         donatPopup.energyContent = Ui(go, "EnergyContent", typeof(VerticalLayoutGroup));
         var rows = new List<DonatWindowElement>();
         for (int i = 1; i <= 3; i++) {
-            rows.Add(WinDonatRow(donatPopup.donatContent, "CrystalPack" + i));
+            DonatWindowElement pack = WinDonatRow(donatPopup.donatContent, "CrystalPack" + i);
+            pack.elementButtonOpened.onClick.AddListener(pack.Buy);
+            rows.Add(pack);
         }
         foreach (UnlimEnergyType type in new[] { UnlimEnergyType.WEEK, UnlimEnergyType.MONTH }) {
             DonatWindowElement row = WinDonatRow(donatPopup.energyContent, "UnlimEnergy" + type);
@@ -223,7 +226,7 @@ public static partial class Scene {
         donatPopup.actionWearPanel = Ui(donatPopup.actionContent, "WearPanel");
         donatPopup.actionWear = WinImage(donatPopup.actionWearPanel, "Wear", true);
         donatPopup.actionEnergyPanel = Ui(donatPopup.actionContent, "EnergyPanel", typeof(Image));
-        Ui(donatPopup.actionContent, "Buy", typeof(Button));
+        Ui(donatPopup.actionContent, "Buy", typeof(Button)).GetComponent<Button>().onClick.AddListener(donatPopup.BuyAction);
         donatPopup.energyContent.SetActive(false);
         donatPopup.screenBlocker = Off(Ui(go, "ScreenBlocker", typeof(Image)));
         donatPopup.awardScreen = Off(Ui(go, "AwardScreen", typeof(Image))).AddComponent<RollAwardScreen>();
@@ -235,7 +238,9 @@ public static partial class Scene {
         shopRows.Clear();
         GameObject shop = Ui(parent, "ShopPanel", typeof(VerticalLayoutGroup));
         foreach (string name in new[] { "TNT", "Pickaxe", "MasterKey" }) {
-            shopRows.Add(WinDonatRow(shop, name));
+            DonatWindowElement row = WinDonatRow(shop, name);
+            row.elementButtonOpened.onClick.AddListener(row.Buy);
+            shopRows.Add(row);
         }
     }
 
@@ -269,7 +274,7 @@ public static partial class Scene {
         alertWindow.window = Ui(go, "Window", typeof(Image));
         alertWindow.message = Label(alertWindow.window, "Message");
         alertWindow.icon = WinImage(alertWindow.window, "Icon");
-        Ui(alertWindow.window, "Ok", typeof(Button));
+        Ui(alertWindow.window, "Ok", typeof(Button)).GetComponent<Button>().onClick.AddListener(alertWindow.OnOk);
         alertWindow.donatWindow = donatPopup;
         Off(go);
     }
@@ -292,6 +297,7 @@ public static partial class Scene {
         dailyBonusWindow.item1Count = Label(panel, "Item1Count");
         dailyBonusWindow.item2Animator = Animator(WinImage(panel, "Item2").gameObject, 1f, "Idle");
         GameObject ok = Ui(go, "OkButton", typeof(Button));
+        ok.GetComponent<Button>().onClick.AddListener(dailyBonusWindow.GetBonus);
         dailyBonusWindow.okButtonAnimation = WinAnim(ok, Clip("In", 0.5f), Clip("Out", 0.5f));
         Off(go);
     }
@@ -319,6 +325,7 @@ public static partial class Scene {
         Ui(Ui(w.counterPrefab, "Off", typeof(Image)), "On", typeof(Image));
         w.nextButton = Ui(go, "Next", typeof(Button));
         Label(w.nextButton, "Text").text = "UI.FrameTutorial.Next";
+        w.nextButton.GetComponent<Button>().onClick.AddListener(w.OnNextFrameButtonClick);
 
         GameObject page = EngineHost.Asset(new GameObject("FramePage", typeof(RectTransform)));
         FrameTutorialWindowElement element = page.AddComponent<FrameTutorialWindowElement>();
@@ -347,11 +354,13 @@ public static partial class Scene {
             row.Completed = Off(Ui(row.gameObject, "Completed", typeof(Image)));
             rows[i] = row;
         }
-        Ui(go, "Ok", typeof(Button));
+        Button ok = Ui(go, "Ok", typeof(Button)).GetComponent<Button>();
         if (window is CompleteDailyQuestController complete) {
             complete.TargetPanel = panel;
             complete.TargetsControllers = rows;
+            ok.onClick.AddListener(complete.OKButton);
         } else if (window is ShowDailyQuestController show) {
+            ok.onClick.AddListener(show.OKButton);
             show.TargetPanel = panel;
             show.TargetsControllers = rows;
             show.TimeLeftText = Label(go, "TimeLeft");
@@ -398,6 +407,7 @@ public static partial class Scene {
             universal.subText = sub;
         }
         comics.skipButton = WinAnim(Ui(go, "Skip", typeof(Button)), Clip("In", 0.5f), Clip("Out", 0.5f));
+        comics.skipButton.GetComponent<Button>().onClick.AddListener(comics.Skip);
         return comics;
     }
 

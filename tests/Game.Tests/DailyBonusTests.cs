@@ -30,7 +30,7 @@ public class DailyBonusTests {
         GameRun game = GameRun.Started();
         DailyBonusWindow window = EngineHost.Find("DailyBonusWindow").GetComponent<DailyBonusWindow>();
         Assert.Contains("Item1Count: 50", game.Do("call World/DailyBonus/WindowButton OnPointerClick", "wait 1", "show"));
-        string screen = game.Do("call DailyBonusWindow GetBonus", "wait 1", "show", "pause");
+        string screen = game.Do("call Canvas/PopupCanvas/DailyBonusWindow/OkButton OnPointerClick", "wait 1", "show", "pause");
         Assert.Contains("Canvas/TopPanel/Gold: 550", screen);
         Assert.False(window.gameObject.activeSelf);
         Assert.False(DailyBonus().activeSelf);

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 public class FrameTutorialTests {
-    private const string Next = "call FrameTutorialWindow OnNextFrameButtonClick";
+    private const string Next = "call Canvas/PopupCanvas/FrameTutorialWindow/Next OnPointerClick";
 
     private static string[] Pages(string screen) {
         return Regex.Matches(screen, @"Elements/FramePage\(Clone\)/Name: UI\.FrameTutorial\.Name\.(\w+)")

@@ -24,7 +24,7 @@ public sealed class GameRun {
 
     /// <summary>Closes the first-run pages, walks once and skips the comics that the first walk starts.</summary>
     public static readonly string[] PastStartComics = {
-        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call StartGameComics(Clone) Skip", "wait 0.5"
+        "wait 3", "call FrameTutorialWindow Hide", "wait 1", "touch 7 1", "wait 1", "call Canvas/Comics/StartGameComics(Clone)/Skip OnPointerClick", "wait 0.5"
     };
 
     /// <summary>A new game whose first-run pages are closed.</summary>

@@ -56,7 +56,7 @@ public class InterfaceTests {
         Assert.Equal(1, opened);
         Assert.Same(ui.UniversalAlertWindow.gameObject, ui.GetAnyWindowOpen());
 
-        game.Do("call UniversalAlertWindow OnOk", "call UniversalAlertWindow OnOk");
+        game.Do("call Canvas/PopupCanvas/UniversalAlertWindow/Window/Ok OnPointerClick", "call Canvas/PopupCanvas/UniversalAlertWindow/Window/Ok OnPointerClick");
         Assert.Equal(1, closed);
         Assert.False(ui.IsAnyWindowsOpened());
         Assert.Null(ui.GetAnyWindowOpen());

@@ -13,8 +13,8 @@ public class InventoryTests {
     [Fact]
     public void BoughtMovedUnlockedAndKeysComeBackAfterRestart() {
         GameRun game = new GameRun();
-        game.Do("wait 1", Shop + "TNT Buy", "call InventoryItemsController ReplaceBagSlotAndChestSlot 5 0", Shop + "Pickaxe Buy",
-            "call CrystalController AddCrystals 40", "call InventoryItemsController UnBlockInventorySlot 3", Shop + "MasterKey Buy",
+        game.Do("wait 1", Shop + "TNT/Buy OnPointerClick", "call InventoryItemsController ReplaceBagSlotAndChestSlot 5 0", Shop + "Pickaxe/Buy OnPointerClick",
+            "call CrystalController AddCrystals 40", "call InventoryItemsController UnBlockInventorySlot 3", Shop + "MasterKey/Buy OnPointerClick",
             "call InventoryItemsController ReplaceChestSlotAndChestSlot 5 7");
         KeyBehaviour key = Inventory.keysPrefabs[1];
         Inventory.AddKeyInBag(key);
@@ -36,26 +36,26 @@ public class InventoryTests {
     [Fact]
     public void FailedBuysShowTheirAlertAndSpendNothing() {
         GameRun game = new GameRun();
-        game.Do("wait 1", Shop + "MasterKey Buy");
+        game.Do("wait 1", Shop + "MasterKey/Buy OnPointerClick");
         UniversalAlertWindow alert = InterfaceController.instance.UniversalAlertWindow;
         Assert.Equal("UI.Alert.NotCrystal", alert.message.text);
-        game.Do("call Canvas/PopupCanvas/UniversalAlertWindow OnOk");
+        game.Do("call Canvas/PopupCanvas/UniversalAlertWindow/Window/Ok OnPointerClick");
         Assert.True(DonatPopup.Instance.gameObject.activeSelf);
 
         MoneyController money = Singleton<MoneyController>.Instance;
         money.SetMoney(14);
-        game.Do(Shop + "TNT Buy");
+        game.Do(Shop + "TNT/Buy OnPointerClick");
         Assert.Equal("UI.Alert.NotGold", alert.message.text);
         Assert.True(alert.icon.gameObject.activeSelf);
         Assert.Equal(14, money.Money);
         money.SetMoney(15);
-        game.Do(Shop + "TNT Buy");
+        game.Do(Shop + "TNT/Buy OnPointerClick");
         Assert.Equal(0, money.Money);
         Assert.Equal("TNT,TNT,TNT,-,-,-", Bag());
 
         money.SetMoney(500);
         int chest = Inventory.chestItems.Count;
-        game.Do(Shop + "Pickaxe Buy");
+        game.Do(Shop + "Pickaxe/Buy OnPointerClick");
         Assert.Equal("UI.Alert.NotSlot", alert.message.text);
         Assert.Equal(500, money.Money);
         Assert.Equal(chest, Inventory.chestItems.Count);

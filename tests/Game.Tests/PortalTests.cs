@@ -78,12 +78,12 @@ public class PortalTests {
         foreach (int x in new[] { 40, 36, 34, 32 }) {
             game.Do(Dig(x, x == 36 ? 6 : 4));
         }
-        game.Do("move Dog 44 1", "wait 3", "call Comics3(Clone) Skip", "wait 2");
+        game.Do("move Dog 44 1", "wait 3", "call Canvas/Comics/Comics3(Clone)/Skip OnPointerClick", "wait 2");
         Assert.Equal(Enumerable.Repeat(true, 5), OnGround());
         Assert.Equal("Comics5(Clone)", ComicsController.instance.comics.name);
         Assert.False(Active("World/Portal/FullPortal"));
 
-        game.Do("call Comics5(Clone) Skip", "wait 2");
+        game.Do("call Canvas/Comics/Comics5(Clone)/Skip OnPointerClick", "wait 2");
         Assert.Null(ComicsController.instance.comics);
         Assert.True(Active("World/Portal/FullPortal") && Active("World/Portal/FullEffect1"));
         Assert.False(Active("World/Portal/NotFullPortal") || Active("World/Portal/Cloud"));

@@ -16,6 +16,8 @@ public class QuestTests {
         return game;
     }
 
+    private static string Ok(string window) => "call " + window + "/Ok OnPointerClick";
+
     private static QuestTargetController Row(string window, int i) {
         return EngineHost.Find(window + "/TargetPanel/Target" + i).GetComponent<QuestTargetController>();
     }
@@ -38,12 +40,12 @@ public class QuestTests {
         Assert.Equal("Bone", Row(Show, 0).Image.sprite.name);
         Assert.Equal("Can", Row(Show, 1).Image.sprite.name);
 
-        game.Do("call ShowDailyQuest OKButton", "call CompleteDailyQuest OKButton", "call CompleteDailyQuest OKButton", "wait 0.5");
+        game.Do(Ok(Show), Ok(Complete), Ok(Complete), "wait 0.5");
         foreach (string window in new[] { Show, Complete }) {
             Assert.True(EngineHost.Find(window).activeSelf);
             Assert.True(EngineHost.Find(window).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Hide"));
         }
-        Assert.Contains("no active object ShowDailyQuest", game.Do("wait 0.2", "call ShowDailyQuest OKButton"));
+        Assert.Contains("no active object " + Show + "/Ok", game.Do("wait 0.2", Ok(Show)));
         Assert.False(EngineHost.Find(Complete).activeSelf);
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class SaveResumeTests {
     static readonly string[] CloseTutorial = new[] { "wait 3" }
-        .Concat(Enumerable.Repeat("call Canvas/PopupCanvas/FrameTutorialWindow OnNextFrameButtonClick", 7)).Concat(new[] { "wait 2" }).ToArray();
+        .Concat(Enumerable.Repeat("call Canvas/PopupCanvas/FrameTutorialWindow/Next OnPointerClick", 7)).Concat(new[] { "wait 2" }).ToArray();
 
     static DBParametrData Stored(int id) {
         return Singleton<DBController>.Instance.GetParamData(id);

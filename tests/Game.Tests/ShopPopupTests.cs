@@ -5,23 +5,24 @@ using Xunit;
 
 public class ShopPopupTests {
     private const string Popup = "Canvas/PopupCanvas/DonatPopup";
+    private const string Close = "call " + Popup + "/Close OnPointerClick";
 
     [Fact]
     public void MissingCrystalsOpenTheShopWhoseUnpaidPurchaseGivesNothing() {
         GameRun game = GameRun.Started();
-        Assert.Contains("Message: UI.Alert.NotCrystal", game.Do("call Canvas/PopupCanvas/ShopPanel/MasterKey Buy", "wait 0.5", "show"));
-        string shop = game.Do("call UniversalAlertWindow OnOk", "wait 0.3", "call DonatPopup Hide", "wait 1", "show");
+        Assert.Contains("Message: UI.Alert.NotCrystal", game.Do("call Canvas/PopupCanvas/ShopPanel/MasterKey/Buy OnPointerClick", "wait 0.5", "show"));
+        string shop = game.Do("call Canvas/PopupCanvas/UniversalAlertWindow/Window/Ok OnPointerClick", "wait 0.3", Close, "wait 1", "show");
         Assert.Contains(Popup + "/Title: UI.Donat.Title", shop);
         Assert.Contains(Popup + "/DonatContent/CrystalPack2/Price: 0.99 $", shop);
         Assert.Contains(Popup + "/DonatContent/CrystalPack3/Price: 0.99 $", shop);
 
-        Assert.Contains("ScreenBlocker active True", game.Do("call " + Popup + "/DonatContent/CrystalPack2 Buy", "show " + Popup + "/ScreenBlocker"));
+        Assert.Contains("ScreenBlocker active True", game.Do("call " + Popup + "/DonatContent/CrystalPack2/Buy OnPointerClick", "show " + Popup + "/ScreenBlocker"));
         Assert.True(BillingController.PurchaseNow);
         Assert.Contains("ScreenBlocker active False", game.Do("wait 0.1", "show " + Popup + "/ScreenBlocker"));
         Assert.False(BillingController.PurchaseNow);
         Assert.Equal(0, Singleton<CrystalController>.Instance.Crystals);
 
-        Assert.Contains("DonatPopup active True", game.Do("call DonatPopup Hide", "wait 0.5", "call DonatPopup Hide", "show " + Popup));
+        Assert.Contains("DonatPopup active True", game.Do(Close, "wait 0.5", Close, "show " + Popup));
         Assert.Contains("DonatPopup active False", game.Do("wait 1", "show " + Popup));
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
     }
@@ -41,7 +42,7 @@ public class ShopPopupTests {
         energy.AddEnergy(-5, false);
         Assert.InRange(energy.Value, 9f, 10.1f);
 
-        Assert.Contains("DonatPopup active False", game.Do("call DonatPopup Hide", "wait 1.5", "show " + Popup));
+        Assert.Contains("DonatPopup active False", game.Do(Close, "wait 1.5", "show " + Popup));
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
     }
 
@@ -50,7 +51,7 @@ public class ShopPopupTests {
         GameRun game = GameRun.Started();
         DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
         popup.ShowAsEnergy();
-        game.Do("wait 1", "call DonatPopup Hide", "wait 1.5");
+        game.Do("wait 1", Close, "wait 1.5");
         EnergyController energy = Singleton<EnergyController>.Instance;
         energy.AddEnergy(-10, false);
         float low = energy.Value;
@@ -86,7 +87,7 @@ public class ShopPopupTests {
         Assert.Contains(Popup + "/ActionContent/Price: 0$", offer);
         Assert.DoesNotContain("CrystalPack", offer);
 
-        Assert.Contains("DonatPopup active True", game.Do("call DonatPopup BuyAction", "pause", "show " + Popup));
+        Assert.Contains("DonatPopup active True", game.Do("call " + Popup + "/ActionContent/Buy OnPointerClick", "pause", "show " + Popup));
         Assert.Contains("DonatPopup active False", game.Do("resume", "wait 0.1", "pause", "show " + Popup));
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
 
