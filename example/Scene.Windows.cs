@@ -360,10 +360,10 @@ public static partial class Scene {
             complete.TargetsControllers = rows;
             ok.onClick.AddListener(complete.OKButton);
         } else if (window is ShowDailyQuestController show) {
-            ok.onClick.AddListener(show.OKButton);
             show.TargetPanel = panel;
             show.TargetsControllers = rows;
             show.TimeLeftText = Label(go, "TimeLeft");
+            ok.onClick.AddListener(show.OKButton);
         }
         opener.GetComponent<Button>().onClick.AddListener(() => go.SetActive(true));
         Off(go);
