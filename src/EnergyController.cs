@@ -262,8 +262,7 @@ public class EnergyController : Singleton<EnergyController>
         // through OnStateChange.
         if (currentValue <= 0)
         {
-            // This subscribes on every call that reaches zero. OnStateChange removes only one
-            // subscription at a time.
+            dogBehaviour.OnStateChange -= OnStateChange;
             dogBehaviour.OnStateChange += OnStateChange;
             Bar.SetValue(0, true);
             Singleton<SleepController>.Instance.StartBlockedSleep();
@@ -319,10 +318,10 @@ public class EnergyController : Singleton<EnergyController>
         if (data != null)
         {
             var timeSpan = DateTime.UtcNow - data.DateTimeValue;
-            // This adds one unit per minute away plus the saved value, capped at the maximum. The
-            // total is passed as a delta, on top of the current value.
+            // This adds one unit per minute away to the saved value, capped at the maximum, and
+            // moves the current value to that total.
             var value = Mathf.Min(Upgrader.GetMaxValue(), ((float)timeSpan.TotalSeconds) / 60 + data.FloatValue);
-            AddEnergy(value, false);
+            AddEnergy(value - Value, false);
         }
     }
 

@@ -53,7 +53,7 @@ public class FoodController : Singleton<FoodController>
 
     /// <summary>
     /// The dig cost grows with depth, one entry per 10 units of depth. Example: a depth of 35 uses
-    /// index 3, which is 3.6. A depth of 90 or more is beyond the last index.
+    /// index 3, which is 3.6. A depth of 90 or more uses the last index.
     /// </summary>
     float[] foodDegreesByPosition = new float[] { 1.5f, 2, 2.7f, 3.6f, 4.7f, 6.3f, 8.4f, 11.2f, 15 };
 
@@ -215,9 +215,9 @@ public class FoodController : Singleton<FoodController>
     float GetDigK()
     {
         if (dogBehaviour._digObject != null)
-            return Mathf.Max(1, foodDegreesByPosition[(int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10)]);
+            return Mathf.Max(1, foodDegreesByPosition[Mathf.Min((int)(Mathf.Abs(dogBehaviour._digObject.Position.y) / 10), foodDegreesByPosition.Length - 1)]);
         else
-            return Mathf.Max(1, foodDegreesByPosition[(int)(Mathf.Abs((dogBehaviour.transform.position.y)) / 10)]);
+            return Mathf.Max(1, foodDegreesByPosition[Mathf.Min((int)(Mathf.Abs((dogBehaviour.transform.position.y)) / 10), foodDegreesByPosition.Length - 1)]);
     }
     #endregion
 
@@ -251,7 +251,10 @@ public class FoodController : Singleton<FoodController>
 
     public void Load()
     {
-        Load();
+        Upgrader.Load(FOOD_U_KEY_ID);
+        data = Singleton<DBController>.Instance.GetParamData(700);
+        if (data != null)
+            SetFood(data.FloatValue, true);
     }
 
     // Очень грязный фикс для проверки ниже 10% и ниже 0%

@@ -173,7 +173,11 @@ public class HealthController : Singleton<HealthController>, Healthable {
     }
 
     public void Load() {
-        this.Load();
+        this.Upgrader.Load(HEALTH_U_KEY_ID);
+        this.data = Singleton<DBController>.Instance.GetParamData(800);
+        if (this.data != null) {
+            this.SetHealth(this.data.FloatValue, true);
+        }
     }
 
     /// <summary>
@@ -191,7 +195,7 @@ public class HealthController : Singleton<HealthController>, Healthable {
 
     public static float GetDamageForFearDig(int depth) {
         // Each entry covers ten depth units, using the absolute depth; depth 25 gives index 2, 10
-        // damage. Depths of 90 or more are past the table and throw.
-        return HealthController.DAMAGE_FOR_FEARDIG[Mathf.Abs(depth)/10];
+        // damage. Depths of 90 or more use the last entry.
+        return HealthController.DAMAGE_FOR_FEARDIG[Mathf.Min(Mathf.Abs(depth)/10, HealthController.DAMAGE_FOR_FEARDIG.Length - 1)];
     }
 }

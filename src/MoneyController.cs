@@ -158,7 +158,7 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController {
     }
 
     public void Load() {
-        this.Load();
+        this.Awake();
     }
 
     [Serializable]

@@ -56,6 +56,13 @@ public class CountersTests {
     }
 
     [Fact]
+    public void LoadTakesBackTheSavedGold() {
+        GameRun game = new GameRun();
+        game.Do("wait 3", "call MoneyController AddMoney 100", "pause", "call MoneyController AddMoney 50", "call MoneyController Load");
+        Assert.Equal(600, Singleton<MoneyController>.Instance.Money);
+    }
+
+    [Fact]
     public void MoneyIsWrittenOnlyWhenChangedAndCrystalsUnderTheirOwnParameter() {
         GameRun game = new GameRun();
         game.Do("wait 3");

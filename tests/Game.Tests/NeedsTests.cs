@@ -117,6 +117,17 @@ public class NeedsTests {
     }
 
     [Fact]
+    public void LoadTakesBackTheSavedEnergyFoodAndHealth() {
+        GameRun game = GameRun.Started();
+        game.Do("call EnergyController AddEnergy -5 false", "call FoodController AddFood -20", "call HealthController AddHealth -50", "pause");
+        float energy = Energy.Value, food = Food.Value, health = Health._Value;
+        game.Do("call EnergyController AddEnergy -5 false", "call FoodController AddFood -20", "call HealthController AddHealth -50",
+            "call EnergyController Load", "call FoodController Load", "call HealthController Load");
+        Assert.InRange(Energy.Value, energy, energy + 0.1f);
+        Assert.Equal(new[] { food, health }, new[] { Food.Value, Health._Value });
+    }
+
+    [Fact]
     public void FearDigDamageGrowsEveryTenRows() {
         Assert.Equal(10f, HealthController.GetDamageForFearDig(-25));
     }
