@@ -314,7 +314,8 @@ public class DBController : Singleton<DBController>
             Application.Quit();
         }
 
-		currentTransaction = db.BeginTransaction();
+		if (!full)
+			currentTransaction = db.BeginTransaction();
 
 		// The whole body runs only for incremental saves, so for a full save nothing is written
 		// and only the flush happens.
@@ -338,6 +339,7 @@ public class DBController : Singleton<DBController>
             if (!full)
             {
                 var chunksToSave = new List<ChunkData>();
+                int deleteBlocksCount = deleteBlocksInNext.Count;
                 if (deleteBlocksInNext.Any())
                 {
                     foreach (Vector2D vv in deleteBlocksInNext)
@@ -376,6 +378,7 @@ public class DBController : Singleton<DBController>
 
                 yield return null;
 
+                int changeBlocksCount = changeBlocksInNext.Count;
                 foreach (Vector2 v in changeBlocksInNext)
                 {
                     var bc = Singleton<MapController>.Instance.getBC(v);
@@ -458,9 +461,10 @@ public class DBController : Singleton<DBController>
                     }
                 }
 
-                deleteBlocksInNext.Clear();
+                // Entries queued while this save yielded stay for the next one.
+                deleteBlocksInNext.RemoveRange(0, deleteBlocksCount);
                 deleteObjectsInNext.Clear();
-                changeBlocksInNext.Clear();
+                changeBlocksInNext.RemoveRange(0, changeBlocksCount);
 
                 yield return null;
             }
@@ -749,7 +753,7 @@ public class DBController : Singleton<DBController>
 	/// </summary>
 	private void AddBlockToChunk(DBDataBlock block, ChunkData chunk)
 	{
-		var y = -block.PositionY;
+		var y = Mathf.Abs(block.PositionY);
 
 		chunk.cells[(block.PositionX - chunk.x * CHUNK_SIDE_SIZEX) * CHUNK_SIDE_SIZEY + (y - chunk.y * CHUNK_SIDE_SIZEY)] =
 			block;
@@ -767,7 +771,7 @@ public class DBController : Singleton<DBController>
 		x = x / CHUNK_SIDE_SIZEX;
 		y = y / CHUNK_SIDE_SIZEY;
 
-		return _db.Query<ChunkData>().FirstOrDefault(data => data.x == x && data.y == y);
+		return _db.Query<ChunkData>().FirstOrDefault(data => data.x == x && data.y == y && data.level == LevelController.currentLevel);
 	}
 
     

@@ -34,11 +34,9 @@ public class DBDataAbstract
 
     public int level;
 
-    /// <summary>
-    /// The level argument is not assigned, so level stays 0 unless a caller sets the field.
-    /// </summary>
     public DBDataAbstract(int level)
     {
+        this.level = level;
     }
 }
 

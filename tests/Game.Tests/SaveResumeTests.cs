@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -46,6 +47,29 @@ public class SaveResumeTests {
         Assert.Equal(storedAt10s, Stored(200).IntValue);
         game.Do("wait 1");
         Assert.Equal(400, Stored(200).IntValue);
+    }
+
+    [Fact]
+    public void ABlockDugWhileTheAutosaveWaitsIsSavedLater() {
+        GameRun game = new GameRun();
+        game.Do(CloseTutorial);
+        IEnumerator save = Singleton<DBController>.Instance.Save(false);
+        save.MoveNext();
+        game.Do("touch 6 0", "wait 3");
+        while (save.MoveNext()) { }
+        game.Do("pause");
+        game.Restart().Do("wait 1");
+        Assert.IsType<TopBlockController>(Singleton<MapController>.Instance.getBC(new Vector2(6, 0)));
+    }
+
+    [Fact]
+    public void AFullSaveCoroutineLeavesNoTransactionOpen() {
+        GameRun game = new GameRun();
+        game.Do(CloseTutorial);
+        IEnumerator save = Singleton<DBController>.Instance.Save(true);
+        while (save.MoveNext()) { }
+        game.Do("call Controllers/MoneyController Buy 120", "pause");
+        Assert.Contains("Canvas/TopPanel/Gold: 380", game.Restart().Do("wait 1", "show"));
     }
 
     [Fact]
