@@ -263,8 +263,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
         if (!controller.CanBuy(currencyCost))
         {
-            // The exception carries the base cost, not the price after the TNT buff.
-            throw new NotEnoughMoneyException() { currency = itemParams.Currency, price = itemParams.Cost };
+            throw new NotEnoughMoneyException() { currency = itemParams.Currency, price = currencyCost };
         }
 
         controller.Buy(currencyCost);
@@ -652,6 +651,8 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     /// <param name="slot">Слот</param>
     public void SetItemToChestSlot(AbstractItem item, int slot)
     {
+        chestChanged = true;
+
         if (item == null)
         {
             if (chestItems.ContainsKey(slot))
@@ -685,8 +686,6 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     /// </summary>
     public void ClearSlot(bool inventory, int slot)
     {
-        // Sets inventoryChanged even when clearing a chest slot, so chestChanged stays untouched
-        // in that case.
         inventoryChanged = true;
 
         Dictionary<int, ItemData> dictionary;
@@ -696,6 +695,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         }
         else
         {
+            chestChanged = true;
             dictionary = chestItems;
         }
 
@@ -974,12 +974,11 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         //------------------------------------------
 
         DBParametrData chestData = Singleton<DBController>.Instance.GetParamData(1300);
-        // On a returning launch this expects the chest (1300) and key (1500) records to exist,
-        // because their strings are deserialized without a null check.
+        // A missing chest (1300) or key (1500) record loads as empty.
         List<SaveItemData> dataInventory = DBController.DeserializeObject<List<SaveItemData>>(inventoryData.StringValue);
 
-        List<SaveItemData> dataChest = DBController.DeserializeObject<List<SaveItemData>>(chestData.StringValue);
-        List<SaveItemData> keyList = DBController.DeserializeObject<List<SaveItemData>>(ownMasterKeyData.StringValue);
+        List<SaveItemData> dataChest = chestData == null ? new List<SaveItemData>() : DBController.DeserializeObject<List<SaveItemData>>(chestData.StringValue);
+        List<SaveItemData> keyList = ownMasterKeyData == null ? new List<SaveItemData>() : DBController.DeserializeObject<List<SaveItemData>>(ownMasterKeyData.StringValue);
 
         chestItems = new Dictionary<int, ItemData>();
         dataChest.ForEach(pair => chestItems.Add(pair.pairKey, new ItemData(items[pair.item.ToString()], pair.count)));
@@ -1147,7 +1146,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         keysChanged = true;
         DBController.Instance.AddToDeletableList(key.data);
 
-        keySticker.AddKey(key, true);
+        keySticker.AddKey(key, delay);
 
         if (!keySticker.gameObject.activeInHierarchy)
         {

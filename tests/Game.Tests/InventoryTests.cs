@@ -88,6 +88,24 @@ public class InventoryTests {
     }
 
     [Fact]
+    public void ChestSlotsSetOrClearedComeBackAfterRestart() {
+        GameRun game = new GameRun();
+        game.Do("wait 1", "call FrameTutorialWindow Hide", "wait 1");
+        AbstractItem chest0 = Inventory.chestItems[0].item;
+        string name = chest0.name;
+        Inventory.SetItemToChestSlot(chest0, 9);
+        game.Do("pause");
+        game = game.Restart();
+        game.Do("wait 1");
+        Assert.Equal(name, Inventory.chestItems[9].item.name);
+        Inventory.ClearSlot(false, 0);
+        game.Do("pause");
+        game.Restart().Do("wait 1");
+        Assert.False(Inventory.chestItems.ContainsKey(0));
+        Assert.True(Inventory.chestItems.ContainsKey(9));
+    }
+
+    [Fact]
     public void MovesBetweenSlotsAndKeysKeepNoEmptyEntries() {
         GameRun game = new GameRun();
         game.Do("wait 1", "call FrameTutorialWindow Hide", "wait 1");
