@@ -644,9 +644,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 
 
     /// <summary>
-    /// Crystal, gold, roll ball and portal items return early after destroying themselves. A
-    /// useable item does not return, so it falls through to the key, crystals or bag branches below
-    /// after Destroy has been requested.
+    /// Crystal, gold, roll ball, portal and useable items return early after destroying themselves.
     /// </summary>
     private void PostFlyOut(float cbhValue, CrystalController crystals, bool questItem)
     {
@@ -705,6 +703,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 			Singleton<ItemsController>.Instance.useableItemsBehaviour.Remove(this);
             Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
             Destroy(gameObject);
+            return;
 		}
 
 		if (this is KeyBehaviour) {
@@ -967,7 +966,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         gameObject.SetActive(true);
         IsContainded = true;
         StopAllCoroutines();
-        StartCoroutine(FlyOutCoroutine(start, end, 0, null, false));
+        StartCoroutine(FlyOutCoroutine(start, end, 0, null, true));
     }
 
     public IEnumerator ToGoldAsCoroutine(PlayerController pc)

@@ -211,7 +211,7 @@ public class PortalController : MonoBehaviour, ISaveObjectOnPause
 		}
 		else
 		{
-		    // CreatePart adds to createdParts, so that list must already exist before this runs.
+		    createdParts = new List<ItemBehaviour>();
 		    if (setting.CREATED_PARTS_PARAM_ID != null)   {
 		        setting.CREATED_PARTS_PARAM_ID.ToList().ForEach(CreatePart);
 		    }
