@@ -189,7 +189,7 @@ public class DBController : Singleton<DBController>
     }
 
     /// <summary>
-    /// Pending changes collected during play. A save consumes them and clears them afterwards.
+    /// Pending changes collected during play. A save consumes them and removes those it wrote.
     /// </summary>
     public List<Vector2D> deleteBlocksInNext = new List<Vector2D>();
     public List<DBDataAbstract> deleteObjectsInNext = new List<DBDataAbstract>();
