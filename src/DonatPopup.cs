@@ -214,7 +214,7 @@ public class DonatPopup : AbstractWindow<DonatPopup>
 				}
 				billingProducts = regProductsList;
 				for (int i = 0; i < regProductsList.Length; ++i) {
-						elementToFill = elements.FirstOrDefault (element => element.item.storeID.Equals (regProductsList [i].ProductIdentifier));
+						elementToFill = elements.FirstOrDefault (element => element.item != null && element.item.storeID.Equals (regProductsList [i].ProductIdentifier));
 						if (elementToFill != null) {
 								elementToFill.SetBillingInfo (regProductsList [i]);
 						}
@@ -238,13 +238,13 @@ public class DonatPopup : AbstractWindow<DonatPopup>
 		{
 				bool includeAd = CrystalController.Instance.CanShowDonatAD ();
 				for (int i = 0; i < donatAvailable.Length; ++i) {
-						donatAvailable [i].SetActive (false);
+						donatAvailable [i].SetActive (includeAd);
 				}
 				for (int i = 0; i < donatNotAvailable.Length; ++i) {
-						donatNotAvailable [i].SetActive (false);
+						donatNotAvailable [i].SetActive (!includeAd);
 				}
 				for (int i = 0; i < donatNotEnabled.Length; ++i) {
-						donatNotEnabled [i].SetActive (true);
+						donatNotEnabled [i].SetActive (false);
 				}
 		}
 

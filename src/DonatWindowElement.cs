@@ -65,7 +65,7 @@ public class DonatWindowElement : MonoBehaviour
 				// donat name
 				lbl_name.text = LanguageManager.Instance.GetTextValue (item.Name);
 				// donat description
-				lbl_descr.text = string.Format (LanguageManager.Instance.GetTextValue (buyAbleParams.description), (item as CrystalsAsGoods).money);
+				lbl_descr.text = string.Format (LanguageManager.Instance.GetTextValue (buyAbleParams.description), (item as CrystalsAsGoods)?.money);
 		}
 
 		/// <summary>

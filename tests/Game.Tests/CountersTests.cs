@@ -113,6 +113,6 @@ public class CountersTests {
         Assert.True(crystals.CanShowDonatAD());
         Assert.Equal(TimeSpan.Zero, crystals.GetCurrentADTimerSeconds());
         Assert.False(waiting.activeSelf);
-        Assert.True(popup.donatNotEnabled[0].activeSelf);
+        Assert.True(popup.donatAvailable[0].activeSelf);
     }
 }

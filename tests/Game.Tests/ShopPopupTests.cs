@@ -1,5 +1,8 @@
 using Game.Purchase.Android;
+using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
@@ -97,5 +100,42 @@ public class ShopPopupTests {
         Assert.Contains(Popup + "/Title: UI.Donat.TitleEnergy", game.Do("wait 1", "show"));
         Assert.False(InterfaceController.instance.IsAnyWindowsOpened());
         Assert.Contains("DonatPopup active False", game.Do("pause", "show " + Popup));
+    }
+
+    [Fact]
+    public void AdSlotShowsTheTimerUntilTheAdTimeThenTheAdOffer() {
+        const string Slot = Popup + "/DonatContent/AdSlot/";
+        string[] open = { "call Canvas/PopupCanvas/ShopPanel/MasterKey/Buy OnPointerClick", "wait 0.5", "call Canvas/PopupCanvas/UniversalAlertWindow/Window/Ok OnPointerClick", "wait 1" };
+        GameRun game = GameRun.Started();
+        game.Do(open);
+        Assert.True(EngineHost.Find(Slot + "NotAvailable").activeSelf);
+        Assert.StartsWith("59:5", EngineHost.Find(Slot + "NotAvailable/Timer").GetComponent<Text>().text);
+        Assert.False(EngineHost.Find(Slot + "Available").activeSelf);
+        Assert.False(EngineHost.Find(Slot + "NotEnabled").activeSelf);
+
+        game.Do("pause");
+        game = game.Restart();
+        DBParametrData ad = Singleton<DBController>.Instance.GetParamData(CrystalController.AD_TIMER_PARAM_ID);
+        ad.DateTimeValue = DateTime.UtcNow.AddSeconds(-1);
+        Singleton<DBController>.Instance.UpdateParamData(ad);
+        game = game.Restart();
+        game.Do(new[] { "wait 3", "call FrameTutorialWindow Hide", "wait 1" }.Concat(open).ToArray());
+        Assert.True(EngineHost.Find(Slot + "Available").activeSelf);
+        Assert.False(EngineHost.Find(Slot + "NotAvailable").activeSelf);
+        Assert.False(EngineHost.Find(Slot + "NotEnabled").activeSelf);
+    }
+
+    [Fact]
+    public void RowsSetUpWithAShopItemOrNoItemAndStorePricesStillReachTheOthers() {
+        GameRun.Started().Do("call Canvas/TopPanel/EnergyBar OnPointerClick", "wait 1");
+        DonatPopup popup = InterfaceController.instance.UniversalAlertWindow.donatWindow;
+        DonatWindowElement pickaxe = EngineHost.Find("Canvas/PopupCanvas/ShopPanel/Pickaxe").GetComponent<DonatWindowElement>();
+        pickaxe.Init(pickaxe.item);
+        Assert.Equal("Items.Pickaxe.Description", pickaxe.lbl_descr.text);
+
+        popup.elements[0].Init(null);
+        popup.elements[1].lbl_price.text = "";
+        BillingController.instance.FillDonatSettings(popup);
+        Assert.Equal("0.99 $", popup.elements[1].lbl_price.text);
     }
 }
