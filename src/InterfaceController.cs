@@ -96,15 +96,16 @@ public class InterfaceController : MonoBehaviour {
     {
         if (callback != null)
         {
-            callback();
+            System.Action finished = callback;
             callback = null;
+            finished();
         }
         else
         {
             // With no callback waiting, the end of an animation can bring the kennel trigger back,
             // but only when it has been triggered, no window is open, and the dog is awake and
             // alive.
-            if (!IsAnyWindowsOpened() && kennelTrigger != null && kennelTrigger.triggered && !SleepController.Instance.IsSleeping && DeathContoller.Instance.IsAlive)
+            if (!IsAnyWindowsOpened() && kennelTrigger != null && kennelTrigger.triggered && (SleepController.Instance == null || !SleepController.Instance.IsSleeping) && DeathContoller.Instance.IsAlive)
             {
                 kennelTrigger.Show();
             }
@@ -120,7 +121,7 @@ public class InterfaceController : MonoBehaviour {
 			else
 				uiArrowsParentAlphaGroup.alpha = 1;
 		}
-        if (!SleepController.Instance.IsSleeping && DeathContoller.Instance.IsAlive)
+        if ((SleepController.Instance == null || !SleepController.Instance.IsSleeping) && DeathContoller.Instance.IsAlive)
         {
             topHided = false;
             topPanel.Play("Shown");

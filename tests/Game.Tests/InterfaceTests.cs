@@ -45,6 +45,20 @@ public class InterfaceTests {
     }
 
     [Fact]
+    public void StartWithoutASleepControllerShowsTheTopPanelAndSetsTheDragThreshold() {
+        GameRun game = GameRun.Started();
+        InterfaceController ui = InterfaceController.instance;
+        ui.TopPanelHide(true);
+        Singleton<SleepController>.Instance.gameObject.SetActive(false);
+        Singleton<SleepController>.Instance = null;
+        UnityEngine.EventSystems.EventSystem.current.pixelDragThreshold = -1;
+        typeof(InterfaceController).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, null);
+        game.Do("wait 0.1");
+        Assert.Equal("Shown", State(ui.topPanel));
+        Assert.Equal(5 * (int)ui.popupCanvas.scaleFactor, UnityEngine.EventSystems.EventSystem.current.pixelDragThreshold);
+    }
+
+    [Fact]
     public void WindowRegistersOnceAndClosesOnceWhenOpenedOrClosedTwice() {
         GameRun game = GameRun.Started();
         InterfaceController ui = InterfaceController.instance;
