@@ -58,6 +58,7 @@ public class DailyBonusController : MonoBehaviour
 						while (throwableItems.Any()) {
 								OpenIteration (Vector2.zero);
 						}
+						StartCoroutine ("OpenCoroutine");
 				}
 		}
 

@@ -9,6 +9,7 @@ public class DelayedDisableBehavior : MonoBehaviour
 
 		void OnEnable ()
 		{
+				CancelInvoke ("Disable");
 				Invoke ("Disable", time);
 		}
 

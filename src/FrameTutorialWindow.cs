@@ -155,6 +155,8 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
     public override void OnDisable()
     {
         base.OnDisable();
+        scrollRect.onValueChanged.RemoveListener(Call);
+        scrollRect.GetComponent<HorizontalScrollSnap>().onScrollFinish -= OnOnScrollFinish;
         // OnDisable also runs when the Hide callback deactivates the object. It returns the pages
         // to the pool and frees their sprites.
         if (isFirstGameTutorial)

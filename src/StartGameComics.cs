@@ -195,6 +195,7 @@ public class StartGameComics : AbstractComics {
                 needChangeScale = false
             }
         };
+        subText.gameObject.SetActive(false);
         yield return FadeEnumerator(entries2, false);
         FinishComics();
     }
