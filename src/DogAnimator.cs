@@ -126,7 +126,10 @@ public class DogAnimator : MonoBehaviour
                 float trackTime = currentAnimator.state.GetCurrent(0).TrackTime;
                 if (trackTime >= piTimeOfEndIdle)
                 {
+                    // Only the ending plays, so the start handler is not run for it again.
+                    currentAnimator.state.Start -= StateOnStart;
                     currentAnimator.AnimationName = piName;
+                    currentAnimator.state.Start += StateOnStart;
                     // TrackTime is set on the new entry after the name change, because assigning
                     // AnimationName replaces track 0.
                     currentAnimator.state.GetCurrent(0).TrackTime = piTimeofEndStart;
@@ -292,10 +295,11 @@ public class DogAnimator : MonoBehaviour
         {
             currentAnimator.AnimationName = null;
             currentAnimator.Initialize(true);
+            currentAnimator.state.Start += StateOnStart;
             currentAnimator.state.Complete += OnComplete;
             currentAnimator.state.End += StateOnEnd;
 
-            var flipX = currentAnimator.skeleton.flipX;
+            var flipX = flipped;
             currentAnimator.skeleton.SetAttachment("Thor_png/Paw", null);
             currentAnimator.skeleton.SetAttachment("Thor_png/Paw", "Thor_png/Paw");
             currentAnimator.skeleton.SetAttachment("Thor_png/Paw", null);
@@ -509,11 +513,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == fearAnimations)
                 {
                     fearSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        fearAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     fearSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        fearAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }
@@ -521,11 +525,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == sleepAnimations)
                 {
                     sleepSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        sleepAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     sleepSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        sleepAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }
@@ -533,11 +537,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == eatAnimations)
                 {
                     eatSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        eatAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     eatSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        eatAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }
@@ -589,8 +593,8 @@ public class DogAnimator : MonoBehaviour
         OnEndAnim = null;
         currentAnim = anim;
         if (anim.Equals(DogAnimations.JetPack))
-            (flipped ? jetPackJoyRideRight : jetPackJoyRideLeft).Play();
-        SkeletonAnimation prevAnimator = null;
+            (flipX ? jetPackJoyRideRight : jetPackJoyRideLeft).Play();
+        SkeletonAnimation prevAnimator = currentAnimator;
         if (currentAnimator != newAnimator)
         {
             prevAnimator = currentAnimator;
@@ -788,9 +792,12 @@ public class DogAnimator : MonoBehaviour
 
             foreach (var s in behaviour.disableIfUsing)
             {
+                // A slot that another worn item still hides stays hidden and keeps its original.
+                if (activeWears.Any(wear => wear.disableIfUsing.Contains(s)))
+                    continue;
                 var slot = currentAnimator.skeleton.FindSlot(s);
                 // This assumes each slot in disableIfUsing was hidden by SetWear on this skeleton.
-                // A slot that is missing, or a key that is missing, throws.
+                // A slot that is missing throws.
                 slot.attachment = disabledSlots[slot.ToString()];
                 disabledSlots.Remove(slot.ToString());
             }
@@ -826,11 +833,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == fearAnimations)
                 {
                     fearSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        fearAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     fearSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        fearAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }
@@ -838,11 +845,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == sleepAnimations)
                 {
                     sleepSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        sleepAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     sleepSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        sleepAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }
@@ -850,11 +857,11 @@ public class DogAnimator : MonoBehaviour
                 if (currentAnimator == eatAnimations)
                 {
                     eatSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
+                        eatAnimations.skeleton.FindSlotIndex(rearSlot.ToString()),
                         rearList
                     );
                     eatSkin.FindAttachmentsForSlot(
-                        baseAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
+                        eatAnimations.skeleton.FindSlotIndex(learSlot.ToString()),
                         learList
                     );
                 }

@@ -89,4 +89,39 @@ public class DogAnimationTests {
         game.Do("wait 1.2");
         Assert.Equal(DogAnimations.Pi, ended);
     }
+
+    [Fact]
+    public void PiInTheBushCountsOnceKeepsTheFacingAndAPiQueuedAfterItCountsAgain() {
+        GameRun game = GameRun.Started();
+        game.Do("move Dog 2 1", "wait 0.1");
+        Anim.ShowAnimation(DogAnimations.Pi, true, false);
+        game.Do("wait 3.5");
+        Assert.Equal((1f, true), (AchievementsController.instance.GetProgress("PEE_ON_TREE").progress, Anim.baseAnimations.skeleton.flipX));
+        // As OnComplete plays a Pi that the idle switcher queued.
+        Anim.baseAnimations.AnimationName = "Pi";
+        Assert.Equal(2f, AchievementsController.instance.GetProgress("PEE_ON_TREE").progress);
+    }
+
+    [Fact]
+    public void DeathKeepsTheCapInItsDeathSlotAndTwoItemsHidingOneSlotGiveItBackWhenBothAreOff() {
+        GameRun game = GameRun.Started();
+        WearController wears = Singleton<WearController>.Instance;
+        foreach (WearBehaviour wear in wears.wears) {
+            wear.disableIfUsing = new[] { "Thor_png/Paw" };
+            wears.Buy(wear.guid);
+            wears.PutOn(wear.guid);
+        }
+        wears.TakeOff(wears.wears[0].guid);
+        Assert.Null(Anim.baseAnimations.skeleton.FindSlot("Thor_png/Paw").attachment);
+        wears.TakeOff(wears.wears[1].guid);
+        Assert.Equal("Thor_png/Paw", Anim.baseAnimations.skeleton.FindSlot("Thor_png/Paw").attachment?.Name);
+
+        wears.wears[0].enableOnDeath = true;
+        wears.wears[0].deathAttachSlot = "deadHat";
+        Anim.baseAnimations.AddSlot("deadHat", null, "cap");
+        wears.PutOn(wears.wears[0].guid);
+        game.Do("call HealthController AddHealth -1000", "wait 0.5");
+        Assert.Equal("Death", Anim.GetCurrentAnimation());
+        Assert.Equal((null, "cap"), (Anim.baseAnimations.skeleton.FindSlot("hat").attachment?.Name, Anim.baseAnimations.skeleton.FindSlot("deadHat").attachment?.Name));
+    }
 }
