@@ -79,12 +79,13 @@ public class DeathContoller : Singleton<DeathContoller>
         {
             return _isAlive;
         }
-        // Setting this to false runs every death side effect on each call, including onDeath. Die
-        // and FinishDie both set it, so subscribers can be told twice.
+        // The death side effects, onDeath included, run only when a live dog is set dead, so Die
+        // and FinishDie, which both set it, tell subscribers once.
         protected set
         {
+            bool wasAlive = _isAlive;
             _isAlive = value;
-            if (!value)
+            if (!value && wasAlive)
             {
                 // This clears the flag so that OnApplicationPause can start a fresh countdown
                 // after this death.
@@ -378,7 +379,7 @@ public class DeathContoller : Singleton<DeathContoller>
     }
 
     /// <summary>
-    /// This revives at once. The revival is free if the free one is unused or fewer than 300 s
+    /// This revives at once. The revival is free if the free one is unused or 300 s or fewer
     /// remain. Otherwise it costs crystals, and the paid-revival counter goes up.
     /// </summary>
     public void InstantRessurect()
@@ -387,9 +388,9 @@ public class DeathContoller : Singleton<DeathContoller>
         // charged.
         int price = GetPrice(leftTime);
 
-        if (RestIsFree() || Singleton<CrystalController>.Instance.Crystals >= price || leftTime < FREE_LEFT_SECONDS)
+        if (RestIsFree() || Singleton<CrystalController>.Instance.Crystals >= price || leftTime <= FREE_LEFT_SECONDS)
         {
-            if (!RestIsFree() && leftTime >= FREE_LEFT_SECONDS)
+            if (!RestIsFree() && leftTime > FREE_LEFT_SECONDS)
             {
                 Singleton<CrystalController>.Instance.AddCrystals(-price);
                 // This counter sets the price tier for the next paid revival in GetPrice.
@@ -438,6 +439,7 @@ public class DeathContoller : Singleton<DeathContoller>
         // Ставим собаку в конуру
         Singleton<PlayerController>.Instance.Die();
         StopAllCoroutines();
+        waitCoroutine = false;
     }
 
     public void Revive()

@@ -90,6 +90,15 @@ public class DeathTests {
     }
 
     [Fact]
+    public void ADogUndergroundOnResumeWhileItsCountdownRunsIsStillRevivedAtItsEnd() {
+        GameRun game = Dead(60, 0);
+        game.Do("wait 4", "move Dog 6 -3");
+        Set("ResTime", DateTime.UtcNow.AddSeconds(2.4));
+        game.Do("resume", "wait 3");
+        Assert.True(Death.IsAlive);
+    }
+
+    [Fact]
     public void ADogDeadBeforeARestartIsRevivedWholeByTheButtonAndByTheCountdownEnd() {
         GameRun game = GameRun.Started();
         foreach (string revival in new[] { "call World/Kennel/RespawnButton OnPointerClick", "resume" }) {
