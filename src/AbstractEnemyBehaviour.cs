@@ -107,6 +107,7 @@ public abstract class AbstractEnemyBehaviour : MonoBehaviour, Healthable
         // Leaving a dig brings back the head in the last requested mood.
         if (this.state == EnemyState.Dig && state != EnemyState.Dig)
         {
+            this.state = state;
             animator.EnableHead();
         }
 

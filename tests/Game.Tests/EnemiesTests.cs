@@ -64,6 +64,19 @@ public class EnemiesTests {
     }
 
     [Fact]
+    public void AMoodAskedForWhileDiggingIsShownOnceTheDigEnds() {
+        GameRun game = GameRun.Started();
+        EnemyBehaviour slug = EngineHost.Find("World/Enemies/Slug").GetComponent<EnemyBehaviour>();
+        game.Do(InView("move Dog 20 -10"));
+        for (int i = 0; i < 60 && slug.state != EnemyState.Dig; i++) {
+            game.Do("wait 0.1");
+        }
+        game.Do("call World/Enemies/Slug BecomePassive", "wait 1.6");
+        Assert.NotEqual(EnemyState.Dig, slug.state);
+        Assert.Contains(slug.animator.animation.state.GetCurrent(1).Animation.Name, new[] { "Head(2-1)", "CrawlingHead1" });
+    }
+
+    [Fact]
     public void FirstSightOfAnEnemyShowsTheEnemiesTutorialOnce() {
         GameRun game = GameRun.Started();
         FrameTutorialController tutorials = Singleton<FrameTutorialController>.Instance;
