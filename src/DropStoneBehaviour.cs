@@ -158,7 +158,8 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
         List<BlockController> destroyedBlocks;
         Singleton<MapController>.Instance.DigBlock(ref destroyedBlock, out ib, out go, out blockControllers, out destroyedBlocks, Direction.Undefined, true, true, sourceIsGeneration);
         destroyedBlock.gameObject.SetActive(false);
-        AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DROP_STONE, 1);
+        if (sourceIsGeneration)
+            AchievementEvents.OnProgressAdd.Call(AchievementConditionTypes.DROP_STONE, 1);
         SetToDropState();
     }
 

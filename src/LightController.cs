@@ -54,6 +54,7 @@ public class LightController : Singleton<LightController> {
     private float lastRad = 12f;
     private List<LighterBehaviour> visibleLights = new List<LighterBehaviour>(7);
     private IEnumerator deathLightRoutine;
+    private Texture2D lightsTexture;
 
     public LightController() {
         Singleton<LightController>.Instance = this;
@@ -349,8 +350,11 @@ public class LightController : Singleton<LightController> {
             int count = this.visibleLights.Count;
             if (count > 0) {
                 // Each torch uses three texels, for x, y and range. A new texture is allocated on
-                // every call.
-                Texture2D texture = new Texture2D(1, (count*3), TextureFormat.RGBA32, false);
+                // every call, and the previous one is destroyed.
+                if (this.lightsTexture != null) {
+                    Destroy(this.lightsTexture);
+                }
+                Texture2D texture = this.lightsTexture = new Texture2D(1, (count*3), TextureFormat.RGBA32, false);
                 for (int n = 0; n < count; n++) {
                     texture.SetPixel(0, n * 3, this.EncodeToColor(this.visibleLights[n].transform.position.x));
                     texture.SetPixel(0, n * 3 + 1, this.EncodeToColor(this.visibleLights[n].transform.position.y));

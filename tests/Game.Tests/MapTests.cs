@@ -81,6 +81,7 @@ public class MapTests {
         game.Do("wait 0.2");
         Assert.IsType<EmptyBlockController>(Block(5, 2));
         Assert.True(stone.GetComponent<Collider2D>().enabled);
+        Assert.Equal(1f, AchievementsController.instance.GetProgress("DROP_STONE").progress);
 
         game.Do("pause");
         game = game.Restart();

@@ -41,6 +41,11 @@ public class WorldTests {
         second.AddComponent<LighterBehaviour>();
         game.Do("wait 0.1");
         Assert.Equal(2, ((List<LighterBehaviour>)Field("visibleLights")).Count);
+        // The torches' texture of a frame is destroyed when the next frame makes its own.
+        Texture2D lights = (Texture2D)Field("lightsTexture");
+        Assert.True(lights);
+        game.Do("wait 0.1");
+        Assert.True(!lights && (Texture2D)Field("lightsTexture"));
         Assert.True(light.IsActiveTorchNearPlayer(new Vector2(29f, -30f)));
         Assert.False(light.IsActiveTorchNearPlayer(new Vector2(31.5f, -30.25f)));
         Assert.True(light.IsNearEnemyLight(new Vector3(31.5f, -30.25f, 0f)));
