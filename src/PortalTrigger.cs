@@ -42,6 +42,12 @@ public class PortalTrigger : MonoBehaviour
         transform.position = new Vector3(transform.position.x - 1, transform.position.y, transform.position.z);
     }
 
+    void OnDestroy()
+    {
+        if (DisableOnSleep)
+            sleepController.OnWakeUp -= SleepControllerOnOnWakeUp;
+    }
+
 
     /// <summary>
     /// Entering with an empty bag does nothing. Otherwise the state subscription is made even while
@@ -54,6 +60,7 @@ public class PortalTrigger : MonoBehaviour
             return;
         }
         wasTriggered = true;
+        DogBehaviour.OnStateChange -= DogBehaviourOnOnStateChange;
         DogBehaviour.OnStateChange += DogBehaviourOnOnStateChange;
         if (sleepController.IsSleeping)
             return;
@@ -66,8 +73,8 @@ public class PortalTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// The unsubscribe here balances the subscribe on enter. Repeated enters without exits would
-    /// add duplicate handlers.
+    /// The unsubscribe here balances the subscribe on enter, which is made once however often it
+    /// enters.
     /// </summary>
     public virtual void OnTriggerExit2D(Collider2D other)
     {
