@@ -597,7 +597,6 @@ public class DogAnimator : MonoBehaviour
         SkeletonAnimation prevAnimator = currentAnimator;
         if (currentAnimator != newAnimator)
         {
-            prevAnimator = currentAnimator;
             if (currentAnimator != null)
                 currentAnimator.gameObject.SetActive(false);
             if (baseSkin == null)
