@@ -113,17 +113,17 @@ public class DBController : Singleton<DBController>
     /// </summary>
     public int GetObjectsCount<T>() where T : DBDataAbstract
     {
-        return _db.Query<T>().Where(arg1 => arg1.level == LevelController.currentLevel).Count();
+        return _db.Query<T>().Where(data => data.level == LevelController.currentLevel).Count();
     }
 
     public bool GetObjectsAny<T>() where T : DBDataAbstract
     {
-        return _db.Query<T>().Any(arg1 => arg1.level == LevelController.currentLevel);
+        return _db.Query<T>().Any(data => data.level == LevelController.currentLevel);
     }
 
     public ISqoQuery<T> GetObjects<T>() where T : DBDataAbstract
     {
-        return _db.Query<T>().Where(arg1 => arg1.level == LevelController.currentLevel);
+        return _db.Query<T>().Where(data => data.level == LevelController.currentLevel);
     }
 
     /// <summary>
@@ -136,10 +136,10 @@ public class DBController : Singleton<DBController>
             return 0;
         if (currentTransaction != null)
         {
-            _db.StoreObject((T) data, currentTransaction);
+            _db.StoreObject(data, currentTransaction);
         }
         else
-            _db.StoreObject((T) data);
+            _db.StoreObject(data);
         addCount++;
         return _db.GetOID(data);
     }
@@ -342,28 +342,27 @@ public class DBController : Singleton<DBController>
                 int deleteBlocksCount = deleteBlocksInNext.Count;
                 if (deleteBlocksInNext.Any())
                 {
-                    foreach (Vector2D vv in deleteBlocksInNext)
+                    foreach (Vector2D v in deleteBlocksInNext)
                     {
-                        var v = vv;
                         if (v == null)
                             continue;
                         var x = v.x;
                         // Map rows are stored with a negated Y. The absolute value is then divided
                         // into chunk indices, e.g. x=9, y=-12 gives chunk (9/4=2, 12/5=2).
                         var y = -v.y;
-                        var x1 = x;
-                        var y1 = y;
-                        if (y1 <= 0)
-                            y1 = -y1;
+                        var chunkX = x;
+                        var chunkY = y;
+                        if (chunkY <= 0)
+                            chunkY = -chunkY;
 
-                        x1 = x1 / CHUNK_SIDE_SIZEX;
-                        y1 = y1 / CHUNK_SIDE_SIZEY;
+                        chunkX = chunkX / CHUNK_SIDE_SIZEX;
+                        chunkY = chunkY / CHUNK_SIDE_SIZEY;
                         ChunkData chunk = null;
 
                         // Reuses a chunk already loaded in this pass, so several edits to one
                         // chunk all land in the same object before it is stored.
-                        if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-                            chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+                        if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+                            chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
                         if (chunk == null)
                             chunk = GetChunk(x, y);
@@ -388,17 +387,17 @@ public class DBController : Singleton<DBController>
                     {
                         var x = (int)v.x;
                         var y = (int)-v.y;
-                        var x1 = x;
-                        var y1 = y;
-                        if (y1 <= 0)
-                            y1 = -y1;
+                        var chunkX = x;
+                        var chunkY = y;
+                        if (chunkY <= 0)
+                            chunkY = -chunkY;
 
-                        x1 = x1 / CHUNK_SIDE_SIZEX;
-                        y1 = y1 / CHUNK_SIDE_SIZEY;
+                        chunkX = chunkX / CHUNK_SIDE_SIZEX;
+                        chunkY = chunkY / CHUNK_SIDE_SIZEY;
                         ChunkData chunk = null;
 
-                        if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-                            chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+                        if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+                            chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
                         if (chunk == null)
                             chunk = GetChunk((int) v.x, (int) -v.y);
@@ -406,24 +405,24 @@ public class DBController : Singleton<DBController>
                         if (!chunksToSave.Contains(chunk))
                             chunksToSave.Add(chunk);
 
-                        DBDataEmptyBLock blok = (bc as TopBlockController).Element;
-                        AddBlockToChunk(blok, chunk);
+                        DBDataEmptyBLock block = (bc as TopBlockController).Element;
+                        AddBlockToChunk(block, chunk);
                     }
                     else
                     {
                         var x = (int) v.x;
                         var y = (int)-v.y;
-                        var x1 = x;
-                        var y1 = y;
-                        if (y1 <= 0)
-                            y1 = -y1;
+                        var chunkX = x;
+                        var chunkY = y;
+                        if (chunkY <= 0)
+                            chunkY = -chunkY;
 
-                        x1 = x1 / CHUNK_SIDE_SIZEX;
-                        y1 = y1 / CHUNK_SIDE_SIZEY;
+                        chunkX = chunkX / CHUNK_SIDE_SIZEX;
+                        chunkY = chunkY / CHUNK_SIDE_SIZEY;
                         ChunkData chunk = null;
 
-                        if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-                            chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+                        if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+                            chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
                         if (chunk == null)
                             chunk = GetChunk((int) v.x, (int) -v.y);
@@ -431,8 +430,8 @@ public class DBController : Singleton<DBController>
                         if (!chunksToSave.Contains(chunk))
                             chunksToSave.Add(chunk);
 
-                        var blok = (bc as EmptyBlockController).Element;
-                        AddBlockToChunk(blok, chunk);
+                        var block = (bc as EmptyBlockController).Element;
+                        AddBlockToChunk(block, chunk);
                     }
                 }
                 yield return null;
@@ -575,24 +574,23 @@ public class DBController : Singleton<DBController>
 
 		if (deleteBlocksInNext.Any())
 		{
-			foreach (Vector2D vv in deleteBlocksInNext)
+			foreach (Vector2D v in deleteBlocksInNext)
 			{
-				var v = vv;
 				if (v != null)
 				{
 					var x = v.x;
 					var y = -v.y;
-					var x1 = x;
-					var y1 = y;
-					if (y1 <= 0)
-						y1 = -y1;
+					var chunkX = x;
+					var chunkY = y;
+					if (chunkY <= 0)
+						chunkY = -chunkY;
 
-					x1 = x1 / CHUNK_SIDE_SIZEX;
-					y1 = y1 / CHUNK_SIDE_SIZEY;
+					chunkX = chunkX / CHUNK_SIDE_SIZEX;
+					chunkY = chunkY / CHUNK_SIDE_SIZEY;
 					ChunkData chunk = null;
 
-					if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-						chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+					if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+						chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
 					if (chunk == null)
 						chunk = GetChunk(x, y);
@@ -613,17 +611,17 @@ public class DBController : Singleton<DBController>
 			{
 				var x = (int)v.x;
 				var y = (int)-v.y;
-				var x1 = x;
-				var y1 = y;
-				if (y1 <= 0)
-					y1 = -y1;
+				var chunkX = x;
+				var chunkY = y;
+				if (chunkY <= 0)
+					chunkY = -chunkY;
 
-				x1 = x1 / CHUNK_SIDE_SIZEX;
-				y1 = y1 / CHUNK_SIDE_SIZEY;
+				chunkX = chunkX / CHUNK_SIDE_SIZEX;
+				chunkY = chunkY / CHUNK_SIDE_SIZEY;
 				ChunkData chunk = null;
 
-				if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-					chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+				if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+					chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
 				if (chunk == null)
 					chunk = GetChunk((int) v.x, (int) -v.y);
@@ -631,24 +629,24 @@ public class DBController : Singleton<DBController>
 				if (!chunksToSave.Contains(chunk))
 					chunksToSave.Add(chunk);
 
-				DBDataEmptyBLock blok = (bc as TopBlockController).Element;
-				AddBlockToChunk(blok, chunk);
+				DBDataEmptyBLock block = (bc as TopBlockController).Element;
+				AddBlockToChunk(block, chunk);
 			}
 			else
 			{
 				var x = (int) v.x;
 				var y = (int)-v.y;
-				var x1 = x;
-				var y1 = y;
-				if (y1 <= 0)
-					y1 = -y1;
+				var chunkX = x;
+				var chunkY = y;
+				if (chunkY <= 0)
+					chunkY = -chunkY;
 
-				x1 = x1 / CHUNK_SIDE_SIZEX;
-				y1 = y1 / CHUNK_SIDE_SIZEY;
+				chunkX = chunkX / CHUNK_SIDE_SIZEX;
+				chunkY = chunkY / CHUNK_SIDE_SIZEY;
 				ChunkData chunk = null;
 
-				if (chunksToSave.Any(data => data.x == x1 && data.y == y1))
-					chunk = chunksToSave.FirstOrDefault(data => data.x == x1 && data.y == y1);
+				if (chunksToSave.Any(data => data.x == chunkX && data.y == chunkY))
+					chunk = chunksToSave.FirstOrDefault(data => data.x == chunkX && data.y == chunkY);
 
 				if (chunk == null)
 					chunk = GetChunk((int) v.x, (int) -v.y);
@@ -656,8 +654,8 @@ public class DBController : Singleton<DBController>
 				if (!chunksToSave.Contains(chunk))
 					chunksToSave.Add(chunk);
 
-				var blok = (bc as EmptyBlockController).Element;
-				AddBlockToChunk(blok, chunk);
+				var block = (bc as EmptyBlockController).Element;
+				AddBlockToChunk(block, chunk);
 			}
 		}
 
@@ -778,10 +776,10 @@ public class DBController : Singleton<DBController>
     public static T DeserializeObject<T>(string toDeserialize)
     {
         var xmlSerializer = new XmlSerializer(typeof (T));
-        var toDeserialize1 = new System.IO.StringReader(toDeserialize);
+        var stringReader = new System.IO.StringReader(toDeserialize);
         // A null resolver stops external entities and DTDs in the input from being fetched.
         var readerSettings = new System.Xml.XmlReaderSettings { XmlResolver = null };
-        return (T)xmlSerializer.Deserialize(System.Xml.XmlReader.Create(toDeserialize1, readerSettings));
+        return (T)xmlSerializer.Deserialize(System.Xml.XmlReader.Create(stringReader, readerSettings));
     }
 
     // parameter is serializable object
@@ -856,10 +854,10 @@ public class DBController : Singleton<DBController>
 	public void SaveGameVersion()
 	{
 		versionData = versionData ?? GetParamData(4800) ?? new DBParametrData(4800);
-		string stringCount = Application.version.Trim();
-		stringCount = stringCount.Replace(".", string.Empty);
-		int count = int.Parse(stringCount); 
-		versionData.IntValue = count;
+		string versionText = Application.version.Trim();
+		versionText = versionText.Replace(".", string.Empty);
+		int version = int.Parse(versionText); 
+		versionData.IntValue = version;
 		AddObject<DBParametrData>(versionData);
 	}
 	/// <summary>
@@ -898,6 +896,6 @@ public class ChunkData : DBDataAbstract
     {
 		// The size must equal CHUNK_SIDE_SIZEX * CHUNK_SIDE_SIZEY so that AddBlockToChunk indexes
 		// stay in range.
-		cells = new DBDataBlock[4 * 5];
+		cells = new DBDataBlock[DBController.CHUNK_SIDE_SIZEX * DBController.CHUNK_SIDE_SIZEY];
     }
 }

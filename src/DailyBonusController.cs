@@ -207,7 +207,7 @@ public class DailyBonusController : MonoBehaviour
 		public void OnGetBonus ()
 		{
 				GetItem ().OnGetByRoll (GetItemCount (), true);
-				DBController.Instance.AddToDeletableList ((DBDataAbstract)Item1Data);
+				DBController.Instance.AddToDeletableList (Item1Data);
 				if (data == null) {
 						data = new DBParametrData ((int)SystemParams.LastDailyBonusTime);
 				}
@@ -233,16 +233,16 @@ public class DailyBonusController : MonoBehaviour
 						};
 						for (int i = 0; i < 1; i++) {
 								var index = items [UnityEngine.Random.Range (0, items.Count)];
-								var dd = new DBParametrData (i == 0 ? (int)SystemParams.DailyBonus_Item1 : (int)SystemParams.DailyBonus_Item2);
+								var itemData = new DBParametrData (i == 0 ? (int)SystemParams.DailyBonus_Item1 : (int)SystemParams.DailyBonus_Item2);
 // === Gold
 								if (index == (int)BonusItemsEnum.Gold) {
-										dd.StringValue = InventoryItemsController.Instance.GoldAsGood.GuidForObject.ItemGUIDString;
-										dd.IntValue = GoldCountByLevel [UpgradeBehaviour.GetCurrentLevelOfDog ()];
+										itemData.StringValue = InventoryItemsController.Instance.GoldAsGood.GuidForObject.ItemGUIDString;
+										itemData.IntValue = GoldCountByLevel [UpgradeBehaviour.GetCurrentLevelOfDog ()];
 										items.Remove (index);
 								}
 
 								if (i == 0) {
-										Item1Data = dd;
+										Item1Data = itemData;
 								}
 						}
 				}
@@ -258,11 +258,11 @@ public class DailyBonusController : MonoBehaviour
 				if (!string.IsNullOrEmpty (item1)) {
 						Item1Data.StringValue = item1;
 				}
-				DBParametrData id = Item1Data;
-				if (InventoryItemsController.Instance.crystalAsGood.ItemGUIDString == id.StringValue) {
+				DBParametrData itemData = Item1Data;
+				if (InventoryItemsController.Instance.crystalAsGood.ItemGUIDString == itemData.StringValue) {
 						return InventoryItemsController.Instance.crystalAsGood.useableItem;
 				} else {
-						var item = InventoryItemsController.Instance.GetItemPrefab (id.StringValue);
+						var item = InventoryItemsController.Instance.GetItemPrefab (itemData.StringValue);
 						if (item != null) {
 								return item;
 						} else

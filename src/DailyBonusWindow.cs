@@ -64,8 +64,8 @@ public class DailyBonusWindow : AbstractWindow<DailyBonusWindow>
 
 		private void Init ()
 		{
-				var item1 = DailyBonusController.instance.GetItem ();
-				this.item1.sprite = item1.GetIcon ();
+				var item = DailyBonusController.instance.GetItem ();
+				this.item1.sprite = item.GetIcon ();
 				// Keeps the icon's width-to-height ratio. For example, a 2x1 sprite gives 2.
 				this.item1.GetComponent<AspectRatioFitter> ().aspectRatio = this.item1.sprite.bounds.size.x / this.item1.sprite.bounds.size.y;
 				item1Count.text = DailyBonusController.instance.GetItemCount ().ToString ();
