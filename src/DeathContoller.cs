@@ -128,12 +128,12 @@ public class DeathContoller : Singleton<DeathContoller>
         
         var realPrice = (perfectPrice * time) / RES_TIME;
         // CeilToInt already rounds up, so the check below always returns this value.
-        int prevValue = Mathf.CeilToInt(realPrice);
+        int roundedPrice = Mathf.CeilToInt(realPrice);
 
-        if (prevValue >= realPrice)
-            return prevValue;
+        if (roundedPrice >= realPrice)
+            return roundedPrice;
         else
-            return prevValue + 1;
+            return roundedPrice + 1;
     }
     
 
@@ -205,8 +205,7 @@ public class DeathContoller : Singleton<DeathContoller>
 
     private void SetDeathTime()
     {
-        DateTime ReviveTime = DateTime.UtcNow.AddSeconds(RES_TIME);
-        SetDeathTime(ReviveTime, DateTime.UtcNow);
+        SetDeathTime(DateTime.UtcNow.AddSeconds(RES_TIME), DateTime.UtcNow);
     }
 
     private void SetDeathTime(DateTime res, DateTime death)
@@ -351,7 +350,7 @@ public class DeathContoller : Singleton<DeathContoller>
         int min = (int)(sec / 60);
         if (min != 0)
             sec = sec % 60;
-        int h = (int)(min / 60);
+        int h = min / 60;
         if (h != 0)
             min = min % 60;
 
@@ -471,10 +470,10 @@ public class DeathContoller : Singleton<DeathContoller>
             Singleton<DBController>.Instance.AddObject(respData);
 
         if (resData == null)
-            resData = Singleton<DBController>.Instance.GetParamData(FREE_LEFT_SECONDS);
+            resData = Singleton<DBController>.Instance.GetParamData(300);
 
         if (resData == null)
-            resData = new DBParametrData(FREE_LEFT_SECONDS);
+            resData = new DBParametrData(300);
 
         if (isDeathData == null)
             isDeathData = Singleton<DBController>.Instance.GetParamData(500);
@@ -511,9 +510,9 @@ public class DeathContoller : Singleton<DeathContoller>
     public void Load()
     {
         var saveController = Singleton<SaveController>.Instance;
-        var death = Singleton<DBController>.Instance.GetParamData(FREE_LEFT_SECONDS);
+        var resTimeRecord = Singleton<DBController>.Instance.GetParamData(300);
         isDeathData = Singleton<DBController>.Instance.GetParamData(500);
-        var deathTargetTime = Singleton<DBController>.Instance.GetParamData(400);
+        var deathTimeRecord = Singleton<DBController>.Instance.GetParamData(400);
 
         var loadedIsAlive = IsAlive;
 
@@ -530,11 +529,11 @@ public class DeathContoller : Singleton<DeathContoller>
         
         // This expects records 300 and 400 to exist whenever record 500 does, because NewSave
         // writes them together.
-        var dieTime = death.DateTimeValue;
-        var deathStartTime = deathTargetTime.DateTimeValue;
-        if (dieTime > DateTime.UtcNow && (!IsAlive))
+        var savedResTime = resTimeRecord.DateTimeValue;
+        var deathStartTime = deathTimeRecord.DateTimeValue;
+        if (savedResTime > DateTime.UtcNow && (!IsAlive))
         {
-            SetDeathTime(dieTime, deathStartTime);
+            SetDeathTime(savedResTime, deathStartTime);
             DieToKennel();
             StartDeathCoroutine();
         }

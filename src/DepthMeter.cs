@@ -34,9 +34,9 @@ public class DepthMeter : MonoBehaviour
     
 		void Update ()
 		{
-				float nnn = dogTransform.position.y;
+				float height = dogTransform.position.y;
 				// Offset so that depth zero sits 0.8 units below the dog's origin.
-				nnn -= 0.8f;
+				height -= 0.8f;
             
                 if (InventoryItemsController.IsOpenedOnRightSideNow())
                     {
@@ -44,8 +44,8 @@ public class DepthMeter : MonoBehaviour
                     }
 				// Above ground or while sleeping, the gauge fades out at twice alpha per second.
 				// Otherwise it fades in at the same rate.
-				if (nnn > 0 || (SleepController.Instance != null && SleepController.Instance.IsSleeping)) {
-						nnn = 0;
+				if (height > 0 || (SleepController.Instance != null && SleepController.Instance.IsSleeping)) {
+						height = 0;
 						if (visible || canvas.alpha != 0) {
                             canvas.alpha -= Time.deltaTime * 2;
 
@@ -67,7 +67,7 @@ public class DepthMeter : MonoBehaviour
                         }
                     }
 				}
-				SetDepth (Mathf.Abs (nnn));
+				SetDepth (Mathf.Abs (height));
 		}
 
     private void OnApplicationPause(bool pause)

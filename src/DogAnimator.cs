@@ -218,10 +218,10 @@ public class DogAnimator : MonoBehaviour
         if (currentAnimator == eatAnimations)
             eatSkin.FindAttachmentsForSlot(eatAnimations.skeleton.FindSlotIndex(slot), attachments);
 
-        var slot1 = currentAnimator.skeleton.FindSlot(slot);
-        if (slot1 == null || !attachments.Any())
+        var targetSlot = currentAnimator.skeleton.FindSlot(slot);
+        if (targetSlot == null || !attachments.Any())
             return;
-        slot1.attachment = attachments.FirstOrDefault(attachment => attachment.Name.Equals(attach));
+        targetSlot.attachment = attachments.FirstOrDefault(attachment => attachment.Name.Equals(attach));
     }
 
     private void StateOnStart(TrackEntry trackEntry)
@@ -740,10 +740,10 @@ public class DogAnimator : MonoBehaviour
         if (currentAnim == DogAnimations.JetPack)
         {
             // The effect on the side facing away is stopped and the one on the other side played.
-            var bal = !flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
-            bal.Stop();
-            var bal2 = flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
-            bal2.Play();
+            var effectToStop = !flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
+            effectToStop.Stop();
+            var effectToPlay = flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
+            effectToPlay.Play();
         }
     }
 
@@ -759,10 +759,10 @@ public class DogAnimator : MonoBehaviour
 
         if (currentAnim == DogAnimations.JetPack)
         {
-            var bal = !flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
-            bal.Stop();
-            var bal2 = flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
-            bal2.Play();
+            var effectToStop = !flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
+            effectToStop.Stop();
+            var effectToPlay = flipped ? jetPackJoyRideRight : jetPackJoyRideLeft;
+            effectToPlay.Play();
         }
     }
 
@@ -808,7 +808,7 @@ public class DogAnimator : MonoBehaviour
         }
 
         var wearDisabledEars = WearController.Instance.GetUsedWears()
-            .FirstOrDefault(behaviourI => behaviourI.disableEars);
+            .FirstOrDefault(wear => wear.disableEars);
         if (wearDisabledEars == null)
         {
             var rearSlot = currentAnimator.skeleton.FindSlot("Thor_png/rEar");
@@ -931,53 +931,53 @@ public class DogAnimator : MonoBehaviour
     public void CheckDeathCrutch()
     {
         var deathWears = activeWears.Where(behaviour => behaviour.enableOnDeath);
-        foreach (var wearRear in deathWears)
+        foreach (var wear in deathWears)
         {
-            SetAttach(GetSlot(wearRear), null);
-            SetAttach(wearRear.deathAttachSlot, wearRear.attach);
+            SetAttach(GetSlot(wear), null);
+            SetAttach(wear.deathAttachSlot, wear.attach);
         }
     }
 
     public void CheckJetCrutch()
     {
         var jetWears = activeWears.Where(behaviour => behaviour.enableOnJetpack);
-        foreach (var wearRear in jetWears)
+        foreach (var wear in jetWears)
         {
-            SetAttach(GetSlot(wearRear), null);
-            SetAttach(wearRear.jetAttachSlot, wearRear.attach);
+            SetAttach(GetSlot(wear), null);
+            SetAttach(wear.jetAttachSlot, wear.attach);
         }
     }
 
     public void CheckJetOutCrutch()
     {
         var jetWears = activeWears.Where(behaviour => behaviour.enableOnJetpack);
-        foreach (var wearRear in jetWears)
+        foreach (var wear in jetWears)
         {
-            SetAttach(GetSlot(wearRear), wearRear.attach);
-            SetAttach(wearRear.jetAttachSlot, null);
+            SetAttach(GetSlot(wear), wear.attach);
+            SetAttach(wear.jetAttachSlot, null);
         }
     }
 
     public void CheckReviveCrutch()
     {
         var wears = activeWears.Where(behaviour => behaviour.enableOnRevive);
-        foreach (var wearRear in wears)
+        foreach (var wear in wears)
         {
-            SetAttach(GetSlot(wearRear), null);
-            if (wearRear.enableOnDeath)
-                SetAttach(wearRear.deathAttachSlot, null);
-            SetAttach(wearRear.reviveSlot, wearRear.attach);
+            SetAttach(GetSlot(wear), null);
+            if (wear.enableOnDeath)
+                SetAttach(wear.deathAttachSlot, null);
+            SetAttach(wear.reviveSlot, wear.attach);
         }
     }
 
     void CheckDigCrutch()
     {
         var wears = activeWears.Where(behaviour => behaviour.disableOnDig);
-        foreach (var wearRear in wears)
+        foreach (var wear in wears)
         {
-            SetAttach(GetSlot(wearRear), null);
-            if (wearRear.haveBackSprite)
-                SetAttach(wearRear.slot.backSlot, null);
+            SetAttach(GetSlot(wear), null);
+            if (wear.haveBackSprite)
+                SetAttach(wear.slot.backSlot, null);
         }
 
         // Digging always hides the ears. They are restored by FixEars when the dig ends.
@@ -988,11 +988,11 @@ public class DogAnimator : MonoBehaviour
     void CheckStopDigCrutch()
     {
         var wears = activeWears.Where(behaviour => behaviour.disableOnDig);
-        foreach (var wearRear in wears)
+        foreach (var wear in wears)
         {
-            SetAttach(GetSlot(wearRear), wearRear.attach);
-            if (wearRear.haveBackSprite)
-                SetAttach(wearRear.slot.backSlot, wearRear.backAttach);
+            SetAttach(GetSlot(wear), wear.attach);
+            if (wear.haveBackSprite)
+                SetAttach(wear.slot.backSlot, wear.backAttach);
         }
     }
 

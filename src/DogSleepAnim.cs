@@ -17,7 +17,7 @@ public class DogSleepAnim : MonoBehaviour
 		void OnEnable ()
 		{
 				currIndex = 0;
-				StartCoroutine (Coloutine ());
+				StartCoroutine (PlayCoroutine ());
 		}
     
 		void OnDisable ()
@@ -25,7 +25,7 @@ public class DogSleepAnim : MonoBehaviour
         
 		}
     
-		IEnumerator Coloutine ()
+		IEnumerator PlayCoroutine ()
 		{
 				if (delay != 0) {
 						yield return new WaitForSeconds (delay);

@@ -29,10 +29,10 @@ public class DonatPopapTimer : MonoBehaviour
         int hours = min / 60;
         if (hours != 0) min %= 60;
 
-        string p = sec.ToString();
-        string y = min.ToString();
-        if (p.Length < 2) p = "0" + p;
-        if (y.Length < 2) y = "0" + min;
-        timer.text = (hours != 0 ? hours + ":" : string.Empty) + (min!=0 || hours!=0 ? y +":" : string.Empty) + p;
+        string secText = sec.ToString();
+        string minText = min.ToString();
+        if (secText.Length < 2) secText = "0" + secText;
+        if (minText.Length < 2) minText = "0" + min;
+        timer.text = (hours != 0 ? hours + ":" : string.Empty) + (min!=0 || hours!=0 ? minText +":" : string.Empty) + secText;
     }
 }
