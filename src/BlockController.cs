@@ -101,11 +101,11 @@ public abstract class BlockController<T> : BlockController where T : DBDataBlock
     public override void SetLayerBorder(Sprite sprite, Color color)
     {
         GameObject go = new GameObject();
-        SpriteRenderer bfsr = go.AddComponent<SpriteRenderer>();
-        bfsr.sprite = sprite;
-        bfsr.color = color;
-        bfsr.sortingLayerName = "Overmap";
-        bfsr.sortingOrder = 0;
+        SpriteRenderer borderRenderer = go.AddComponent<SpriteRenderer>();
+        borderRenderer.sprite = sprite;
+        borderRenderer.color = color;
+        borderRenderer.sortingLayerName = "Overmap";
+        borderRenderer.sortingOrder = 0;
         Transform t = go.transform;
         t.SetParent(transform);
         t.localScale = Vector3.one;

@@ -89,7 +89,7 @@ public class BowlSpawner : MonoBehaviour
 
 	private GameObject InstanceBowl()
 	{
-		return Instantiate(bowlPrefab) as GameObject;
+		return Instantiate(bowlPrefab);
 	}
 }
 

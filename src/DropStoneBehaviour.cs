@@ -30,7 +30,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
 
     public AudioDistanceSource audioSource;
     
-    bool isDroppped;
+    bool isDropped;
     private Collider2D _collider2D;
 
     private Collider2D collider2D
@@ -70,14 +70,14 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
     public void Save(bool full)
     {
         // Undropped stones are saved only on a full save.
-        if (!full && !isDroppped)
+        if (!full && !isDropped)
         {
             return;
         }
         data.Sprite = RendererGameObject.sprite.name;
         data.Circle = true;
         data.PositionX = transform.position.x;
-        if (isDroppped)
+        if (isDropped)
         {
             data.PositionY = transform.position.y;
         }
@@ -98,7 +98,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
 
     public void SetToUndropState()
     {
-        isDroppped = false;
+        isDropped = false;
 
         collider2D.enabled = false;
 
@@ -111,7 +111,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
 
     public void SetToDropState()
     {
-        isDroppped = true;
+        isDropped = true;
         collider2D.enabled = true;
         rigidbody2D.WakeUp();
         rigidbody2D.gravityScale = 1;
@@ -146,7 +146,7 @@ public class DropStoneBehaviour : BreakableMonoBehaviour {
     void Drop()
     {
         audioSource.StartPlay(SoundsController.instance.sounds.FirstOrDefault(entry => entry.code.Equals(AudioTypes.ROCK_FALL)).sound);
-        var animation = Instantiate(DropDustAnimation, transform.position, DropDustAnimation.transform.rotation) as GameObject;
+        var animation = Instantiate(DropDustAnimation, transform.position, DropDustAnimation.transform.rotation);
         animation.SetActive(false);
         animation.SetActive(true);
         GameObject go;

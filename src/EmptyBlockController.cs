@@ -78,13 +78,11 @@ public class EmptyBlockController : BlockController<DBDataEmptyBLock> {
     {
         base.LoadFromXElement(element);
 
-        string flags = null;
         Sprite sprite = null;
 
         DBDataEmptyBLock iBlock = (DBDataEmptyBLock)element;
         string RndSprites = iBlock.RndSprites;
-        flags = iBlock.Flags;
-        SetSprite(SFHelper.StringToSpriteFlags(flags));
+        SetSprite(SFHelper.StringToSpriteFlags(iBlock.Flags));
 
         if (RndSprites == null || string.IsNullOrEmpty(RndSprites))
         {
@@ -104,7 +102,7 @@ public class EmptyBlockController : BlockController<DBDataEmptyBLock> {
 			return;
 		}
 		if (Dino == null) {
-			GameObject go = GameObject.Instantiate(Singleton<Map>.Instance.EmptyFull.Dino.gameObject) as GameObject;
+			GameObject go = GameObject.Instantiate(Singleton<Map>.Instance.EmptyFull.Dino.gameObject);
 			go.transform.SetParent( transform);
 			go.transform.localPosition = Singleton<Map>.Instance.EmptyFull.Dino.transform.localPosition;
 			go.transform.localScale = Singleton<Map>.Instance.EmptyFull.Dino.transform.localScale;
@@ -125,24 +123,24 @@ public class EmptyBlockController : BlockController<DBDataEmptyBLock> {
         Element.RndSprites = randomSprites.ToString();
     }
 
-    private void SetSpriteBorder(ref SpriteRenderer top, SpriteRenderer prefab, Sprite sprite)
+    private void SetSpriteBorder(ref SpriteRenderer border, SpriteRenderer prefab, Sprite sprite)
     {
-        if (top == null)
+        if (border == null)
         {
             return;
         }
 
         if (sprite != null)
         {
-            if (top == null)
+            if (border == null)
             {
-                top = SpawnRenderer(prefab);
+                border = SpawnRenderer(prefab);
             }
-            top.sprite = sprite;
+            border.sprite = sprite;
         }
-        else if (top != null)
+        else if (border != null)
         {
-            top.sprite = null;
+            border.sprite = null;
         }
     }
 
@@ -167,32 +165,32 @@ public class EmptyBlockController : BlockController<DBDataEmptyBLock> {
         SetFlags(flags);
     }
 
-    private void SetActiveBorder(ref SpriteRenderer top, SpriteRenderer prefab, bool value)
+    private void SetActiveBorder(ref SpriteRenderer border, SpriteRenderer prefab, bool value)
     {
         if (value)
         {
-            if (top == null)
+            if (border == null)
             {
-                top = SpawnRenderer(prefab);
+                border = SpawnRenderer(prefab);
             }
-            SetActive(ref top, true);
+            SetActive(ref border, true);
         }
-        else if (top != null)
+        else if (border != null)
         {
-            SetActive(ref top, false);
+            SetActive(ref border, false);
         }
     }
 
     private SpriteRenderer SpawnRenderer(SpriteRenderer prefab)
     {
-        SpriteRenderer top = SpritePool.GetSprite(prefab.color, prefab.sortingOrder, prefab.sortingLayerID);
-        top.transform.SetParent(transform);
-        top.transform.localPosition = prefab.transform.localPosition;
-        top.transform.localScale = prefab.transform.localScale;
-        top.transform.localRotation = prefab.transform.localRotation;
-        top.sprite = prefab.sprite;
-        top.gameObject.SetActive(true);
-        return top;
+        SpriteRenderer border = SpritePool.GetSprite(prefab.color, prefab.sortingOrder, prefab.sortingLayerID);
+        border.transform.SetParent(transform);
+        border.transform.localPosition = prefab.transform.localPosition;
+        border.transform.localScale = prefab.transform.localScale;
+        border.transform.localRotation = prefab.transform.localRotation;
+        border.sprite = prefab.sprite;
+        border.gameObject.SetActive(true);
+        return border;
     }
 
     public void SetFlags(SpriteFlags flags)

@@ -24,7 +24,7 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 	public SpriteRenderer RightBottomFill;
 	public SpriteRenderer RightTopFill;
 
-	readonly List<SpriteRenderer> go = new List<SpriteRenderer>();
+	readonly List<SpriteRenderer> subfillRenderers = new List<SpriteRenderer>();
 
 	private bool isDigable = true;
 
@@ -79,7 +79,7 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 		}
 		if ( TopShadow == null )
 		{
-			GameObject go = Instantiate ( Singleton<Map>.Instance.FilledFull.TopShadow.gameObject ) as GameObject;
+			GameObject go = Instantiate ( Singleton<Map>.Instance.FilledFull.TopShadow.gameObject );
 
 			go.transform.SetParent ( transform );
 			go.transform.localPosition = Singleton<Map>.Instance.FilledFull.TopShadow.transform.localPosition;
@@ -114,7 +114,7 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 		}
 		if ( Grass == null )
 		{
-			GameObject go = Instantiate ( Singleton<Map>.Instance.FilledFull.Grass.gameObject ) as GameObject;
+			GameObject go = Instantiate ( Singleton<Map>.Instance.FilledFull.Grass.gameObject );
 
 			go.transform.SetParent ( transform );
 			go.transform.localPosition = Singleton<Map>.Instance.FilledFull.Grass.transform.localPosition;
@@ -206,9 +206,9 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 	}
 	public override void UnsetSubFill ()
 	{
-		if ( go.Count > 0 )
+		if ( subfillRenderers.Count > 0 )
 		{
-			foreach ( var sr in go )
+			foreach ( var sr in subfillRenderers )
 				sr.material = LastSubfillMaterial;
 		}
 	}
@@ -223,10 +223,10 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 		this.GetComponent<SpriteRenderer> ().material = material;
 		LastSetMaterial = material;
 		GrassMaterial = grassMaterial;
-		foreach ( var tr in this.GetComponentsInChildren<SpriteRenderer> () )
+		foreach ( var spriteRenderer in this.GetComponentsInChildren<SpriteRenderer> () )
 		{
-			if ( tr.gameObject.activeInHierarchy && tr.name != "Grass" )
-				tr.sharedMaterial = material;
+			if ( spriteRenderer.gameObject.activeInHierarchy && spriteRenderer.name != "Grass" )
+				spriteRenderer.sharedMaterial = material;
 		}
 		UpdateMaterialList.Add ( material );
 		if ( Grass != null )
@@ -329,7 +329,7 @@ public class FilledBlockController : BlockController<DBDataFilledBlock>
 			{
 				if ( i == 0 && j == 0 )
 					continue;
-				if ( ( Position.x + i < 0 ) || ( Position.y + j > 0 ) || ( Position.x + i >= 52f ) || ( Position.y + j >= 90f ) )
+				if ( ( Position.x + i < 0 ) || ( Position.y + j > 0 ) || ( Position.x + i >= Map.Width ) || ( Position.y + j >= Map.Depth ) )
 					continue;
 				BlockController nBC = Singleton<MapController>.Instance.getBC ( new Vector2 ( Position.x + i, Position.y + j ) );
 

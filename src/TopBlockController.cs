@@ -82,22 +82,19 @@ public class TopBlockController : EmptyBlockController, ITriggerListener
 	{
 		base.LoadFromXElement(element);
 
-		string sName = Element.Hole;
-		Sprite sprite = SpriteSearcher.SearchIn(sName, new System.Collections.Generic.List<Sprite>[] { new System.Collections.Generic.List<Sprite> { FullHoleSprite, SingleHoleSprite, RightHoleSprite, LeftHoleSprite } });
+		Sprite sprite = SpriteSearcher.SearchIn(Element.Hole, new System.Collections.Generic.List<Sprite>[] { new System.Collections.Generic.List<Sprite> { FullHoleSprite, SingleHoleSprite, RightHoleSprite, LeftHoleSprite } });
 
 		SetHoleSprite(sprite);
 
-		bool hel = Element.HoleEdgeLeft;
-		SetHoleEdgeLeft(hel);
+		SetHoleEdgeLeft(Element.HoleEdgeLeft);
 
-		bool her = Element.HoleEdgeRight;
-		SetHoleEdgeRight(her);
+		SetHoleEdgeRight(Element.HoleEdgeRight);
 
 		string[] sPos = Element.HolePosition.Split(' ');
 		SetHolePosition(new Vector2(float.Parse(sPos[0]), float.Parse(sPos[1])));
 	}
 
-	public void UpdateColliders(bool lookingOnlyLeft, bool whenDigToopDoor = false)
+	public void UpdateColliders(bool lookingOnlyLeft, bool whenDigTopDoor = false)
 	{
 		MapController map = Singleton<MapController>.Instance;
 		
