@@ -114,7 +114,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     /// <summary>
     /// Доступны ли ячейки для покупки вещей/падения вещей
     /// </summary>
-    private bool[] availableSlot;
+    private bool[] blockedSlots;
 
     /// <summary>
     /// За какой кристал открывается какая ячейка
@@ -353,7 +353,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             {
                 // A slot with the same item is reused only while its count is below 1, so in
                 // practice each slot holds at most one item (MAX_ITEM_IN_INVENTORY_SLOT).
-                if (inventoryItems[i].item.ItemGUID == guid && usedSlot == -1 && inventoryItems[i].count < 1)
+                if (inventoryItems[i].item.ItemGUID == guid && usedSlot == -1 && inventoryItems[i].count < MAX_ITEM_IN_INVENTORY_SLOT)
                 {
                     usedSlot = i;
                 }
@@ -405,7 +405,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             }
             else
             {
-                if (chestItems[i].item.ItemGUID == guid && usedSlot == -1 && chestItems[i].count < 1)
+                if (chestItems[i].item.ItemGUID == guid && usedSlot == -1 && chestItems[i].count < MAX_ITEM_IN_CHEST_SLOT)
                 {
                     usedSlot = i;
                 }
@@ -435,35 +435,34 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         inventoryChanged = true;
         chestChanged = true;
 
-        // The names are swapped: chestData holds the bag item and inventoryData holds the chest
-        // item, so each one moves to the other side.
-        ItemData chestData = inventoryItems.ContainsKey(bagSlot) ? inventoryItems[bagSlot] : null;
-        ItemData inventoryData = chestItems.ContainsKey(chestSlot) ? chestItems[chestSlot] : null;
+        // Each item moves to the other side.
+        ItemData bagItemData = inventoryItems.ContainsKey(bagSlot) ? inventoryItems[bagSlot] : null;
+        ItemData chestItemData = chestItems.ContainsKey(chestSlot) ? chestItems[chestSlot] : null;
 
         SoundsController.instance.PlaySoundUI(AudioTypes.OBJECT_PLACE_BAG);
 
         // Assigning null first and then removing the key means an empty source leaves no null
         // entry in the dictionary.
-        inventoryItems[bagSlot] = inventoryData;
-        if (inventoryData == null)
+        inventoryItems[bagSlot] = chestItemData;
+        if (chestItemData == null)
         {
             inventoryItems.Remove(bagSlot);
         }
 
-        chestItems[chestSlot] = chestData;
-        if (chestData == null)
+        chestItems[chestSlot] = bagItemData;
+        if (bagItemData == null)
         {
             chestItems.Remove(chestSlot);
         }
 
         if (OnInventoryItemsChange != null)
         {
-            OnInventoryItemsChange(bagSlot, inventoryData);
+            OnInventoryItemsChange(bagSlot, chestItemData);
         }
 
         if (OnChestItemsChange != null)
         {
-            OnChestItemsChange(chestSlot, chestData);
+            OnChestItemsChange(chestSlot, bagItemData);
         }
     }
 
@@ -476,31 +475,31 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     {
         chestChanged = true;
 
-        ItemData chestData = chestItems.ContainsKey(chestSlotTo) ? chestItems[chestSlotTo] : null;
-        ItemData chestData2 = chestItems.ContainsKey(chestSlot) ? chestItems[chestSlot] : null;
+        ItemData toSlotData = chestItems.ContainsKey(chestSlotTo) ? chestItems[chestSlotTo] : null;
+        ItemData fromSlotData = chestItems.ContainsKey(chestSlot) ? chestItems[chestSlot] : null;
 
         SoundsController.instance.PlaySoundUI(AudioTypes.OBJECT_PLACE_BAG);
 
-        chestItems[chestSlotTo] = chestData2;
-        if (chestData2 == null)
+        chestItems[chestSlotTo] = fromSlotData;
+        if (fromSlotData == null)
         {
             chestItems.Remove(chestSlotTo);
         }
 
-        chestItems[chestSlot] = chestData;
-        if (chestData == null)
+        chestItems[chestSlot] = toSlotData;
+        if (toSlotData == null)
         {
             chestItems.Remove(chestSlot);
         }
 
         if (OnChestItemsChange != null)
         {
-            OnChestItemsChange(chestSlotTo, chestData2);
+            OnChestItemsChange(chestSlotTo, fromSlotData);
         }
 
         if (OnChestItemsChange != null)
         {
-            OnChestItemsChange(chestSlot, chestData);
+            OnChestItemsChange(chestSlot, toSlotData);
         }
     }
 
@@ -522,29 +521,29 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
         SoundsController.instance.PlaySoundUI(AudioTypes.OBJECT_PLACE_BAG);
 
-        ItemData chestData = inventoryItems.ContainsKey(bagSlotTo) ? inventoryItems[bagSlotTo] : null;
-        ItemData chestData2 = inventoryItems.ContainsKey(bagSlot) ? inventoryItems[bagSlot] : null;
+        ItemData toSlotData = inventoryItems.ContainsKey(bagSlotTo) ? inventoryItems[bagSlotTo] : null;
+        ItemData fromSlotData = inventoryItems.ContainsKey(bagSlot) ? inventoryItems[bagSlot] : null;
 
-        inventoryItems[bagSlotTo] = chestData2;
-        if (chestData2 == null)
+        inventoryItems[bagSlotTo] = fromSlotData;
+        if (fromSlotData == null)
         {
             inventoryItems.Remove(bagSlotTo);
         }
 
-        inventoryItems[bagSlot] = chestData;
-        if (chestData == null)
+        inventoryItems[bagSlot] = toSlotData;
+        if (toSlotData == null)
         {
             inventoryItems.Remove(bagSlot);
         }
 
         if (OnInventoryItemsChange != null)
         {
-            OnInventoryItemsChange(bagSlotTo, chestData2);
+            OnInventoryItemsChange(bagSlotTo, fromSlotData);
         }
 
         if (OnInventoryItemsChange != null)
         {
-            OnInventoryItemsChange(bagSlot, chestData);
+            OnInventoryItemsChange(bagSlot, toSlotData);
         }
     }
 
@@ -574,23 +573,23 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             chestChanged = true;
         }
 
-        int i = 0;
+        int newCount = 0;
         if (changeInventory)
         {
             // With count == -1 the new total is the current count plus one; an explicit count
             // replaces the total.
-            i = count == -1 ? GetItemsCount(slot) + 1 : count;
+            newCount = count == -1 ? GetItemsCount(slot) + 1 : count;
         }
         else
         {
-            i = count == -1 ? GetItemsCountInChest(slot, true) + 1 : count;
+            newCount = count == -1 ? GetItemsCountInChest(slot, true) + 1 : count;
         }
 
         if (changeInventory)
         {
             // An item that is null or a total of zero or below removes the slot without raising a
             // change event.
-            if (item == null || i <= 0)
+            if (item == null || newCount <= 0)
             {
                 if (inventoryItems.ContainsKey(slot))
                 {
@@ -602,7 +601,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
             if (inventoryItems.ContainsKey(slot))
             {
-                inventoryItems[slot].count = i;
+                inventoryItems[slot].count = newCount;
             }
             else
             {
@@ -617,7 +616,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         }
         else
         {
-            if (item == null || i <= 0)
+            if (item == null || newCount <= 0)
             {
                 if (chestItems.ContainsKey(slot))
                 {
@@ -629,7 +628,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
             if (chestItems.ContainsKey(slot))
             {
-                chestItems[slot].count = i;
+                chestItems[slot].count = newCount;
             }
             else
             {
@@ -741,10 +740,10 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
     private int GetCountOfItemsinDictionary(Dictionary<int, ItemData> dict, Guid guid)
     {
-        // valuePairr.Value is read before its null check, so a null ItemData throws here; a
+        // entry.Value is read before its null check, so a null ItemData throws here; a
         // default pair (no match) gives 0.
         var valuePair = dict.FirstOrDefault(
-            valuePairr => valuePairr.Value.item.ItemGUID == guid && (valuePairr.Value == null || valuePairr.Value.count < 10));
+            entry => entry.Value.item.ItemGUID == guid && (entry.Value == null || entry.Value.count < 10));
 
 
         if (valuePair.Value == null)
@@ -846,9 +845,9 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             string s = string.Empty;
             // One character per slot, e.g. locks {true,true,true,false,false,false} become
             // "111000".
-            for (var i = 0; i < availableSlot.Length; i++)
+            for (var i = 0; i < blockedSlots.Length; i++)
             {
-                s += availableSlot[i] ? '1' : '0';
+                s += blockedSlots[i] ? '1' : '0';
             }
 
             blockData.StringValue = s;
@@ -881,9 +880,9 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         blockData = Singleton<DBController>.Instance.GetParamData(1450);
         if (inventoryData == null)
         {
-            // On first launch slots 0–2 are locked and 3–5 are open; a true value in availableSlot
+            // On first launch slots 0–2 are open and 3–5 are locked; a true value in blockedSlots
             // means the slot is blocked, so IsBlocked returns the stored flag as is.
-            availableSlot = new[] {false, false, false, true, true, true};
+            blockedSlots = new[] {false, false, false, true, true, true};
 
             saveBlockData = true;
             blockData = new DBParametrData(1450);
@@ -891,22 +890,22 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             if (defaultItemsInventory != null && defaultItemsInventory.Any())
             {
                 defaultItemsInventory.ToList().ForEach(
-                    data2 =>
+                    defaultItem =>
                     {
-                        for (int i = 0; i < data2.count; i++)
+                        for (int i = 0; i < defaultItem.count; i++)
                         {
                             try
                             {
                                 // The first call throws NotEnoughEmptySlotsException once every
                                 // open bag slot is taken; the catch then places the item in the
                                 // chest instead.
-                                Singleton<InventoryItemsController>.Instance.GetSlotForBuy(data2.item.ItemGUID);
-                                Singleton<InventoryItemsController>.Instance.SetItemToSlot(data2.item, true, 1);
+                                Singleton<InventoryItemsController>.Instance.GetSlotForBuy(defaultItem.item.ItemGUID);
+                                Singleton<InventoryItemsController>.Instance.SetItemToSlot(defaultItem.item, true, 1);
                             }
                             catch (Exception)
                             {
-                                Singleton<InventoryItemsController>.Instance.GetSlotForBuy(data2.item.ItemGUID, false);
-                                Singleton<InventoryItemsController>.Instance.SetItemToSlot(data2.item, false, 1);
+                                Singleton<InventoryItemsController>.Instance.GetSlotForBuy(defaultItem.item.ItemGUID, false);
+                                Singleton<InventoryItemsController>.Instance.SetItemToSlot(defaultItem.item, false, 1);
                             }
                         }
                     });
@@ -914,23 +913,23 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
 
             if (defaultItemsChest != null && defaultItemsChest.Any())
             {
-                AbstractItem pickaxe = null;
+                AbstractItem chestItem = null;
                 defaultItemsChest.ToList().ForEach(
-                    data2 =>
+                    defaultItem =>
                     {
-                        for (int i = 0; i < data2.count; i++)
+                        for (int i = 0; i < defaultItem.count; i++)
                         {
-                            pickaxe = data2.item;
+                            chestItem = defaultItem.item;
                             // A chest entry whose item is RandomDefaultItem is swapped for one
                             // entry picked at random from RandomReplaceDefaultItems, so that array
                             // must not be empty.
-                            if (pickaxe == RandomDefaultItem)
+                            if (chestItem == RandomDefaultItem)
                             {
-                                pickaxe = RandomReplaceDefaultItems[UnityEngine.Random.Range(0, RandomReplaceDefaultItems.Length)];
+                                chestItem = RandomReplaceDefaultItems[UnityEngine.Random.Range(0, RandomReplaceDefaultItems.Length)];
                             }
 
-                            var slot = Singleton<InventoryItemsController>.Instance.GetSlotForBuyInChest(pickaxe.ItemGUID);
-                            Singleton<InventoryItemsController>.Instance.SetItemToChestSlot(pickaxe, slot);
+                            var slot = Singleton<InventoryItemsController>.Instance.GetSlotForBuyInChest(chestItem.ItemGUID);
+                            Singleton<InventoryItemsController>.Instance.SetItemToChestSlot(chestItem, slot);
                         }
                     });
             }
@@ -943,26 +942,26 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         if (blockData == null)
         {
             // With no slot-lock record, every bag slot starts unlocked, since a false entry in
-            // availableSlot means the slot is open.
-            availableSlot = new bool[MAX_ITEMS_IN_INVENTORY];
+            // blockedSlots means the slot is open.
+            blockedSlots = new bool[MAX_ITEMS_IN_INVENTORY];
 
             saveBlockData = true;
             blockData = new DBParametrData(1450);
         }
         else
         {
-            availableSlot = new bool[MAX_ITEMS_IN_INVENTORY];
-            for (int i = 0; i < availableSlot.Length; i++)
+            blockedSlots = new bool[MAX_ITEMS_IN_INVENTORY];
+            for (int i = 0; i < blockedSlots.Length; i++)
             {
                 // Reads one '0'/'1' character per slot from the string built in Save, so the
                 // stored string must hold at least MAX_ITEMS_IN_INVENTORY characters.
-                availableSlot[i] = blockData.StringValue[i] == '1';
+                blockedSlots[i] = blockData.StringValue[i] == '1';
             }
         }
 
-        for (int i = 0; i < availableSlot.Length; i++)
+        for (int i = 0; i < blockedSlots.Length; i++)
         {
-            itemPanelController.elements[i].SetBlocked(availableSlot[i]);
+            itemPanelController.elements[i].SetBlocked(blockedSlots[i]);
         }
 
         //--- загружаем данные, о покупке ломика --
@@ -989,8 +988,8 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
         // Every saved key is passed to the sticker here and then passed again in the loop below
         // whenever any key count is above zero.
         keyList.ForEach
-            (data2 =>
-                keySticker.AddKey(keysPrefabs.FirstOrDefault(pair => pair.ItemGUIDString.Equals(data2.item)), false)
+            (savedKey =>
+                keySticker.AddKey(keysPrefabs.FirstOrDefault(pair => pair.ItemGUIDString.Equals(savedKey.item)), false)
                 );
 
         inventoryItems = new Dictionary<int, ItemData>();
@@ -1256,7 +1255,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
     /// <param name="i">Номер ячейки</param>
     public bool IsBlocked(int i)
     {
-        return availableSlot[i];
+        return blockedSlots[i];
     }
 
     public void UnBlockInventorySlot(int i)
@@ -1267,7 +1266,7 @@ public class InventoryItemsController : Singleton<InventoryItemsController>
             CrystalController.Instance.AddCrystals(-crystalsForUnlockBlock[i]);
 
             // false means unlocked; the flag is persisted on the next Save through saveBlockData.
-            availableSlot[i] = false;
+            blockedSlots[i] = false;
             saveBlockData = true;
 
             itemPanelController.elements[i].SetBlocked(false);

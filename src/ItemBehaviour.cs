@@ -170,8 +170,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
     {
         get
         {
-            bool zero = true;
-            return RigidBody.isKinematic == zero;
+            return RigidBody.isKinematic;
         }
         set
         {
@@ -459,7 +458,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 	IEnumerator FlyOutCoroutine(Vector2 start, Vector2 end, float cbhValue, CrystalController crystals = null, bool questItem = false)
 	{
 		state = ItemState.IsFlyingToBag;
-        ifNormal = cbhValue;
+        bagBarValue = cbhValue;
         
         CheckAndSetBackGround();
 
@@ -603,7 +602,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 		wasCenterAnimation = true;
 	}
 
-    private float ifNormal;
+    private float bagBarValue;
 
     IEnumerator UniversalFlyCoroutine()
 	{
@@ -654,7 +653,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         {
             Singleton<CrystalController>.Instance.AddCrystals(Count);
 
-            ifNormal = 0;
+            bagBarValue = 0;
 
             Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
             Singleton<ItemsController>.Instance.crystalsItems.Remove(this);
@@ -665,7 +664,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         {
             Singleton<MoneyController>.Instance.AddMoney(Count);
 
-            ifNormal = 0;
+            bagBarValue = 0;
 
             Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
             Singleton<ItemsController>.Instance.crystalsItems.Remove(this);
@@ -676,7 +675,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 		{
 			RollController.instance.OnGetBall();
 
-			ifNormal = 0;
+			bagBarValue = 0;
 
             Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
             Destroy(gameObject);
@@ -686,7 +685,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 		{
 			PortalController.instance.CollectPart(this);
 
-			ifNormal = 0;
+			bagBarValue = 0;
 
 			Singleton<DBController>.Instance.AddToDeletableList(this.dbData);
 			Singleton<ItemsController>.Instance.Items.Remove(this);
@@ -696,7 +695,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
 		}
 		else if (IsUseableItem)
 		{
-			ifNormal = 0;
+			bagBarValue = 0;
 
 			(useableItem as IBuyAble).OnBuy(true);
 
@@ -737,7 +736,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
             RaiseCheckAchievment();
         }
 
-        ifNormal = 0;
+        bagBarValue = 0;
     }
 
     IEnumerator FlyOutScaleCoroutine(Vector3 start, Vector3 end)
@@ -788,7 +787,7 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         float bounceEndY = end.y + 0.3f;
         // Rise speed is chosen so the item would reach 0.3 above the end point in 0.15 seconds;
         // with the end 0.5 above the start, that gives (0.8) / 0.15, about 5.3 units per second.
-        float speed = (bounceEndY - start.y) / 0.15f;
+        float speed = (bounceEndY - start.y) / TOGOLD_FLYUP_TIME;
 
         float startTime = Time.time;
         float startY = transform.position.y;
@@ -904,10 +903,10 @@ public class ItemBehaviour : MonoBehaviour, IGuidObject
         startTime = Time.time;
         endTime = startTime + NOSPACE_JUMP_TIME / 2;
 
-        Vector3 position2 = SpriteRenderer.transform.localPosition;
+        Vector3 topPosition = SpriteRenderer.transform.localPosition;
         while (Time.time < endTime)
         {
-            Vector3 pos = position2;
+            Vector3 pos = topPosition;
             pos.y -= speed * (Time.time - startTime);
             SpriteRenderer.transform.localPosition = pos;
             yield return null;
