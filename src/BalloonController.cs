@@ -34,9 +34,9 @@ public class BalloonController : MonoBehaviour {
     /// </summary>
 	float timer;
     /// <summary>
-    /// The is stoped.
+    /// The is stopped.
     /// </summary>
-	bool isStoped;
+	bool isStopped;
 
     /// <summary>
 	/// Awake this instance.

@@ -14,7 +14,7 @@ public class BillingController : MonoBehaviour
     private BillingProduct[] m_products;
     private bool m_productRequestFinished;
 
-    private NPBinding bingBinding;
+    private NPBinding npBinding;
 
     public static Action<bool> OnChangePurchaisenowProperty;
     public static bool _PurchaseNow = false;

@@ -36,10 +36,10 @@ public class BirdController : MonoBehaviour {
     /// <summary>
     /// Sets the animation.
     /// </summary>
-    /// <param name="birdANim">Bird A nim.</param>
-    public void SetAnim(string birdANim)
+    /// <param name="birdAnim">Bird animation.</param>
+    public void SetAnim(string birdAnim)
     {
-        BirdAnimator.Play(birdANim);
+        BirdAnimator.Play(birdAnim);
     }
     /// <summary>
     /// Destroies the me.

@@ -138,10 +138,10 @@ public class EnergyController : Singleton<EnergyController>
                 // per-tick drain is then recomputed as max / that time.
                 if (value < 0 && Singleton<BuffController>.Instance.CanPlayOn5MinuteMore())
                 {
-                    var value2 = Upgrader.GetMaxValue() / (value * frequency);
-                    value2 = Mathf.Abs(value2);
-                    var value22 = value2 + Singleton<BuffController>.Instance.GetEnergyDegreeModify() * 60; //мне нужно время из фула до 0 так, чтобы временной буст влил +5 минут мне в это время
-                    value = -((Upgrader.GetMaxValue() / value22)) / frequency;
+                    var secondsToEmpty = Upgrader.GetMaxValue() / (value * frequency);
+                    secondsToEmpty = Mathf.Abs(secondsToEmpty);
+                    var boostedSecondsToEmpty = secondsToEmpty + Singleton<BuffController>.Instance.GetEnergyDegreeModify() * 60; //мне нужно время из фула до 0 так, чтобы временной буст влил +5 минут мне в это время
+                    value = -((Upgrader.GetMaxValue() / boostedSecondsToEmpty)) / frequency;
                 }
                 AddEnergy(value * testEnergymodify, false);
             }
@@ -154,13 +154,13 @@ public class EnergyController : Singleton<EnergyController>
         var energyLost = lostEnergyPerSecond / frequency;
         // This mirrors the per-tick rate in EnergyTimer, with its 0.6 drain factor when any stat is
         // under its boundary.
-        var h =
+        var energyPerTick =
              sleepController.IsSleeping ?
              sleepController.IsSleepingHouse ?
              RES_IN_SEC / frequency : Singleton<PlayerController>.Instance.transform.position.y > 0.8 ?
              RES_IN_SEC / frequency : RES_IN_SEC / frequency : dogBehaviour.state == MovementState.Dig ? -(lostEnergyDigPerSecond / frequency) : (IsUnderBoundaryValue() || Singleton<FoodController>.Instance.IsUnderBoundaryValue(true) || Singleton<HealthController>.Instance.IsUnderBoundaryValue()) ? -energyLost * 0.6f : -energyLost;
 
-        return (Upgrader.GetMaxValue() - Value) / (h * frequency);
+        return (Upgrader.GetMaxValue() - Value) / (energyPerTick * frequency);
     }
 
     /// <summary>
@@ -250,7 +250,7 @@ public class EnergyController : Singleton<EnergyController>
 
         currentValue += value;
 
-        if ((currentValue / Upgrader.GetMaxValue()) < 0.15f && (int)IngameTutorial.GetKey(IngameTutorialTypes.SLEEP) == 0)
+        if ((currentValue / Upgrader.GetMaxValue()) < 0.15f && IngameTutorial.GetKey(IngameTutorialTypes.SLEEP) == IngameTutorialState.NOT_STARTED)
         {
             IngameTutorial.StartTutorial(IngameTutorialTypes.SLEEP);
         }

@@ -144,7 +144,7 @@ public class FoodController : Singleton<FoodController>
 
         current += value;
 
-        if ((current / Upgrader.GetMaxValue()) < 0.15f && (int)IngameTutorial.GetKey(IngameTutorialTypes.FOOD) == 0)
+        if ((current / Upgrader.GetMaxValue()) < 0.15f && IngameTutorial.GetKey(IngameTutorialTypes.FOOD) == IngameTutorialState.NOT_STARTED)
         {
             
             IngameTutorial.StartTutorial(IngameTutorialTypes.FOOD);

@@ -118,9 +118,7 @@ public class FrameTutorialController : Singleton<FrameTutorialController>
     public Sprite LoadTutorialFromResources(FrameTutorialTypes frame)
     {
         var path = LOAD_PATH + frame;
-        Sprite loadObj = Resources.Load<Sprite>(path);
-
-        return loadObj;
+        return Resources.Load<Sprite>(path);
     }
 
     public void UnloadData(Sprite currentFrameData)

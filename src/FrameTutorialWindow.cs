@@ -155,7 +155,7 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
     public override void OnDisable()
     {
         base.OnDisable();
-        scrollRect.onValueChanged.RemoveListener(Call);
+        scrollRect.onValueChanged.RemoveListener(OnScrollValueChanged);
         scrollRect.GetComponent<HorizontalScrollSnap>().onScrollFinish -= OnOnScrollFinish;
         // OnDisable also runs when the Hide callback deactivates the object. It returns the pages
         // to the pool and frees their sprites.
@@ -342,7 +342,7 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
     public override void OnEnable()
     {
         base.OnEnable();
-        scrollRect.onValueChanged.AddListener(Call);
+        scrollRect.onValueChanged.AddListener(OnScrollValueChanged);
         scrollRect.GetComponent<HorizontalScrollSnap>().onScrollFinish += OnOnScrollFinish;
     }
 
@@ -351,11 +351,11 @@ public class FrameTutorialWindow : AbstractWindow<FrameTutorialWindow>
         SetCounter(i);
     }
 
-    private void Call(Vector2 arg0)
+    private void OnScrollValueChanged(Vector2 normalizedPosition)
     {
         // A drag counts as a swipe only once the position passes 0.01 during a hand drag.
         // OnEndDrag plays the swipe sound only in that case.
-        if (arg0.x > 0.01f && scrollingByHand)
+        if (normalizedPosition.x > 0.01f && scrollingByHand)
         {
             scrolled = true;
         }

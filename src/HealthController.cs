@@ -51,7 +51,7 @@ public class HealthController : Singleton<HealthController>, Healthable {
         SaveController saveController = Singleton<SaveController>.Instance;
         // Upgrade key 4 must be loaded before GetMaxValue is used to restore the saved health
         // below.
-        this.Upgrader.Load(4);
+        this.Upgrader.Load(HEALTH_U_KEY_ID);
         DBParametrData savedData = Singleton<DBController>.Instance.GetParamData(800);
         if (savedData == null) {
             // With no saved record (param id 800), a fresh game starts at full health.

@@ -24,7 +24,7 @@ public class LightController : Singleton<LightController> {
     private float lighters = 1f;
     private bool sleepingLight;
     private float sleepingRad;
-    private bool sleepingCorountineIsWorking;
+    private bool sleepingCoroutineIsWorking;
 
     public DeathContoller deathController;
     public SleepController sleepController;
@@ -73,7 +73,7 @@ public class LightController : Singleton<LightController> {
             throw new NullReferenceException("Upgrader");
         }
         // Key 5 is the light upgrade; its max value widens the underground radius in GetRad.
-        this.Upgrader.Load(5);
+        this.Upgrader.Load(EYE_U_KEY_ID);
     }
 
     public void Save() {
@@ -233,7 +233,7 @@ public class LightController : Singleton<LightController> {
         this.sleep = Singleton<SleepController>.Instance.IsSleeping || !Singleton<DeathContoller>.Instance.IsAlive;
         // Dead targets radius 2 and sleeping targets 0.5; awake goes back toward maxUIRange. The
         // lerp factor is a per-frame fraction, so it eases and never quite reaches the target.
-        this.sleepRad = Mathf.Lerp(this.sleepRad, this.sleep ? (!Singleton<DeathContoller>.Instance.IsAlive ? 2f : 0.5f) : this.maxUIRange, ((Time.deltaTime/this.windowAnimTime)*2f));
+        this.sleepRad = Mathf.Lerp(this.sleepRad, this.sleep ? (!Singleton<DeathContoller>.Instance.IsAlive ? 2f : SLEEP_RAD) : this.maxUIRange, ((Time.deltaTime/this.windowAnimTime)*2f));
         // 16 is just under the default maxUIRange of 17, so the sleep light switches off once it
         // has nearly reopened.
         if (this.sleepRad >= 16f && !this.sleep) {
@@ -271,9 +271,9 @@ public class LightController : Singleton<LightController> {
             }
             // When pausing, the light snaps to the sleeping radius so the resumed frame shows the
             // player asleep.
-            this.sleepRad = 0.5f;
+            this.sleepRad = SLEEP_RAD;
             Vector2 playerPos = Singleton<PlayerController>.Instance.transform.position;
-            this.lastRad = 0.5f;
+            this.lastRad = SLEEP_RAD;
             this.LightMaterial.SetVector("_Point", new Vector4(playerPos.x, playerPos.y, 0f, this.lastRad));
         }
     }

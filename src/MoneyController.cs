@@ -121,24 +121,24 @@ public class MoneyController : Singleton<MoneyController>, ICurrencyController {
     public void CreateMoneyAnimation(string s) {
         // Animation objects are pooled; an inactive one is reused before a new one is
         // instantiated.
-        TextMesh mesh1 = this.moneyAnimationObjects.FirstOrDefault<TextMesh>(text1 => !text1.gameObject.activeInHierarchy);
-        if (mesh1 == null) {
+        TextMesh textMesh = this.moneyAnimationObjects.FirstOrDefault<TextMesh>(mesh => !mesh.gameObject.activeInHierarchy);
+        if (textMesh == null) {
             GameObject animationObject = UnityEngine.Object.Instantiate<GameObject>(this.moneyAnimation);
             animationObject.transform.SetParent(this.UiCamera);
             animationObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            mesh1 = animationObject.transform.GetChild(0).GetComponent<TextMesh>();
-            this.moneyAnimationObjects.Add(mesh1);
+            textMesh = animationObject.transform.GetChild(0).GetComponent<TextMesh>();
+            this.moneyAnimationObjects.Add(textMesh);
         }
-        mesh1.transform.parent.gameObject.SetActive(true);
-        Vector3 vector1 = Camera.main.WorldToViewportPoint(Singleton<PlayerController>.Instance.transform.position);
-        RectTransform transform1 = this.canvas.GetComponent<RectTransform>();
-        Vector3 vector2;
+        textMesh.transform.parent.gameObject.SetActive(true);
+        Vector3 viewportPos = Camera.main.WorldToViewportPoint(Singleton<PlayerController>.Instance.transform.position);
+        RectTransform canvasRect = this.canvas.GetComponent<RectTransform>();
+        Vector3 localPos;
         // Viewport 0..1 is converted to canvas-centred coordinates; x 0.5 maps to 0.
-        vector2.x = (transform1.rect.width*vector1.x) - (transform1.rect.width/2f);
-        vector2.y = (transform1.rect.height*vector1.y) - (transform1.rect.height/2f);
-        vector2.z = 0f;
-        mesh1.transform.parent.localPosition = vector2;
-        mesh1.text = s;
+        localPos.x = (canvasRect.rect.width*viewportPos.x) - (canvasRect.rect.width/2f);
+        localPos.y = (canvasRect.rect.height*viewportPos.y) - (canvasRect.rect.height/2f);
+        localPos.z = 0f;
+        textMesh.transform.parent.localPosition = localPos;
+        textMesh.text = s;
     }
 
     public bool CanBuy(int value) {

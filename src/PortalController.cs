@@ -264,13 +264,13 @@ public class PortalController : MonoBehaviour, ISaveObjectOnPause
 			Debug.LogWarning("Prefab not found.");
 			return null;
 		}
-        GameObject obj = Instantiate(prefab);
-        obj.transform.position = position;
-        obj.transform.parent = Singleton<ItemsController>.Instance.ItemsInField;
-        ItemBehaviour item = obj.GetComponent<ItemBehaviour>();
+        GameObject partObject = Instantiate(prefab);
+        partObject.transform.position = position;
+        partObject.transform.parent = Singleton<ItemsController>.Instance.ItemsInField;
+        ItemBehaviour item = partObject.GetComponent<ItemBehaviour>();
 		item.IsContainded = false;
 		createdParts.Add(item);
-		obj.SetActive(true);
+		partObject.SetActive(true);
 		return item;
 	}
 

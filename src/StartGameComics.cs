@@ -59,14 +59,14 @@ public class StartGameComics : AbstractComics {
         // The backdrop list is no longer needed; from here on the backdrop stays opaque until the
         // closing fade.
         entries = null;
-        ComicsImageEntry[] entries2 = {
+        ComicsImageEntry[] panelEntries = {
             new ComicsImageEntry {
                 image = images[0], 
                 max = maxAlpha, 
                 min = minAlpha
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.gameObject.SetActive(true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.1");
         PlaySound(0);
@@ -78,15 +78,15 @@ public class StartGameComics : AbstractComics {
         }
 
         subText.gameObject.SetActive(false);
-        yield return FadeEnumerator(entries2, false);
-        entries2 = new[] {
+        yield return FadeEnumerator(panelEntries, false);
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[1], 
                 max = maxAlpha, 
                 min = minAlpha,
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.2");
         PlaySound(1);
         subText.gameObject.SetActive(true);
@@ -95,28 +95,28 @@ public class StartGameComics : AbstractComics {
             yield return 0;
         }
         // Panels two to four stack on top of each other without fading the earlier ones out first.
-        entries2 = new[] {
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[2], 
                 max = maxAlpha, 
                 min = minAlpha
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.3");
         PlaySound(2);
         while (!tapped)
         {
             yield return 0;
         }
-        entries2 = new[] {
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[3], 
                 max = maxAlpha, 
                 min = minAlpha
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.4");
         PlaySound(3);
         while (!tapped)
@@ -124,7 +124,7 @@ public class StartGameComics : AbstractComics {
             yield return 0;
         }
         // Fades the three stacked panels out together before the next group begins.
-        entries2 = new[] {
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[1], 
                 max = maxAlpha, 
@@ -141,15 +141,15 @@ public class StartGameComics : AbstractComics {
             }
         };
         subText.gameObject.SetActive(false);
-        yield return FadeEnumerator(entries2, false);
-        entries2 = new[] {
+        yield return FadeEnumerator(panelEntries, false);
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[4], 
                 max = maxAlpha, 
                 min = minAlpha
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.5");
         PlaySound(4);
         subText.gameObject.SetActive(true);
@@ -157,14 +157,14 @@ public class StartGameComics : AbstractComics {
         {
             yield return 0;
         }
-        entries2 = new[] {
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[5], 
                 max = maxAlpha, 
                 min = minAlpha
             }
         };
-        yield return FadeEnumerator(entries2, true);
+        yield return FadeEnumerator(panelEntries, true);
         subText.text = LanguageManager.Instance.GetTextValue("Comics.1.6");
         PlaySound(5);
         subText.gameObject.SetActive(true);
@@ -176,7 +176,7 @@ public class StartGameComics : AbstractComics {
         skipButton.Play();
         skipButton.Sample();
         // The closing fade also takes the backdrop out, with an offset of 0.3.
-        entries2 = new[] {
+        panelEntries = new[] {
             new ComicsImageEntry {
                 image = images[4], 
                 max = maxAlpha, 
@@ -196,7 +196,7 @@ public class StartGameComics : AbstractComics {
             }
         };
         subText.gameObject.SetActive(false);
-        yield return FadeEnumerator(entries2, false);
+        yield return FadeEnumerator(panelEntries, false);
         FinishComics();
     }
 

@@ -15,7 +15,7 @@ namespace ExEvent
 		/// NonPublic and Static are included so private and static handler methods are found as
 		/// well as public ones.
 		/// </summary>
-		private BindingFlags m_bingingFlags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy;
+		private BindingFlags m_bindingFlags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.FlattenHierarchy;
 
 	    protected void Unsubscribe(MethodInfo method, ExEventHandler[] attrs)
 	    {
@@ -36,7 +36,7 @@ namespace ExEvent
 
 	    protected virtual void Awake()
 		{
-		    MethodInfo[] methods = GetType().GetMethods(m_bingingFlags);
+		    MethodInfo[] methods = GetType().GetMethods(m_bindingFlags);
 		    foreach (var mi in methods)
 		    {
 		        var attrs = (ExEventHandler[])(mi.GetCustomAttributes(typeof(ExEventHandler), true));
@@ -55,7 +55,7 @@ namespace ExEvent
 	    protected virtual void OnDestroy()
 	    {
             // Unsubscribes all events in attributes
-	        MethodInfo[] methods = GetType().GetMethods(m_bingingFlags);
+	        MethodInfo[] methods = GetType().GetMethods(m_bindingFlags);
 	        foreach (var mi in methods)
 	        {
 	            var attrs = (ExEventHandler[]) (mi.GetCustomAttributes(typeof (ExEventHandler), true));
